@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+using I2.Loc;
+using NorriLix;
+
+public class LocalizationPanelUI : BasePanelUI
+{
+	/// <summary>
+	/// Hooked to the close button; hides the panel through the base class.
+	/// </summary>
+	public void ClickClosePanel()
+	{
+		SetPanelActive(false);
+	}
+}
