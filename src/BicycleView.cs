@@ -275,7 +275,7 @@ public class BicycleView : BaseMovingObstacle
                 else
                 {
                     _bicycle.MoveForward();
-                    Invoke("WalkAgain", .01f);
+                    Invoke("MoveAgain", .01f);
                 }
                 break;
         }

@@ -60,7 +60,7 @@ public class CharacterSelect : MonoBehaviour
         {
             if (!Utils.CheckInternetConnection())
             {
-                ConnectionFail.Instance.ConnectionTimeout();
+                Footpath.Gameplay.ConnectionFail.Instance.ConnectionTimeout();
                 return;
             }
             SoundManager.Instance.PlaySFX(SFXType.COLLECTCOIN);
@@ -96,7 +96,7 @@ public class CharacterSelect : MonoBehaviour
         {
             if (!Utils.CheckInternetConnection())
             {
-                ConnectionFail.Instance.ConnectionTimeout();
+                Footpath.Gameplay.ConnectionFail.Instance.ConnectionTimeout();
                 return;
             }
             UserData.Instance.PlayerProfile.characterIDCurrent = info.IDCharacter;

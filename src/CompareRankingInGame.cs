@@ -16,10 +16,10 @@ public class CompareRankingInGame : BasePanelUI
     private async Task LoadScoreFriends(Mode mode)
     {
         // Monthly boards are keyed by the first day of the month, daily boards by today.
-        var todayTimestamp = mode == Mode.Monthly ? await RankingService.GetDayOneTimestamp() : await RankingService.GetTodayTimestamp();
+        var todayTimestamp = mode == Mode.QUICKPLAY ? await RankingService.GetDayOneTimestamp() : await RankingService.GetTodayTimestamp();
 
         var timestamp = todayTimestamp;
-        var fileName = mode == Mode.Monthly ? "Monthly" : "Daily";
+        var fileName = mode == Mode.QUICKPLAY ? "Monthly" : "Daily";
         var userData = await RankingService.GetMyRank($"Score/{fileName}/Best/{timestamp}");
         var friendsScore = await RankingService.GetFriendsRank($"Score/{fileName}/Best/{timestamp}", userData);
 

@@ -60,7 +60,7 @@ public class EditUserInfoPanelUIView : MonoBehaviour
         _avatarSelectInfoDict.Clear();
         int maxAvatar = SpriteListManager.Instance.spriteAvatarList.Count;
         // Facebook users get one extra slot for their Facebook picture.
-        if (UserData.Instance.typeUser == UserData.TypeUser.Facebook) maxAvatar += 1;
+        if (UserData.Instance.typeUser == UserData.TypeUser.FACEBOOK) maxAvatar += 1;
         while(_avatarSelectInfoList.Count < maxAvatar)
         {
             var obj = Instantiate(_avatarSelectInfoPF, _gridSpawnAvatar) as AvatarSelectInfoView;
@@ -78,7 +78,7 @@ public class EditUserInfoPanelUIView : MonoBehaviour
             {
                 obj.gameObject.SetActive(true);
                 string avatarId = string.Empty;
-                if(i == 0 && UserData.Instance.typeUser == UserData.TypeUser.Facebook)
+                if(i == 0 && UserData.Instance.typeUser == UserData.TypeUser.FACEBOOK)
                 {
                     avatarId = "FB";
                 }

@@ -353,7 +353,7 @@ public class GameManager : MonoBehaviour
     private async void OpenAlertPanelForTimeOut()
     {
         SoundManager.Instance.PlaySFX(SFXType.LOSE);
-        alertPanelUI.OpenAlert(LocalizationManager.GetTranslation(TermTimeout), durationClose: 2f);
+        alertPanelUI.OpenAlert(LocalizationManager.GetTranslation(TermTimeout), sec: 2f);
         await Task.Delay(2020);
         if (continuePanel.used)
         {

@@ -114,7 +114,7 @@ public class MainUIManager : MonoBehaviour
         if(GameManager.playAgain)
         {
             GameManager.playAgain = false;
-            if(GameManager.mode == MODE.Endless)
+            if(GameManager.mode == GameManager.Mode.QUICKPLAY)
             {
                 mainMenu.PlayGame(1);
             }

@@ -459,7 +459,7 @@ public class ObstacleGeneratorView : MonoBehaviour
             human.gameObject.SetActive(false);
             // Anything other than HUMAN goes to the play mobile pool. A pooled object must go back
             // to the pool its spawn method takes from, or the wrong prefab is reused.
-            if (human.humanMoveSameDirection.typeObstacle == global::HumanMoveSameDirection.TypeObstacleSameDirection.HUMAN)
+            if (human.humanMoveSameDirection.typeObstacle == ObstacleGenerator.ObstacleSameDirection.HUMAN)
             {
                 _humanMoveSameDirectUnuseList.Add(human.humanMoveSameDirection);
             }
@@ -491,9 +491,9 @@ public class ObstacleGeneratorView : MonoBehaviour
             humanCross.HumanCross.StopMove();
             humanCross.transform.SetParent(_rootInactiveObstacles, true);
             humanCross.gameObject.SetActive(false);
-            // Only STUN returns to the plain human-cross pool, and every other type goes to the
+            // Only HUMAN returns to the plain human-cross pool, and every other type goes to the
             // play mobile pool. This split has to match which prefab each type comes from.
-            if (humanCross.HumanCross.typeObstacle == global::HumanCross.TypeObstacle.STUN)
+            if (humanCross.HumanCross.typeObstacle == ObstacleGenerator.ObstacleCross.HUMAN)
             {
                 _humanCrossUnuseList.Add(humanCross.HumanCross);
             }

@@ -190,7 +190,7 @@ public class Player : MonoBehaviour
 
     public void TriggerItem(ItemData itemData)
     {
-        if (itemData.type == ItemData.Type.MONEY)
+        if (itemData.type == ItemData.Type.COIN)
         {
             Debug.Log("GetCoin " + itemData.amount);
             UserData.Instance.AddMoney(itemData.amount, false);

@@ -76,7 +76,7 @@ namespace NorriLix
 			playerdata.Add("lastName", "");
 			playerdata.Add("limit", limit);
 			// Only friend ids are sent. An empty friends list posts an empty array.
-			playerdata.Add("friends", Social.Info.friends.Select(x => x.id).ToList());
+			playerdata.Add("friends", Social.Info.friends.Select(x => x.socialId).ToList());
 			var jsonPlayerdata = JsonConvert.SerializeObject(playerdata);
 			var response = await Agent.Post("score/get/friends", jsonPlayerdata);
 			if (response!=null && response.succeeded) {

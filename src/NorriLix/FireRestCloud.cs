@@ -141,7 +141,7 @@ namespace NorriLix
 
         public async Task<AgentResponse> GetTopFriends(string network, int limit)
         {
-            friendData.ClearItems();
+            friendData.RemoveAll();
             friendRetrieved = 0;
 
             foreach (var f in Social.Info.friends)
