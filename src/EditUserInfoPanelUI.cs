@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Firebase.Analytics;
-using Firebase.Auth;
 using I2.Loc;
 
 /// <summary>

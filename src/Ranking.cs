@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using NorriLix;
 using Firebase.Database;
-using Firebase.Auth;
 using Firebase;
 using Footpath;
 using Newtonsoft.Json;

@@ -16,7 +16,7 @@ public class TitleManager : MonoBehaviour {
         NorriLix.Local.Init();
         NorriLix.Ad.Init(new NorriLix.IAd[] { new NorriLix.AdMobAd() });
         NorriLix.Analytic.Init(new NorriLix.IAnalytic[] { new NorriLix.FirebaseAnalytic() });
-        NorriLix.Cloud.Init(new NorriLix.FirebaseCloud());
+        NorriLix.Cloud.Init(new NorriLix.FireRestCloud());
         NorriLix.Push.Init(new NorriLix.FirebasePush());
         NorriLix.Social.Init(new NorriLix.FacebookSocial());
 

@@ -134,7 +134,7 @@ namespace NorriLix
             var worlds = response.AsJEnumerable().OrderByDescending(item => item.First["score"]);
             var list = GetUserInfoList(worlds);
 
-            Debug.Log("top world: " + (list[0].firstName + " " + list[0].lastName));
+            Debug.Log("top world: " + (list.FirstOrDefault()?.firstName + " " + list.FirstOrDefault()?.lastName));
 
             return new AgentResponse() { succeeded = true, payload = list };
         }
@@ -153,7 +153,7 @@ namespace NorriLix
             var friends = friendData.AsJEnumerable().OrderByDescending(item => item.First["score"]);
             var list = GetUserInfoList(friends, limit);
 
-            Debug.Log("top friend: " + (list[0].firstName + " " + list[0].lastName));
+            Debug.Log("top friend: " + (list.FirstOrDefault()?.firstName + " " + list.FirstOrDefault()?.lastName));
 
             return new AgentResponse() { succeeded = true, payload = list };
         }

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace NorriLix
+{
+    public interface IAnalytic
+    {
+        void LogEvent(string name, Dictionary<string, string> dimensions);
+    }
+}

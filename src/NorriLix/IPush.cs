@@ -1,0 +1,9 @@
+namespace NorriLix
+{
+    /// <summary>
+    /// A push-message service.
+    /// </summary>
+    public interface IPush
+    {
+    }
+}

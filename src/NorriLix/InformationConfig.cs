@@ -1,0 +1,7 @@
+namespace NorriLix
+{
+    [System.Serializable]
+    public class InformationConfig
+    {
+    }
+}

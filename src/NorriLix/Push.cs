@@ -1,0 +1,11 @@
+namespace NorriLix
+{
+	public class Push
+	{
+		static IPush agent;
+
+		public static void Init(IPush agent) {
+			Push.agent = agent;
+		}
+	}
+}

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The typed commands that stand in for the touch screen: call, touch, wait, show, quit. Frames
+/// run in real time, or with a fixed delta when one is given (tests).
+/// </summary>
+public class Commands
+{
+    const float FrameTime = 1f / 60f;
+
+    readonly TextWriter _out;
+    readonly float _fixedDelta;
+    readonly Stopwatch _clock = Stopwatch.StartNew();
+    double _lastFrame;
+
+    public bool Quit { get; private set; }
+
+    public Commands(TextWriter output = null, float fixedDelta = 0f)
+    {
+        _out = output ?? Console.Out;
+        _fixedDelta = fixedDelta;
+    }
+
+    /// <summary>Runs one frame: with the fixed delta, or paced at 60 fps with the real time passed.</summary>
+    public void Frame()
+    {
+        if (_fixedDelta > 0)
+        {
+            PlayerLoop.RunFrame(_fixedDelta);
+            return;
+        }
+        double wait = _lastFrame + FrameTime - _clock.Elapsed.TotalSeconds;
+        if (wait > 0)
+            Thread.Sleep(TimeSpan.FromSeconds(wait));
+        double now = _clock.Elapsed.TotalSeconds;
+        float dt = (float)Math.Min(now - _lastFrame, 1f / 3f);
+        _lastFrame = now;
+        PlayerLoop.RunFrame(dt);
+    }
+
+    /// <summary>Runs frames for that many seconds of game time.</summary>
+    public void Wait(float seconds)
+    {
+        if (_fixedDelta > 0)
+        {
+            for (float t = 0; t < seconds; t += _fixedDelta)
+                Frame();
+            return;
+        }
+        double end = _clock.Elapsed.TotalSeconds + seconds;
+        while (_clock.Elapsed.TotalSeconds < end)
+            Frame();
+    }
+
+    /// <summary>Executes one command line; a wrong one prints why and changes nothing.</summary>
+    public void Execute(string line)
+    {
+        var words = (line ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return;
+        try
+        {
+            switch (words[0])
+            {
+                case "call" when words.Length >= 2:
+                    Call(words[1], words.Skip(2).ToArray());
+                    break;
+                case "touch" when words.Length == 4:
+                    Touch(words[1], new Vector2(Number(words[2]), Number(words[3])));
+                    break;
+                case "wait" when words.Length == 2:
+                    Wait(Number(words[1]));
+                    break;
+                case "show":
+                    Show(words.Length > 1 ? words[1] : null);
+                    break;
+                case "quit":
+                    Quit = true;
+                    break;
+                default:
+                    _out.WriteLine("usage: call <Type>.<Method> [args] | touch down|move|up <x> <y> | wait <seconds> | show [Type] | quit");
+                    break;
+            }
+        }
+        catch (Exception e)
+        {
+            if (e is TargetInvocationException && e.InnerException != null)
+                e = e.InnerException;
+            _out.WriteLine("error: " + e.Message);
+        }
+    }
+
+    static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    static void Touch(string phase, Vector2 position)
+    {
+        switch (phase)
+        {
+            case "down": Input.TouchDown(position); break;
+            case "move": Input.TouchMove(position); break;
+            case "up": Input.TouchUp(position); break;
+            default: throw new ArgumentException("touch takes down, move or up");
+        }
+    }
+
+    /// <summary>Calls a public method on the active component of a type (or a static one), converting the arguments.</summary>
+    void Call(string target, string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        if (dot <= 0)
+            throw new ArgumentException("call takes <Type>.<Method>");
+        var type = FindType(target.Substring(0, dot));
+        string name = target.Substring(dot + 1);
+        var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(m => m.Name == name && Fits(m, args.Length)).ToList();
+        if (methods.Count == 0)
+            throw new ArgumentException($"{type.Name} has no public method {name} taking {args.Length} argument(s)");
+        Exception last = null;
+        foreach (var m in methods)
+        {
+            object[] values;
+            try { values = Convert(m.GetParameters(), args); }
+            catch (Exception e) { last = e; continue; }
+            object target0 = m.IsStatic ? null : Active(type);
+            var result = m.Invoke(target0, values);
+            if (result is Task task)
+                task.ContinueWith(t => _out.WriteLine($"error: {type.Name}.{name}: {t.Exception.GetBaseException().Message}"),
+                    TaskContinuationOptions.OnlyOnFaulted);
+            else if (m.ReturnType != typeof(void))
+                _out.WriteLine(Describe(result));
+            return;
+        }
+        throw last;
+    }
+
+    static bool Fits(MethodInfo m, int count)
+    {
+        var ps = m.GetParameters();
+        return count <= ps.Length && count >= ps.Count(p => !p.IsOptional)
+            || ps.Length > 0 && ps[ps.Length - 1].ParameterType == typeof(string) && count > ps.Length;
+    }
+
+    static object[] Convert(ParameterInfo[] ps, string[] args)
+    {
+        if (args.Length > ps.Length)
+            args = args.Take(ps.Length - 1).Append(string.Join(" ", args.Skip(ps.Length - 1))).ToArray();
+        var values = new object[ps.Length];
+        for (int i = 0; i < ps.Length; i++)
+            values[i] = i < args.Length ? ConvertOne(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+        return values;
+    }
+
+    static object ConvertOne(string word, Type type)
+    {
+        if (type == typeof(string))
+            return word;
+        if (type.IsEnum)
+            return Enum.Parse(type, word, true);
+        if (type == typeof(bool))
+            return bool.Parse(word);
+        return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A game type by full name, else by simple name (the one outside a namespace first).</summary>
+    static Type FindType(string name)
+    {
+        var types = new[] { typeof(GameManager).Assembly, typeof(GameObject).Assembly }.SelectMany(a => a.GetTypes());
+        return types.FirstOrDefault(t => t.FullName == name)
+            ?? types.Where(t => t.Name == name).OrderBy(t => t.Namespace != null).FirstOrDefault()
+            ?? throw new ArgumentException("no type " + name);
+    }
+
+    /// <summary>The live component of that type, active ones first.</summary>
+    static Component Active(Type type)
+    {
+        var all = Live(type).ToList();
+        return all.FirstOrDefault(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled))
+            ?? all.FirstOrDefault()
+            ?? throw new ArgumentException("no " + type.Name + " in the scene");
+    }
+
+    static IEnumerable<Component> Live(Type type)
+    {
+        return UnityEngine.Object.FindObjectsOfType(type).OfType<Component>();
+    }
+
+    /// <summary>Prints the texts on screen and the open panels, or the fields of one component.</summary>
+    void Show(string typeName)
+    {
+        if (typeName != null)
+        {
+            var comp = Active(FindType(typeName));
+            for (var t = comp.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        _out.WriteLine($"  {f.Name} = {Describe(f.GetValue(comp))}");
+            return;
+        }
+        var panels = Live(typeof(RectTransform)).Select(c => c.transform)
+            .Where(t => t.parent != null && t.parent.parent == null && t.parent.name == "Canvas" && OnScreen(t) && !SceneKit.AtRest(t.GetComponent<Animator>())).ToList();
+        _out.WriteLine("panels: " + string.Join(", ", panels.Select(p => p.name)));
+        foreach (var text in Live(typeof(Text)).Cast<Text>().Where(t => OnScreen(t.transform) && !string.IsNullOrEmpty(t.text) && panels.Any(p => Path(t.transform).StartsWith(p.name + "/"))))
+            _out.WriteLine($"  {Path(text.transform)}: {text.text}");
+    }
+
+    /// <summary>Active, and not parked off screen (the panels move up by 10000 to hide).</summary>
+    static bool OnScreen(Transform t)
+    {
+        if (!t.gameObject.activeInHierarchy)
+            return false;
+        for (; t != null; t = t.parent)
+            if (t is RectTransform r && r.anchoredPosition.y >= 5000)
+                return false;
+        return true;
+    }
+
+    static string Path(Transform t)
+    {
+        var names = new List<string>();
+        for (; t != null && t.name != "Canvas"; t = t.parent)
+            names.Insert(0, t.name);
+        return string.Join("/", names);
+    }
+
+    static string Describe(object value)
+    {
+        switch (value)
+        {
+            case null: return "null";
+            case UnityEngine.Object o: return o ? $"{o.GetType().Name} \"{o.name}\"" : "null (destroyed)";
+            case string s: return "\"" + s + "\"";
+            case System.Collections.IEnumerable list:
+                return "[" + string.Join(", ", list.Cast<object>().Select(Describe)) + "]";
+            default: return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,81 @@
+// Stand-in for the Facebook SDK's example console (Facebook.Unity.Example): the bases that the example menus in src/ build on.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Facebook.Unity.Example
+{
+    public static class Constants
+    {
+        public static bool IsMobile
+        {
+            get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; }
+        }
+    }
+
+    /// <summary>The example console's log: each line printed and kept.</summary>
+    public static class LogView
+    {
+        public static readonly List<string> Texts = new List<string>();
+
+        public static void AddLog(string log)
+        {
+            Texts.Add(log);
+            Debug.Log("[Facebook example] " + log);
+        }
+    }
+
+    /// <summary>
+    /// A menu of buttons drawn by GetGui. Press(label) stands in for a tap: it draws the menu once
+    /// with that button pressed.
+    /// </summary>
+    public abstract class MenuBase : MonoBehaviour
+    {
+        private string pressed;
+
+        protected string Status { get; set; }
+
+        public string LastResponse { get; private set; }
+
+        protected abstract void GetGui();
+
+        public void Press(string label)
+        {
+            pressed = label;
+            try
+            {
+                GetGui();
+            }
+            finally
+            {
+                pressed = null;
+            }
+        }
+
+        protected bool Button(string label)
+        {
+            return label == pressed;
+        }
+
+        protected void HandleResult(IResult result)
+        {
+            if (result == null)
+            {
+                LastResponse = "Null Response";
+            }
+            else if (!string.IsNullOrEmpty(result.Error))
+            {
+                LastResponse = "Error Response:\n" + result.Error;
+            }
+            else if (result.Cancelled)
+            {
+                LastResponse = "Cancelled Response:\n" + result.RawResult;
+            }
+            else
+            {
+                LastResponse = "Success Response:\n" + result.RawResult;
+            }
+            Status = LastResponse;
+            LogView.AddLog(LastResponse);
+        }
+    }
+}

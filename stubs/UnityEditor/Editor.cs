@@ -1,0 +1,17 @@
+// Stand-in for the Unity editor (UnityEditor): the window base class and the menu attribute.
+using System;
+
+namespace UnityEditor
+{
+    /// <summary>Marks a static method as a menu entry; the host may call it by reflection.</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class MenuItem : Attribute
+    {
+        public string menuItem;
+        public MenuItem(string itemName) { menuItem = itemName; }
+    }
+
+    public class EditorWindow : UnityEngine.Object
+    {
+    }
+}

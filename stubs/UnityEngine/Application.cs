@@ -1,0 +1,130 @@
+// Stands in for the Unity engine's Application, Screen, QualitySettings, Debug, Resources and TextAsset.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static string version => "1.0";
+        public static string productName => "Footpath";
+        public static string identifier => "com.footpath.game";
+
+        /// <summary>Host: set to NotReachable to play without a connection.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>The data folder: setting FOOTPATH_DATA, else "data" under the current directory.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("FOOTPATH_DATA");
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(Directory.GetCurrentDirectory(), "data");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>Every Debug message, as Unity hands them on (message, stack trace, type).</summary>
+        public static event Action<string, string, LogType> logMessageReceived;
+        internal static void Logged(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
+
+        /// <summary>Records the last URL opened (nothing else opens).</summary>
+        public static string lastOpenedURL { get; private set; }
+        public static void OpenURL(string url) { lastOpenedURL = url; Console.WriteLine("[Application] OpenURL " + url); }
+        public static void Quit() => Console.WriteLine("[Application] Quit");
+
+        internal static void Reset() { internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; targetFrameRate = -1; lastOpenedURL = null; }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1080;
+        public static int height { get; set; } = 1920;
+        public static float dpi => 420;
+        public static int sleepTimeout { get; set; }
+    }
+
+    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+
+    public static class QualitySettings
+    {
+        static int level = 5;
+        public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        public static int GetQualityLevel() => level;
+        public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, names.Length - 1);
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
+        public static void DecreaseLevel() => SetQualityLevel(level - 1);
+        public static void DecreaseLevel(bool applyExpensiveChanges) => DecreaseLevel();
+        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level + 1);
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Write(LogType.Log, message);
+        public static void Log(object message, Object context) => Write(LogType.Log, message);
+        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+        public static void LogError(object message) => Write(LogType.Error, message);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+        public static void LogException(Exception exception)
+        {
+            Console.Error.WriteLine("[Exception] " + exception);
+            Application.Logged(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
+        }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
+
+        static void Write(LogType type, object message)
+        {
+            string text = message?.ToString() ?? "Null";
+            if (type == LogType.Log) Console.WriteLine(text);
+            else Console.Error.WriteLine($"[{type}] {text}");
+            Application.Logged(text, "", type);
+        }
+    }
+
+    /// <summary>A data file from Resources; .text is its content.</summary>
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
+        public byte[] bytes => data;
+        public override string ToString() => text;
+    }
+
+    /// <summary>Loads the data files copied beside the program, under Resources/ (.json, .txt or .bytes), as TextAssets.</summary>
+    public static class Resources
+    {
+        static readonly string[] extensions = { ".json", ".txt", ".bytes" };
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));
+            foreach (var ext in extensions)
+                if (File.Exists(baseName + ext))
+                    return new TextAsset(File.ReadAllBytes(baseName + ext)) { name = Path.GetFileName(path) };
+            return null;
+        }
+        public static void UnloadUnusedAssets() { }
+    }
+}

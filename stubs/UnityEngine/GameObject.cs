@@ -1,0 +1,121 @@
+// Stands in for the Unity engine's GameObject: components, tags, activation and the component searches.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal static readonly List<GameObject> all = new List<GameObject>();
+        internal readonly List<Component> components = new List<Component>();
+        internal bool keepOnLoad, isPrefab;
+        bool active = true;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, Type.EmptyTypes) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            bool rect = components != null && components.Contains(typeof(RectTransform));
+            transform = rect ? new RectTransform() : new Transform();
+            transform.gameObject = this;
+            this.components.Add(transform);
+            all.Add(this);
+            foreach (var t in components ?? Type.EmptyTypes) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        public Transform transform { get; private set; }
+        public GameObject gameObject => this;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool CompareTag(string tag) => this.tag == tag;
+        public bool activeSelf => active;
+        public bool activeInHierarchy => !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        /// <summary>Host: makes this object a prefab: kept inactive and across scene loads, its clones come alive active.</summary>
+        public GameObject MarkAsPrefab() { SetActive(false); isPrefab = true; keepOnLoad = true; return this; }
+
+        public void SetActive(bool value)
+        {
+            if (active == value || destroyed) return;
+            bool was = activeInHierarchy;
+            active = value;
+            PlayerLoop.ActiveChanged(this, was);
+        }
+
+        // ---- components ----
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type == typeof(RectTransform) && !(transform is RectTransform)) UseTransform(new RectTransform());
+                return transform;
+            }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null) AddComponent(needed);
+            var c = Attach(type);
+            if (activeInHierarchy) PlayerLoop.Awaken(c);
+            return c;
+        }
+
+        internal Component Attach(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.gameObject = this;
+            components.Add(c);
+            PlayerLoop.live.Add(c);
+            return c;
+        }
+
+        internal void UseTransform(Transform t)
+        {
+            Transform old = transform;
+            t.gameObject = this;
+            t.CopyFrom(old);
+            components[components.IndexOf(old)] = t;
+            transform = t;
+            old.destroyed = true;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            Collect(this, type, includeInactive, found);
+            return found.ToArray();
+        }
+        static void Collect(GameObject go, Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            found.AddRange(go.GetComponents(type));
+            foreach (var child in go.transform.children.ToArray()) Collect(child.gameObject, type, includeInactive, found);
+        }
+
+        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+            return found.ToArray();
+        }
+
+        // ---- finding (by name or tag, active objects only, as in Unity) ----
+        public static GameObject Find(string name) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => all.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
+    }
+}

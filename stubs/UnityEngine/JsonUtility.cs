@@ -1,0 +1,46 @@
+// Stands in for the Unity engine's JsonUtility: Newtonsoft.Json with Unity's rule (public and [SerializeField] fields only).
+using System;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        sealed class UnityFieldsResolver : DefaultContractResolver
+        {
+            protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var fields = new System.Collections.Generic.List<MemberInfo>();
+                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
+                    fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly));
+                return fields;
+            }
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = p.Writable = true;
+                return p;
+            }
+        }
+
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new UnityFieldsResolver(),
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+        public static string ToJson(object obj, bool prettyPrint) =>
+            obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+        public static object FromJson(string json, Type type) =>
+            string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
+            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
+    }
+}
