@@ -45,12 +45,11 @@ public class RankingService
     public static async Task<int> GetDayOneTimestamp()
     {
         int timestamp = await GetTimestamp();
-        // FromUnixTimeSeconds yields a UTC offset, so .DateTime is the UTC calendar date of the
-        // server time.
-        var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).DateTime;
+        // The local calendar date of the server time, as GameManager keys the scores it writes.
+        var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
         var dt1 = new System.DateTime(dateTime.Year, dateTime.Month, 1);
         // dt1 has Unspecified kind, so this DateTimeOffset constructor applies the device's local
-        // offset; the result is local midnight of the UTC date, not UTC midnight.
+        // offset; the result is local midnight of that date.
         return (int)(new System.DateTimeOffset(dt1).ToUnixTimeSeconds());
     }
     #endregion
@@ -59,10 +58,10 @@ public class RankingService
     public static async Task<int> GetTodayTimestamp()
     {
         int timestamp = await GetTimestamp();
-        var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).DateTime;
+        var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
         var dt1 = new System.DateTime(dateTime.Year, dateTime.Month, dateTime.Day);
-        // Same local-offset conversion as for the month start, so this is local midnight on the
-        // server's UTC day.
+        // Same local-offset conversion as for the month start, so this is local midnight of the
+        // server time's local day.
         return (int)(new System.DateTimeOffset(dt1).ToUnixTimeSeconds());
     }
     #endregion

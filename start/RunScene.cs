@@ -51,8 +51,8 @@ public static class RunScene
         game.obstacleGenerator = MovingObstacles(kit, game.player.transform);
         Scenery(kit);
 
-        var canvas = kit.Go("Canvas", null).transform;
-        GameplayPanel(kit, canvas);
+        // A second canvas, made after GameManager so that the StaminaViews' OnEnable finds it.
+        var canvas = RunCanvas(kit);
         var cont = kit.Go("ContinuePanel", canvas, typeof(ContinuePanelUIView), typeof(ContinuePanelUI));
         kit.Fill(cont.GetComponent<ContinuePanelUI>());
         kit.Fill(cont.GetComponent<ContinuePanelUIView>());
@@ -362,10 +362,10 @@ public static class RunScene
         SceneKit.Set(light.GetComponent<TrafficLight>(), "mat_color_lights", new[] { Lamp("Off"), Lamp("Red"), Lamp("Yellow"), Lamp("Green") });
     }
 
-    /// <summary>MainUIView: the gameplay panel with the clock, distance, money and speed meter.</summary>
-    static void GameplayPanel(SceneKit kit, Transform canvas)
+    /// <summary>The run's canvas with MainUIView: the gameplay panel with the clock, distance, money and speed meter.</summary>
+    static Transform RunCanvas(SceneKit kit)
     {
-        var ui = kit.Go("MainUI", canvas, typeof(MainUIView)).GetComponent<MainUIView>();
+        var ui = kit.Go("Canvas", null, typeof(MainUIView)).GetComponent<MainUIView>();
         var panel = kit.Go("GamePlayPanel", ui.transform);
         var main = kit.Go("GamePlayMainPanel", panel.transform);
         SceneKit.Set(ui, "_gamePlayPanel", panel);
@@ -375,6 +375,7 @@ public static class RunScene
             SceneKit.Set(ui, field, kit.Go(field.Trim('_'), main.transform, typeof(Text)).GetComponent<Text>());
         SceneKit.Set(ui, "_speedMeterRTrf", kit.Go("SpeedMeter", main.transform).transform);
         SceneKit.Set(ui, "_loadingPanel", kit.Go("LoadingPanel", ui.transform).transform);
+        return ui.transform;
     }
 
     /// <summary>A result panel, parked off screen until Open, with its StaminaView.</summary>

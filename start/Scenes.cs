@@ -86,7 +86,9 @@ public static class Scenes
             kit.Fill(snap);
             SceneKit.Set(panel.GetComponent<CharacterSelectView>(), "_snapItemView", snap);
         });
-        Panel<ShopUI, ShopUIView>(kit, canvas);
+        // A shop row's image is its button, as its IAPButton presses it.
+        var shopRow = (ShopInfoView)SceneKit.Get(Panel<ShopUI, ShopUIView>(kit, canvas).GetComponent<ShopUIView>(), "shopPF");
+        ((Image)SceneKit.Get(shopRow, "_img")).gameObject.AddComponent<Button>();
         Panel<RankingUI, RankingUIView>(kit, canvas, panel =>
         {
             foreach (var name in new[] { "_tableRankingBestScoreTopWorld", "_tableRankingBestScoreTopFriends", "_tableRankingTotalScoreTopWorld", "_tableRankingTotalScoreTopFriends" })

@@ -1,0 +1,71 @@
+using System.Linq;
+using I2.Loc;
+using NorriLix;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The shop's purchases (unpaid unless the test pays) and a translated alert.</summary>
+public class ShopAndTextTests
+{
+    public ShopAndTextTests() => GameHost.Reset();
+
+    // The store answers unpaid and nothing changes; a purchase paid by the test adds the pack's
+    // gold, or removes the ads and saves that to the cloud.
+    [Fact]
+    public void ShopPurchasesChangeNothingUnpaidAndDeliverWhenPaid()
+    {
+        GameHost.BootToMenu();
+        GameHost.Run("call MainButtonMenu.MainClickChangeMenu SHOP");
+        GameHost.Step(0.5f);
+        var buttons = Object.FindObjectsOfType<IAPButton>().ToDictionary(b => b.productId);
+        var profile = UserData.Instance.PlayerProfile;
+        double money = profile.money;
+        int pack = Local.GetConfig<ShopConfig>().shopDatas.First(s => s.productID == "gold_small").money;
+
+        buttons["gold_small"].Purchase();
+        buttons["remove_ads"].Purchase();
+        Assert.Equal((money, false), (profile.money, profile.removeAd));
+
+        IAPButton.PayNextPurchaseForTest();
+        buttons["gold_small"].Purchase();
+        Assert.Equal(money + pack, profile.money);
+        IAPButton.PayNextPurchaseForTest();
+        buttons["remove_ads"].Purchase();
+        Assert.True(Local.GetProfile<PlayerProfile>().removeAd);
+        Assert.True(GameHost.Until(() => (bool?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/removeAd") == true, 10));
+    }
+
+    // An alert shows its translated text on a clone of the row prefab (the clone's own text
+    // child), closes after its time, and the closed row is used again for the next alert.
+    [Fact]
+    public void AnAlertShowsItsTranslatedTextOnAPooledRow()
+    {
+        var kit = new SceneKit();
+        var go = kit.Go("AlertPanel", null, typeof(AlertPanelUIView), typeof(AlertPanelUI));
+        kit.Fill(go.GetComponent<AlertPanelUIView>());
+        kit.Activate();
+        var alert = go.GetComponent<AlertPanelUI>();
+        var prefab = (AlertPanelUIInfoView)SceneKit.Get(go.GetComponent<AlertPanelUIView>(), "_alertPF");
+
+        string text = LocalizationManager.GetTranslation("timeout");
+        float openedAt = Time.time;
+        alert.OpenAlert(text, 2f);
+        var row = go.GetComponentsInChildren<AlertPanelUIInfoView>().Single();
+        Assert.NotSame(prefab, row);
+        Assert.False(string.IsNullOrEmpty(text) || text == "timeout");
+        Assert.Same(row.transform, Description(row).transform.parent);
+        Assert.Equal(text, Description(row).text);
+        Assert.True(string.IsNullOrEmpty(Description(prefab).text));
+
+        Assert.True(GameHost.Until(() => !row.gameObject.activeSelf, 5));
+        Assert.True(Time.time - openedAt >= 2f);
+        alert.OpenAlert("again");
+        Assert.Same(row, go.GetComponentsInChildren<AlertPanelUIInfoView>().Single());
+        Assert.Equal("again", Description(row).text);
+    }
+
+    static Text Description(AlertPanelUIInfoView row) => (Text)SceneKit.Get(row, "_descriptionText");
+}
