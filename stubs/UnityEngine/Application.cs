@@ -12,12 +12,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string version => "1.0";
-        public static string productName => "Footpath";
-        public static string identifier => "com.footpath.game";
 
         /// <summary>Host: set to NotReachable to play without a connection.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -41,7 +36,6 @@ namespace UnityEngine
         /// <summary>Records the last URL opened (nothing else opens).</summary>
         public static string lastOpenedURL { get; private set; }
         public static void OpenURL(string url) { lastOpenedURL = url; Console.WriteLine("[Application] OpenURL " + url); }
-        public static void Quit() => Console.WriteLine("[Application] Quit");
 
         internal static void Reset() { internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; targetFrameRate = -1; lastOpenedURL = null; }
     }
@@ -50,11 +44,7 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi => 420;
-        public static int sleepTimeout { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
     public static class QualitySettings
     {
@@ -62,32 +52,22 @@ namespace UnityEngine
         public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, names.Length - 1);
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
         public static void DecreaseLevel() => SetQualityLevel(level - 1);
         public static void DecreaseLevel(bool applyExpensiveChanges) => DecreaseLevel();
-        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level + 1);
     }
 
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine("[Exception] " + exception);
             Application.Logged(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
 
         static void Write(LogType type, object message)
         {
@@ -125,6 +105,5 @@ namespace UnityEngine
                     return new TextAsset(File.ReadAllBytes(baseName + ext)) { name = Path.GetFileName(path) };
             return null;
         }
-        public static void UnloadUnusedAssets() { }
     }
 }

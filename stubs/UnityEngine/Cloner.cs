@@ -20,7 +20,7 @@ namespace UnityEngine
             if (parent != null) t.SetParent(parent, false);
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
             else if (parent == null || worldStays) { t.position = o.position; t.rotation = o.rotation; }
-            if (original.activeSelf || original.isPrefab) root.SetActive(true);
+            if (original.activeSelf) root.SetActive(true);
             return root;
         }
 
@@ -31,7 +31,6 @@ namespace UnityEngine
             var go = new GameObject(original.name + (isRoot ? "(Clone)" : ""), o is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             if (isRoot || !original.activeSelf) go.SetActive(false);
             go.tag = original.tag;
-            go.layer = original.layer;
             Transform t = go.transform;
             t.localPosition = o.localPosition; t.localRotation = o.localRotation; t.localScale = o.localScale;
             if (o is RectTransform ro && t is RectTransform rt)

@@ -23,8 +23,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -41,7 +39,6 @@ namespace UnityEngine
                 if (awoken && gameObject.activeInHierarchy) PlayerLoop.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled => on && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -90,7 +87,6 @@ namespace UnityEngine
         public virtual bool isDone => finished;
         public virtual float progress { get; protected set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else onCompleted += value; }

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        internal bool keepOnLoad, isPrefab;
+        internal bool keepOnLoad;
         bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -28,13 +28,9 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-        /// <summary>Host: makes this object a prefab: kept inactive and across scene loads, its clones come alive active.</summary>
-        public GameObject MarkAsPrefab() { SetActive(false); isPrefab = true; keepOnLoad = true; return this; }
 
         public void SetActive(bool value)
         {
@@ -85,6 +81,9 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
+        /// <summary>The first active object with that name.</summary>
+        public static GameObject Find(string name) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
+
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
@@ -102,20 +101,5 @@ namespace UnityEngine
             found.AddRange(go.GetComponents(type));
             foreach (var child in go.transform.children.ToArray()) Collect(child.gameObject, type, includeInactive, found);
         }
-
-        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
-
-        // ---- finding (by name or tag, active objects only, as in Unity) ----
-        public static GameObject Find(string name) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => all.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -32,6 +32,7 @@ namespace UnityEngine
             ContractResolver = new UnityFieldsResolver(),
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
         };
 
         public static string ToJson(object obj) => ToJson(obj, false);
@@ -40,7 +41,5 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 }

@@ -62,12 +62,14 @@ namespace UnityEngine
             if (t <= 0) { Destroy(obj); return; }
             PlayerLoop.After(t, () => Destroy(obj));
         }
-        public static void DestroyImmediate(Object obj) { if (obj) PlayerLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go) go.transform.root.gameObject.keepOnLoad = true;
+            if (!go) return;
+            Transform root = go.transform;
+            while (root.parent != null) root = root.parent;
+            root.gameObject.keepOnLoad = true;
         }
 
         // ---- Find (for the host and tests: the live objects, active ones unless asked) ----
@@ -80,7 +82,7 @@ namespace UnityEngine
             var found = new List<Object>();
             foreach (var go in GameObject.all.ToArray())
             {
-                if (go.destroyed || go.isPrefab || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (go.destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (var c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
             }

@@ -325,14 +325,12 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
         public static float time => (float)clock;
-        public static float unscaledTime => (float)unscaledClock;
-        public static float realtimeSinceStartup => unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
 
         static float scaledDelta;
-        static double clock, unscaledClock;
+        static double clock;
         internal static bool inFixedStep;
 
         internal static void Advance(float delta)
@@ -342,12 +340,11 @@ namespace UnityEngine
             scaledDelta = delta * timeScale;
             smoothDeltaTime = frameCount == 1 ? scaledDelta : smoothDeltaTime + (scaledDelta - smoothDeltaTime) * 0.2f;
             clock += scaledDelta;
-            unscaledClock += delta;
         }
 
         internal static void Reset()
         {
-            frameCount = 0; unscaledDeltaTime = scaledDelta = smoothDeltaTime = 0; clock = unscaledClock = 0;
+            frameCount = 0; unscaledDeltaTime = scaledDelta = smoothDeltaTime = 0; clock = 0;
             timeScale = 1; fixedDeltaTime = 0.02f; inFixedStep = false;
         }
     }

@@ -35,8 +35,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key) is long l ? (int)l : Get(key) is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Get(key) is double d ? (float)d : Get(key) is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key) is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         /// <summary>Removes every key (also the file); tests call it between runs.</summary>
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
