@@ -27,7 +27,7 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
-        public Quaternion localRotation { get => localRot; set => localRot = value; }
+        public Quaternion localRotation { get => localRot; set => localRot = Norm(value); }
         public Vector3 localScale { get => localScl; set => localScl = value; }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 
@@ -39,7 +39,13 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => parentTransform == null ? localRot : parentTransform.rotation * localRot;
-            set => localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
+            set => localRot = Norm(parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value);
+        }
+        // A rotation set on a transform is kept at unit length, so an unnormalised one turns without scaling.
+        static Quaternion Norm(Quaternion q)
+        {
+            float m = (float)System.Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+            return m > 0 ? new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m) : Quaternion.identity;
         }
         public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
         public Vector3 forward => rotation * Vector3.forward;
