@@ -41,6 +41,7 @@ public static class RunScene
         game.staminaCharacter = kit.Add<StaminaCharacter>("StaminaCharacter");
         game.optimizer = kit.Add<Optimizer>("Optimizer");
 
+        // The starter block at z 0 is the first end block: the generated blocks follow it.
         game.blockStarter = kit.Add<StarterBlock>("StarterBlock");
         game.blockGenerator = kit.Add<BlockGenerator>("BlockGenerator");
         SceneKit.Set(game.blockGenerator, "_blockPrefab", BlockPrefab(kit));
@@ -53,6 +54,7 @@ public static class RunScene
 
         // A second canvas, made after GameManager so that the StaminaViews' OnEnable finds it.
         var canvas = RunCanvas(kit);
+        // The continue panel stays active, as its view subscribes in Awake, and waits off screen.
         var cont = kit.Go("ContinuePanel", canvas, typeof(ContinuePanelUIView), typeof(ContinuePanelUI));
         kit.Fill(cont.GetComponent<ContinuePanelUI>());
         kit.Fill(cont.GetComponent<ContinuePanelUIView>());

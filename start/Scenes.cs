@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -115,12 +116,22 @@ public static class Scenes
         });
         Panel<Tutorial, TutorialView>(kit, canvas);
         Panel<ConnectFacebook, ConnectFacebookView>(kit, canvas);
+        Panel<Footpath.Gameplay.ConnectionFail, Footpath.Gameplay.ConnectionFailView>(kit, canvas);
         var gameAdPlay = Panel<GamePlayDailyMissionAdUIPanel, GamePlayDailyMissionAdUIPanelView>(kit, canvas);
         SceneKit.Set(gameAdPlay.GetComponent<GamePlayDailyMissionAdUIPanel>(), "_pricePayForPlay", 100d);
 
         var buttons = Panel<MainButtonMenu, MainButtonMenuView>(kit, canvas);
         foreach (Menu menu in Enum.GetValues(typeof(Menu)))
-            kit.Go(menu.ToString(), buttons.transform, typeof(Button), typeof(ButtonMenu)).GetComponent<ButtonMenu>().menu = menu;
+        {
+            var button = kit.Go(menu.ToString(), buttons.transform, typeof(Button), typeof(ButtonMenu));
+            button.GetComponent<ButtonMenu>().menu = menu;
+            if (menu != Menu.CHARACTER)
+                continue;
+            // The character button shows the current character's icon and the new-character badge.
+            var view = buttons.GetComponent<MainButtonMenuView>();
+            SceneKit.Set(view, "characterIconImgs", new List<Image> { kit.Go("Icon", button.transform, typeof(Image)).GetComponent<Image>() });
+            SceneKit.Set(view, "characterNotifications", new List<GameObject> { kit.Go("Badge", button.transform) });
+        }
 
         kit.Fill(kit.Add<MainUIManager>("MainUIManager"));
         var game = kit.Add<GameManager>("GameManager");
