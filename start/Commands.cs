@@ -183,12 +183,16 @@ public class Commands
             ?? throw new ArgumentException("no type " + name);
     }
 
-    /// <summary>The live component of that type, active ones first.</summary>
+    /// <summary>
+    /// The live component of that type, active ones first; else one on a hidden object, as a
+    /// button wired in the scene still reaches it (prefabs aside).
+    /// </summary>
     static Component Active(Type type)
     {
         var all = Live(type).ToList();
         return all.FirstOrDefault(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled))
             ?? all.FirstOrDefault()
+            ?? UnityEngine.Object.FindObjectsOfType(type, true).OfType<Component>().FirstOrDefault(c => !Path(c.transform).StartsWith("Prefabs/"))
             ?? throw new ArgumentException("no " + type.Name + " in the scene");
     }
 

@@ -25,7 +25,12 @@ public static class RunScene
         game.player = Runner(kit, game.trackList, out GameObject group);
         var tutorial = kit.Find<TutorialView>();
         if (tutorial != null)
+        {
             SceneKit.Set(tutorial, "playerObj", group);
+            // The pages are held hidden; the view shows one at a time.
+            foreach (var page in new[] { "tutorial1", "tutorial2", "tutorial3" })
+                ((GameObject)SceneKit.Get(tutorial, page)).SetActive(false);
+        }
 
         var rig = kit.Go("CameraRig", null, typeof(CameraFollow));
         At(rig, 2, 22, PlayerZ - 70);

@@ -78,7 +78,7 @@ public static class Scenes
         kit.Fill(alert);
 
         Panel<ChooseName, ChooseNameView>(kit, canvas);
-        Panel<MainMenu, MainMenuView>(kit, canvas);
+        var menuView = Panel<MainMenu, MainMenuView>(kit, canvas).GetComponent<MainMenuView>();
         Panel<CharacterSelect, CharacterSelectView>(kit, canvas, panel =>
         {
             var snap = kit.Go("CharacterList", panel, typeof(SnapItemHorizontalView)).GetComponent<SnapItemHorizontalView>();
@@ -87,6 +87,12 @@ public static class Scenes
             kit.Fill(snap);
             SceneKit.Set(panel.GetComponent<CharacterSelectView>(), "_snapItemView", snap);
         });
+        // The stamina pips: full ones yellow, spent ones grey, as on the run's canvas.
+        foreach (Component view in new Component[] { menuView, kit.Find<CharacterSelectView>() })
+        {
+            SceneKit.Set(view, "_colorStaminaActive", new Color(1, 0.8f, 0, 1));
+            SceneKit.Set(view, "_colorStaminaInactive", new Color(0.5f, 0.5f, 0.5f, 1));
+        }
         // A shop row's image is its button, as its IAPButton presses it.
         var shopRow = (ShopInfoView)SceneKit.Get(Panel<ShopUI, ShopUIView>(kit, canvas).GetComponent<ShopUIView>(), "shopPF");
         ((Image)SceneKit.Get(shopRow, "_img")).gameObject.AddComponent<Button>();
@@ -97,7 +103,10 @@ public static class Scenes
         });
         Panel<PausePanelUI, PausePanelUIView>(kit, canvas);
         Panel<NotEnoughGoldPopup, NotEnoughGoldPopupView>(kit, canvas);
-        Panel<InformationPopup, InformationPopupView>(kit, canvas);
+        var info = Panel<InformationPopup, InformationPopupView>(kit, canvas).GetComponent<InformationPopupView>();
+        // The popup's pages start hidden; SetInfo shows the one asked for.
+        foreach (var page in new[] { "rTrfInfoBattery", "rTrfInfoRanking", "rTrfInfoDailyMission" })
+            ((RectTransform)SceneKit.Get(info, page)).gameObject.SetActive(false);
         var compare = Panel<CompareRankingInGame, CompareRankingInGameView>(kit, canvas);
         SceneKit.Controller(compare.GetComponent<Animator>(), "active", "HighScoreIn", "HighScoreOut");
         Panel<OptionPanelUI, OptionPanelUIView>(kit, canvas);

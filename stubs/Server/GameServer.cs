@@ -129,6 +129,7 @@ namespace Stubs.Server
             var response = context.Response;
             response.StatusCode = status;
             response.ContentType = type;
+            response.KeepAlive = false;
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
             response.Close();

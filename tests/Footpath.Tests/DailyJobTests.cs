@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using NorriLix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static JobKit;
+
+/// <summary>The daily mission: plays left, extra plays, the reward for yesterday's rank, the reward table and the day's board.</summary>
+public class DailyJobTests
+{
+    public DailyJobTests() => JobKit.Reset();
+
+    static long Today() => Wait(RankingService.GetTodayTimestamp());
+
+    static bool DailyRun() => GameManager.Instance != null && GameManager.Instance.isPlaying && GameManager.Instance.gameMode == GameManager.Mode.DAILY;
+
+    // J13: the panel shows the plays left and the day's best and rank; closing goes home; a play
+    // spends one and starts a daily run.
+    [Fact]
+    public void J13_DailyMissionOpenAndPlay()
+    {
+        GameHost.BootToMenu();
+        UserData.Instance.PlayerProfile.tutorial = true;
+        long today = Today();
+        GameHost.Server.Write($"Score/Daily/Best/{today}/{Cloud.UserId}", 250);
+        var daily = Live<DailyMissionUIPanelView>();
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily) && Text(daily, "_limitPlayText") == "3");
+        Assert.Equal(("250", "1", true), (Text(daily, "_bestDistanceText"), Text(daily, "_rankBestText"), Field<GameObject>(daily, "freeplay").activeSelf));
+        Do("call MainButtonMenu.ClosePanelDailyMission", () => !Shown(daily) && Shown(Live<MainMenuView>()));
+
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily));
+        Do("call DailyMissionUIPanel.ClickPlayDailyMission", DailyRun, 15);
+        Assert.Equal((2, (double)today), (UserData.Instance.DailyMissionProfile.playLimit, UserData.Instance.DailyMissionProfile.timeStamp));
+    }
+
+    // J14: with no plays left the extra-play panel opens (cancel closes it); paying takes the gold
+    // and starts a daily run; back in the menu, an ad does the same.
+    [Fact]
+    public void J14_DailyExtraPlayForGoldOrAd()
+    {
+        GameHost.BootToMenu();
+        UserData.Instance.PlayerProfile.tutorial = true;
+        UserData.Instance.DailyMissionProfile.playLimit = 0;
+        UserData.Instance.DailyMissionProfile.timeStamp = Today();
+        UserData.Instance.AddMoney(150);
+        void OpenExtra()
+        {
+            var daily = Live<DailyMissionUIPanelView>();
+            Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily) && Text(daily, "_limitPlayText") == "0");
+            Do("call DailyMissionUIPanel.ClickPlayDailyMission", () => Shown(Live<DailyMissionAdUIPanelView>()));
+        }
+        OpenExtra();
+        Do("call DailyMissionAdUIPanel.ClickCancel", () => !Shown(Live<DailyMissionAdUIPanelView>()));
+        Do("call DailyMissionUIPanel.ClickPlayDailyMission", () => Shown(Live<DailyMissionAdUIPanelView>()));
+        Do("call DailyMissionAdUIPanel.ClickPayForPlay", DailyRun, 15);
+        Assert.Equal(50, UserData.Instance.PlayerProfile.money);
+
+        var menu = Live<MainMenu>();
+        Do("call GameManager.BackToMenu", () => Live<MainMenu>() != menu && InMenu(), 20);
+        Assert.False(GameManager.Instance.isPlaying);
+        OpenExtra();
+        Do("call DailyMissionAdUIPanel.ClickWatchAd", DailyRun, 15);
+        Assert.Equal(50, UserData.Instance.PlayerProfile.money);
+    }
+
+    // J16: yesterday's rank 4 shows its tier's prize with the badge on; the claim adds it once,
+    // turns the badge off, and the daily panel opens instead of the reward next time.
+    [Fact]
+    public void J16_DailyRewardClaim()
+    {
+        long yesterday = Today() - 86400;
+        SaveInCloud(() => Local.GetProfile<DailyMissionProfile>().timeStamp = yesterday);
+        for (int i = 0; i < 3; i++)
+            GameHost.Server.Write($"Score/Daily/Best/{yesterday}/p{i}", 500 + i);
+        GameHost.Server.Write($"Score/Daily/Best/{yesterday}/{Guest}", 300);
+        GameHost.BootToMenu();
+        var badge = Field<Image>(Live<MainMenuView>(), "_iconNotiRewardDailyMission").gameObject;
+        Assert.True(badge.activeSelf);
+
+        var result = Live<DailyMissionResultUIPanelView>();
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(result) && Text(result, "_rank") == "4");
+        Assert.Equal(("300m", $"{500:N0}"), (Text(result, "_score"), Text(result, "_price")));
+        Do("call DailyMissionResultUIPanel.ClickClaimReward", () => !Shown(result));
+        Assert.Equal((500d, 0d, false), (UserData.Instance.PlayerProfile.money, UserData.Instance.DailyMissionProfile.timeStamp, badge.activeSelf));
+        Assert.True(GameHost.Until(() => (double?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/money") == 500, 5));
+
+        var daily = Live<DailyMissionUIPanelView>();
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily) && Text(daily, "_limitPlayText") == "3");
+        Assert.False(Shown(result));
+        Assert.Equal(500, UserData.Instance.PlayerProfile.money);
+    }
+
+    // The prize tier by rank: 1st, 2nd, 3rd, 4-10, 11-100 from DailyMissionConfig, none past 100.
+    [Fact]
+    public void DailyPrizeFollowsTheRankTier()
+    {
+        GameHost.BootToMenu();
+        long yesterday = Today() - 86400;
+        UserData.Instance.DailyMissionProfile.timeStamp = yesterday;
+        for (int i = 0; i < 100; i++)
+            GameHost.Server.Write($"Score/Daily/Best/{yesterday}/p{i}", i + 2);
+        var result = Live<DailyMissionResultUIPanelView>();
+        foreach (var (rank, price) in new[] { (1, 3000), (2, 2000), (3, 1000), (4, 500), (10, 500), (11, 200), (100, 200), (101, 0) })
+        {
+            GameHost.Server.Write($"Score/Daily/Best/{yesterday}/{Cloud.UserId}", 102 - rank); // rank - 1 players above
+            bool loaded = false;
+            MainUIManager.Instance.dailyMissionResultUI.LoadDataResult(() => loaded = true);
+            Assert.True(GameHost.Until(() => loaded, 10));
+            Assert.Equal(rank.ToString(), Text(result, "_rank"));
+            Assert.Equal(price > 0, Field<GameObject>(result, "_groupTextBtnPrice").activeSelf);
+            Assert.Equal(price == 0, Field<GameObject>(result, "_groupTextBtnNoReward").activeSelf);
+            if (price > 0)
+                Assert.Equal($"{price:N0}", Text(result, "_price"));
+        }
+    }
+
+    // J17: the reward table shows each tier of DailyMissionConfig, then closes.
+    [Fact]
+    public void J17_DailyRewardTable()
+    {
+        GameHost.BootToMenu();
+        var info = Live<DailyMissionRewardInfoView>();
+        var config = Local.GetConfig<DailyMissionConfig>();
+        Do("call DailyMissionRewardInfo.ClickOpenRewardInfo", () => Shown(info));
+        foreach (var (row, tier, ranks) in new[] { ("_reward1stInfo", config.price1st, "1"), ("_reward2ndInfo", config.price2nd, "2"),
+            ("_reward3rdInfo", config.price3rd, "3"), ("_reward4thInfo", config.price4th, "4 - 10"), ("_reward5thInfo", config.price5th, "11 - 100") })
+        {
+            object shown = Field<object>(info, row);
+            Assert.Equal((ranks, $"{tier.price:N0}"), (Text(shown, "rankText"), Text(shown, "rewardText")));
+        }
+        Do("call DailyMissionRewardInfo.ClickCloseRewardInfo", () => !Shown(info));
+    }
+
+    // J18: today's board lists the players ranked (a tie shares its rank) with my row; the
+    // friends board holds me; connect offers the Facebook popup; the board closes.
+    [Fact]
+    public void J18_DailyTopScore()
+    {
+        GameHost.BootToMenu();
+        long today = Today();
+        GameHost.Server.Write($"Score/Daily/Best/{today}/{Cloud.UserId}", 40);
+        GameHost.Server.Write($"Score/Daily/Best/{today}/p1", 90);
+        GameHost.Server.Write($"Score/Daily/Best/{today}/p2", 40);
+        GameHost.Server.Write("UserInfo/p1", new { uid = "u1", network = "Device", userName = "Zed" });
+        GameHost.Server.Write("UserInfo/p2", new { uid = "u2", network = "Device", userName = "Ty" });
+        var top = Live<DailyMissionTopScoreView>();
+        var world = Field<TableRankingView>(top, "_tableRankingBestScoreTopWorld");
+        var friends = Field<TableRankingView>(top, "_tableRankingBestScoreTopFriends");
+        Do("call DailyMissionTopScore.ClickOpenRankingPanel", () => Shown(top) && world.dataList.Count == 3, 15);
+        Assert.Equal(new[] { 1, 2, 2 }, world.dataList.Select(u => u.rank));
+        Assert.Equal("Zed", Text(world.rankingInfoViewList[0], "_nameText"));
+        Assert.Equal($"{40:N0}m", Text(Field<RankingInfoView>(top, "_myRankingInfo"), "_scoreText"));
+        Assert.Equal(2, Live<DailyMissionTopScore>().MyUserInfo.rank);
+
+        Do("call DailyMissionTopScore.ClickChangeTypeUser 0", () => friends.gameObject.activeSelf && !world.gameObject.activeSelf);
+        Assert.Equal(Cloud.UserId, friends.dataList.Single().cloudId);
+
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
+        var popup = Field<RectTransform>(Live<ConnectFacebookView>(), "_rTrfPopupFirstTimeLogin");
+        Do("call DailyMissionTopScore.ClickConnectFacebook", () => popup.anchoredPosition.y == 0);
+        Do("call DailyMissionTopScore.ClosePanelRankingDailyMission", () => !Shown(top));
+    }
+}

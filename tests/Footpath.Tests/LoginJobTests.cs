@@ -1,0 +1,121 @@
+using System;
+using NorriLix;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static JobKit;
+
+/// <summary>Launch, login, retry, Facebook connect and logout, the in-game connection watchdog.</summary>
+public class LoginJobTests
+{
+    public LoginJobTests() => JobKit.Reset();
+
+    static string Scene => SceneManager.GetActiveScene().name;
+
+    // J1: the title sets up the services, logs in as a guest, fills its bar and loads the menu.
+    [Fact]
+    public void J01_LaunchAndLogIn()
+    {
+        GameHost.LoadTitle();
+        var slider = Field<Slider>(Live<TitleView>(), "_sliderLoading");
+        Assert.True(GameHost.Until(() => slider.value >= 1f && Scene == "Title"), "the bar did not fill");
+        Assert.True(GameHost.Until(InMenu), "the menu did not come up");
+        Assert.True(Social.Info.loggedIn);
+        Assert.Equal("Device", (string)GameHost.Server.Read($"UserInfo/{Cloud.UserId}/network"));
+    }
+
+    // J2: offline the panel offers the guest choices; a failed Facebook login offers the Facebook
+    // ones; retry reloads the title, logout goes on as a guest.
+    [Fact]
+    public void J02_ConnectionFailRetryAndLogout()
+    {
+        GameHost.LoadTitle(online: false);
+        GameHost.Step(1);
+        var view = Live<ConnectionFailView>();
+        Assert.True(Shown(view));
+        Assert.Equal((true, false), (Field<GameObject>(view, "choiceForGuest").activeSelf, Field<GameObject>(view, "choiceForFB").activeSelf));
+
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        PlayerPrefs.SetString(UserData.KeyTypeLogin, "FB"); // no Facebook user: the login fails
+        Do("call ConnectionFail.ClickRetry", () => Live<ConnectionFailView>() != view && !Field<GameObject>(Live<ConnectionFailView>(), "choiceForGuest").activeSelf);
+        Assert.True(Shown(Live<ConnectionFailView>()));
+        Assert.True(Field<GameObject>(Live<ConnectionFailView>(), "choiceForFB").activeSelf);
+
+        Do("call ConnectionFail.ClickLogout", InMenu, 20);
+        Assert.Equal("Device", PlayerPrefs.GetString(UserData.KeyTypeLogin));
+        Assert.Equal(Information.System.GetDeviceHash(), Social.Info.userId);
+    }
+
+    const string FacebookUser = "1001;Ann;Lee;ann@example.com;1002:Bob:Ray";
+
+    // J20: a guest links Facebook for the first time, is offered the popup and transfers its
+    // scores and profile to the Facebook account; the guest's records go and the title reloads.
+    [Fact]
+    public void J20_ConnectFacebookTransfersGuestData()
+    {
+        GameHost.BootToMenu();
+        string guest = Cloud.UserId;
+        int month = Wait(RankingService.GetDayOneTimestamp());
+        GameHost.Server.Write($"Score/Monthly/Best/{month}/{guest}", 420);
+        GameHost.Server.Write($"Score/Monthly/Total/{month}/{guest}", 900);
+        GameHost.Server.Write($"UserInfo/{guest}/userName", "Walker");
+        UserData.Instance.UpdateName("Walker");
+        UserData.Instance.AddMoney(321);
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", FacebookUser);
+
+        var popup = Field<RectTransform>(Live<ConnectFacebookView>(), "_rTrfPopupFirstTimeLogin");
+        Do("call OptionPanelUI.ConnectFacebook", () => popup.anchoredPosition.y == 0);
+        Do("call ConnectFacebook.ClickTransferData", () => PlayerPrefs.GetString(UserData.KeyTypeLogin) == "FB" && InMenu(), 30);
+
+        string fb = (string)GameHost.Server.Read("Facebook/1001");
+        Assert.Equal(fb, Cloud.UserId);
+        Assert.Equal("Facebook", Social.Info.network);
+        Assert.Equal((420, 900), ((int)GameHost.Server.Read($"Score/Monthly/Best/{month}/{fb}"), (int)GameHost.Server.Read($"Score/Monthly/Total/{month}/{fb}")));
+        Assert.Equal(("Walker", "FB"), ((string)GameHost.Server.Read($"UserInfo/{fb}/userName"), (string)GameHost.Server.Read($"UserInfo/{fb}/profileImg")));
+        Assert.Equal(321d + 0, (double)GameHost.Server.Read($"Save/{fb}/PlayerProfile/money"));
+        Assert.True(GameHost.Until(() => GameHost.Server.Read($"UserInfo/{guest}") == null && GameHost.Server.Read($"Score/Monthly/Best/{month}/{guest}") == null, 5));
+    }
+
+    // J1 with Facebook, then J25: logging out sets the guest type and the title reloads as a guest.
+    [Fact]
+    public void J25_LogOutFacebookToGuest()
+    {
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", FacebookUser);
+        PlayerPrefs.SetString(UserData.KeyTypeLogin, "FB");
+        GameHost.BootToMenu();
+        Assert.Equal(("Facebook", "1001"), (Social.Info.network, Social.Info.userId));
+
+        Do("call OptionPanelUI.ClickLogoutFacebook", () => Scene == "Title");
+        Assert.Equal("Device", PlayerPrefs.GetString(UserData.KeyTypeLogin));
+        Assert.True(GameHost.Until(InMenu), "the guest menu did not come up");
+        Assert.Equal(Information.System.GetDeviceHash(), Social.Info.userId);
+        Assert.Equal("Device", (string)GameHost.Server.Read($"UserInfo/{Cloud.UserId}/network"));
+    }
+
+    // J29: a name change whose request fails leaves the 30 s watchdog running; its panel comes up
+    // and Okay goes back to the title.
+    [Fact]
+    public void J29_ConnectionWatchdogBackToTitle()
+    {
+        GameHost.BootToMenu();
+        var watchdog = Live<Footpath.Gameplay.ConnectionFail>();
+        Do("call MainMenu.ClickEditUserInfo");
+        Do("call EditUserInfoPanelUI.OnEndEditName Nomad");
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        try
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Do("call EditUserInfoPanelUI.ClickConfirmChangeName");
+            GameHost.Step(20);
+            Assert.False(Shown(watchdog));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
+        GameHost.Step(11);
+        Assert.True(Shown(watchdog));
+        Do("call Footpath.Gameplay.ConnectionFail.ClickOkay", () => Scene == "Title");
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using NorriLix;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+using static JobKit;
+
+/// <summary>The editor menus and the NorriLix services that no screen reaches.</summary>
+public class ServiceJobTests
+{
+    public ServiceJobTests() => JobKit.Reset();
+
+    static List<string> Logged(Action run)
+    {
+        var logs = new List<string>();
+        Action<string, string, LogType> log = (message, trace, type) => logs.Add(message);
+        Application.logMessageReceived += log;
+        try { run(); }
+        finally { Application.logMessageReceived -= log; }
+        return logs;
+    }
+
+    // J32: each editor menu item runs as the editor would call it; the SKU window opens.
+    [Fact]
+    public void J32_EditorMenus()
+    {
+        var items = typeof(Editor).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(m => m.IsDefined(typeof(MenuItem))).ToList();
+        Assert.Equal(4, items.Count);
+        var logs = Logged(() => items.ForEach(m => m.Invoke(null, null)));
+        Assert.Contains("Material created", logs);
+        Assert.Contains("Prefab created", logs);
+        Assert.True(EditorGUICustomControls.ToggleGroup(true, "Stores", new GUIStyle()));
+    }
+
+    // J33: a gift sent through Social reaches the server, is fetched and accepted; posts and
+    // invites answer (cancelled by the sign-in stand-in); notifications, platform and analytics return.
+    [Fact]
+    public void J33_ServicesNotReachedByAScreen()
+    {
+        GameHost.LoginAsGuest();
+        string me = Social.Info.userId;
+        var sent = Wait(Social.SendGift(me, "a coin"));
+        Assert.True(sent.succeeded);
+        Assert.True(Wait(Social.GetGift()));
+        var gift = Social.Info.gifts.Single();
+        Assert.Equal((me, "a coin"), (gift.senderId, gift.payload));
+        Assert.True(Wait(Social.AcceptGift(gift.requestId)));
+        Assert.Equal("Y", (string)GameHost.Server.Read($"Gift/{Cloud.UserId}").First.First["accept_status"]);
+
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
+        Social.Init(new FacebookSocial());
+        Assert.True(Wait(Social.Login()));
+        Assert.False(Wait(Social.Invite()));
+        Assert.False(Wait(Social.PostScore(120)));
+
+        var logs = Logged(() =>
+        {
+            Notification.SetNotification("Come back", 3600);
+            Notification.DeleteNotifications();
+            new FacebookAnalytic().LogEvent("run_end", new Dictionary<string, string> { ["distance"] = "120" });
+        });
+        Assert.Contains(logs, l => l.StartsWith("[Notifications] #") && l.EndsWith("Come back"));
+        Assert.Contains("[Notifications] all cancelled", logs);
+        Assert.Contains(logs, l => l.StartsWith("[Facebook] app event run_end"));
+        Assert.True(Platform.isMobile() && !Platform.isDesktop());
+    }
+}
