@@ -37,7 +37,8 @@ public class ServiceJobTests
     }
 
     // J33: a gift sent through Social reaches the server, is fetched and accepted; posts and
-    // invites answer (cancelled by the sign-in stand-in); notifications, platform and analytics return.
+    // invites answer (cancelled by the sign-in stand-in); notifications, platform, analytics and the
+    // Facebook example menus return.
     [Fact]
     public void J33_ServicesNotReachedByAScreen()
     {
@@ -57,8 +58,16 @@ public class ServiceJobTests
         Assert.False(Wait(Social.Invite()));
         Assert.False(Wait(Social.PostScore(120)));
 
+        var menus = new List<Facebook.Unity.Example.MenuBase>();
         var logs = Logged(() =>
         {
+            // The Facebook example menus, each with its button pressed once.
+            foreach (var (menu, button) in new[] { ("AppEvents", "Log FB App Event"), ("AccessTokenMenu", "Refresh Access Token"), ("AppLinks", "Get App Link") })
+            {
+                menus.Add((Facebook.Unity.Example.MenuBase)new GameObject(menu).AddComponent(typeof(TitleManager).Assembly.GetType("Facebook.Unity.Example." + menu)));
+                menus.Last().Press(button);
+            }
+            GameHost.Step(0.1f);
             Notification.SetNotification("Come back", 3600);
             Notification.DeleteNotifications();
             new FacebookAnalytic().LogEvent("run_end", new Dictionary<string, string> { ["distance"] = "120" });
@@ -66,6 +75,8 @@ public class ServiceJobTests
         Assert.Contains(logs, l => l.StartsWith("[Notifications] #") && l.EndsWith("Come back"));
         Assert.Contains("[Notifications] all cancelled", logs);
         Assert.Contains(logs, l => l.StartsWith("[Facebook] app event run_end"));
+        Assert.Contains(logs, l => l.StartsWith("[Facebook] app event " + Facebook.Unity.AppEventName.UnlockedAchievement));
+        Assert.All(menus.Skip(1), m => Assert.NotNull(m.LastResponse));
         Assert.True(Platform.isMobile() && !Platform.isDesktop());
     }
 }
