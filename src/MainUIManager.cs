@@ -109,7 +109,7 @@ public class MainUIManager : MonoBehaviour
         // fully set up.
         yield return new WaitForEndOfFrame();
 
-        // Cleared before use, so a replay request starts one game only. Endless mode maps to
+        // Cleared before use, so a replay request starts one game only. Quick play maps to
         // PlayGame(1) and any other mode to PlayGame(2).
         if(GameManager.playAgain)
         {

@@ -20,6 +20,10 @@ public static class GameHost
 
     public static GameServer Server { get; }
 
+    // The engine's main-thread context: the game's awaits resume in its frames. The test runner
+    // keeps its own context outside the test bodies, so none of its work waits on a frame.
+    static SynchronizationContext engine;
+
     static GameHost()
     {
         string data = Path.Combine(Path.GetTempPath(), "footpath-tests-" + Guid.NewGuid().ToString("N"));
@@ -36,7 +40,10 @@ public static class GameHost
     /// <summary>A clean start for each test: no objects, no saved keys, no server data, no Facebook user.</summary>
     public static void Reset()
     {
+        var runner = SynchronizationContext.Current;
         PlayerLoop.Reset();
+        engine = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(runner);
         PlayerPrefs.DeleteAll();
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", null);
         Facebook.Unity.FB.LogOut();
@@ -47,6 +54,7 @@ public static class GameHost
     /// <summary>Runs the game for that much game time in frames of dt, letting 1 ms of real time pass per frame.</summary>
     public static void Step(float seconds, float dt = Frame)
     {
+        Attach();
         for (float t = 0; t < seconds - dt / 2; t += dt)
         {
             PlayerLoop.RunFrame(dt);
@@ -60,6 +68,7 @@ public static class GameHost
     /// </summary>
     public static bool Until(Func<bool> condition, float timeoutSeconds = 20, float dt = Frame)
     {
+        Attach();
         var clock = Stopwatch.StartNew();
         for (int frames = 1; !condition(); frames++)
         {
@@ -72,9 +81,13 @@ public static class GameHost
         return true;
     }
 
+    /// <summary>Game code that the test starts resumes in the frames, as it does in the start.</summary>
+    static void Attach() => SynchronizationContext.SetSynchronizationContext(engine);
+
     /// <summary>Loads "Title" and runs its first frame; offline, the title stops at the connection panel.</summary>
     public static void LoadTitle(bool online = true)
     {
+        Attach();
         if (!online)
             Application.internetReachability = NetworkReachability.NotReachable;
         SceneManager.LoadScene("Title");
@@ -108,6 +121,7 @@ public static class GameHost
     /// <summary>Runs one typed command through the start's own Commands; returns what it printed.</summary>
     public static string Run(string line)
     {
+        Attach();
         var output = new StringWriter();
         new Commands(output, Frame).Execute(line);
         return output.ToString();
