@@ -114,7 +114,7 @@ public class ObstacleGeneratorView : MonoBehaviour
         switch (obstacle)
         {
             // Instant-move crossers use the plain human-cross prefab. When destroyed they go back
-            // by typeObstacle, so that prefab must report STUN.
+            // by typeObstacle, so that prefab must report HUMAN.
             case ObstacleGenerator.ObstacleCross.HUMAN:
             case ObstacleGenerator.ObstacleCross.HUMANINSTANTMOVE:
                 SpawnHumanCross(indexLane, instantMove);

@@ -116,15 +116,17 @@ public class Commands
         }
     }
 
-    /// <summary>Calls a public method on the active component of a type (or a static one), converting the arguments.</summary>
+    /// <summary>Calls a public method on the active component of a type, converting the arguments.</summary>
     void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         if (dot <= 0)
             throw new ArgumentException("call takes <Type>.<Method>");
         var type = FindType(target.Substring(0, dot));
+        if (!typeof(Component).IsAssignableFrom(type))
+            throw new ArgumentException(type.Name + " is not a component");
         string name = target.Substring(dot + 1);
-        var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+        var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == name && Fits(m, args.Length)).ToList();
         if (methods.Count == 0)
             throw new ArgumentException($"{type.Name} has no public method {name} taking {args.Length} argument(s)");
@@ -134,8 +136,7 @@ public class Commands
             object[] values;
             try { values = Convert(m.GetParameters(), args); }
             catch (Exception e) { last = e; continue; }
-            object target0 = m.IsStatic ? null : Active(type);
-            var result = m.Invoke(target0, values);
+            var result = m.Invoke(Active(type), values);
             if (result is Task task)
                 task.ContinueWith(t => _out.WriteLine($"error: {type.Name}.{name}: {t.Exception.GetBaseException().Message}"),
                     TaskContinuationOptions.OnlyOnFaulted);

@@ -134,7 +134,7 @@ namespace NorriLix
             var worlds = response.AsJEnumerable().OrderByDescending(item => item.First["score"]);
             var list = GetUserInfoList(worlds);
 
-            Debug.Log("top world: " + (list.FirstOrDefault()?.firstName + " " + list.FirstOrDefault()?.lastName));
+            Debug.Log("top world: " + (list[0].firstName + " " + list[0].lastName));
 
             return new AgentResponse() { succeeded = true, payload = list };
         }

@@ -1,5 +1,4 @@
 // Stand-in for the Facebook SDK's example console (Facebook.Unity.Example): the bases that the example menus in src/ build on.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Facebook.Unity.Example
@@ -12,14 +11,11 @@ namespace Facebook.Unity.Example
         }
     }
 
-    /// <summary>The example console's log: each line printed and kept.</summary>
+    /// <summary>The example console's log: each line printed.</summary>
     public static class LogView
     {
-        public static readonly List<string> Texts = new List<string>();
-
         public static void AddLog(string log)
         {
-            Texts.Add(log);
             Debug.Log("[Facebook example] " + log);
         }
     }

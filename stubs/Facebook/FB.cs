@@ -34,13 +34,14 @@ namespace Facebook.Unity
         /// <summary>Logs in as the user of FOOTPATH_FACEBOOK_USER; without that setting the login is cancelled.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            user = FacebookUser.FromSetting();
-            if (user == null)
+            var who = FacebookUser.FromSetting();
+            if (who == null)
             {
                 Debug.Log("[Facebook] login cancelled: no " + FacebookUser.Setting);
                 Answer(callback, Result.Cancel());
                 return;
             }
+            user = who;
             AccessToken.CurrentAccessToken = new AccessToken { UserId = user.Id, TokenString = Guid.NewGuid().ToString("N") };
             Debug.Log("[Facebook] logged in as " + user.Id);
             Answer(callback, Result.Success(TokenJson(permissions)));

@@ -25,11 +25,6 @@ namespace Facebook.MiniJSON
             }
         }
 
-        public static string Serialize(object obj)
-        {
-            return JsonConvert.SerializeObject(obj);
-        }
-
         private static object Plain(JToken token)
         {
             switch (token.Type)

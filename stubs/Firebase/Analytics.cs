@@ -1,13 +1,11 @@
-// Stands in for Firebase Analytics: each event is printed.
-using System;
-
+// Stands in for Firebase Analytics: each event is logged.
 namespace Firebase.Analytics
 {
     public static class FirebaseAnalytics
     {
-        public static void LogEvent(string name) => Console.WriteLine("analytics event: " + name);
+        public static void LogEvent(string name) => UnityEngine.Debug.Log("analytics event: " + name);
 
         public static void LogEvent(string name, string parameterName, string parameterValue) =>
-            Console.WriteLine($"analytics event: {name} ({parameterName} = {parameterValue})");
+            UnityEngine.Debug.Log($"analytics event: {name} ({parameterName} = {parameterValue})");
     }
 }

@@ -29,11 +29,8 @@ namespace I2.Loc
     /// <summary>Shows its term's text in the Text component beside it.</summary>
     public class Localize : UnityEngine.MonoBehaviour
     {
-        public string Term { get; private set; }
-
         public void SetTerm(string primary)
         {
-            Term = primary;
             var text = GetComponent<Text>();
             if (text != null)
             {

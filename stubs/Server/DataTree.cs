@@ -53,13 +53,6 @@ namespace Stubs.Server
                 parents[i - 1].Remove(keys[i - 1]);
         }
 
-        /// <summary>Sets each key of updates (a slash path under path); nulls delete.</summary>
-        public void Update(string path, JObject updates, long nowMs)
-        {
-            foreach (var p in updates.Properties())
-                Set(path + "/" + p.Name, p.Value, nowMs);
-        }
-
         /// <summary>How a value is kept: server values resolved, lists as objects keyed by index, nulls and empty objects dropped.</summary>
         static JToken Stored(JToken value, long nowMs)
         {

@@ -26,8 +26,6 @@ namespace Stubs.Server
 
         /// <summary>Where the tree is kept between runs; null keeps it in memory only.</summary>
         public string SaveFile { get; }
-        /// <summary>For example "http://127.0.0.1:5123", set by Start.</summary>
-        public string BaseAddress { get; private set; }
 
         public GameServer(string saveFile = null)
         {
@@ -45,12 +43,12 @@ namespace Stubs.Server
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
-            BaseAddress = $"http://127.0.0.1:{port}";
+            string baseAddress = $"http://127.0.0.1:{port}";
             listener = new HttpListener();
-            listener.Prefixes.Add(BaseAddress + "/");
+            listener.Prefixes.Add(baseAddress + "/");
             listener.Start();
             Task.Run(Listen);
-            return BaseAddress;
+            return baseAddress;
         }
 
         public void Stop() => listener?.Close();

@@ -7,8 +7,7 @@ namespace UnityEditor
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class MenuItem : Attribute
     {
-        public string menuItem;
-        public MenuItem(string itemName) { menuItem = itemName; }
+        public MenuItem(string itemName) { }
     }
 
     public class EditorWindow : UnityEngine.Object

@@ -16,7 +16,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Leads from a state (null: from any other state) to another when a parameter holds a value:
-    /// a bool or int equal to value, a float above value, or a trigger that is set (value null; it is consumed).
+    /// a bool equal to value, a float above value, or a trigger that is set (value null; it is consumed).
     /// </summary>
     public class AnimatorControllerTransition
     {
@@ -57,18 +57,13 @@ namespace UnityEngine
     {
         internal string name;
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public bool loop { get; internal set; }
         public bool IsName(string name) { return this.name == name; }
     }
 
-    public enum AnimatorUpdateMode { Normal, UnscaledTime }
-
     /// <summary>
     /// Advances once a frame (before Update) while enabled on an active object: a transition whose
-    /// condition holds enters its state at time 0; otherwise the state's time grows by
-    /// deltaTime x speed (unscaled with AnimatorUpdateMode.UnscaledTime) and a non-looping state with
-    /// a next state moves on once it has played through. normalizedTime = time / length, not clamped.
+    /// condition holds enters its state at time 0; otherwise the state's time grows by deltaTime
+    /// and a non-looping state with a next state moves on once it has played through. normalizedTime = time / length, not clamped.
     /// Without a controller the state is "Default" and only its time advances.
     /// </summary>
     public class Animator : Behaviour
@@ -77,8 +72,6 @@ namespace UnityEngine
 
         [SerializeField] RuntimeAnimatorController m_Controller;
         public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; current = null; } }
-        public AnimatorUpdateMode updateMode;
-        public float speed = 1f;
 
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly HashSet<string> triggers = new HashSet<string>();
@@ -87,20 +80,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-
-        public void Play(string stateName) { Enter(stateName); }
-        public void Play(string stateName, int layer) { Enter(stateName); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorControllerState s = State;
-            return new AnimatorStateInfo { name = s.name, length = s.length, loop = s.loop, normalizedTime = time / Math.Max(s.length, 0.001f) };
+            return new AnimatorStateInfo { name = s.name, normalizedTime = time / Math.Max(s.length, 0.001f) };
         }
 
         AnimatorControllerState State
@@ -110,15 +95,14 @@ namespace UnityEngine
 
         void Enter(string name)
         {
-            current = m_Controller != null ? m_Controller.Find(name) : new AnimatorControllerState { name = name, loop = true };
+            current = m_Controller.Find(name);
             time = 0;
         }
 
         static void TickAll()
         {
             foreach (Animator a in FindObjectsOfType<Animator>())
-                if (a.enabled)
-                    a.Tick(a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+                if (a.enabled) a.Tick(Time.deltaTime);
         }
 
         void Tick(float dt)
@@ -131,7 +115,7 @@ namespace UnityEngine
                 Enter(t.to);
                 return;
             }
-            time += dt * speed;
+            time += dt;
             if (!s.loop && s.next != null && time >= s.length) Enter(s.next);
         }
 
@@ -140,7 +124,6 @@ namespace UnityEngine
             if (t.value == null) return triggers.Contains(t.parameter);
             parameters.TryGetValue(t.parameter, out object v);
             if (t.value is bool b) return (v is bool vb && vb) == b;
-            if (t.value is int i) return (v is int vi ? vi : 0) == i;
             return (v is float vf ? vf : 0f) > Convert.ToSingle(t.value);
         }
     }

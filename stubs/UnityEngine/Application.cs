@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>Host: set to NotReachable to play without a connection.</summary>
@@ -52,8 +51,7 @@ namespace UnityEngine
         public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, names.Length - 1);
-        public static void DecreaseLevel() => SetQualityLevel(level - 1);
-        public static void DecreaseLevel(bool applyExpensiveChanges) => DecreaseLevel();
+        public static void DecreaseLevel(bool applyExpensiveChanges) => SetQualityLevel(level - 1);
     }
 
     public static class Debug
@@ -85,7 +83,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 

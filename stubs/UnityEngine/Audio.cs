@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's audio: sources keep their settings and play state; nothing is heard.
 namespace UnityEngine
 {
-    /// <summary>A blank clip with a name and a length in seconds (0: plays until stopped).</summary>
+    /// <summary>A blank clip with a name and a length in seconds (0: plays until paused).</summary>
     public class AudioClip : Object
     {
         public float length;
@@ -13,24 +13,19 @@ namespace UnityEngine
         public static float volume = 1f;
     }
 
-    /// <summary>Plays from Play until Stop or Pause, or until a non-looping clip's length has passed.</summary>
+    /// <summary>Plays from Play until Pause, or until the clip's length has passed.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
-        public bool mute;
         float startedAt = float.NaN;
 
         public bool isPlaying
         {
-            get { return !float.IsNaN(startedAt) && (loop || clip == null || clip.length <= 0 || Time.time - startedAt < clip.length); }
+            get { return !float.IsNaN(startedAt) && (clip == null || clip.length <= 0 || Time.time - startedAt < clip.length); }
         }
 
         public void Play() { startedAt = Time.time; }
         public void Pause() { startedAt = float.NaN; }
-        public void Stop() { startedAt = float.NaN; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

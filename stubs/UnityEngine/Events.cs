@@ -9,13 +9,11 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    /// <summary>Listeners run in the order they were added; removing drops one registration.</summary>
+    /// <summary>Listeners run in the order they were added; one added while the event runs waits for the next time.</summary>
     public abstract class UnityEventBase<TAction>
     {
         protected readonly List<TAction> listeners = new List<TAction>();
         public void AddListener(TAction call) { listeners.Add(call); }
-        public void RemoveListener(TAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         protected List<TAction> Snapshot() { return new List<TAction>(listeners); }
     }
 

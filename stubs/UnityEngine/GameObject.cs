@@ -81,25 +81,19 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
-        /// <summary>The first active object with that name.</summary>
-        public static GameObject Find(string name) => all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        /// <summary>This object's and its active children's components of type T, depth first; none if this object is inactive.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var found = new List<Component>();
-            Collect(this, type, includeInactive, found);
-            return found.ToArray();
+            Collect(this, typeof(T), found);
+            return found.Cast<T>().ToArray();
         }
-        static void Collect(GameObject go, Type type, bool includeInactive, List<Component> found)
+        static void Collect(GameObject go, Type type, List<Component> found)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             found.AddRange(go.GetComponents(type));
-            foreach (var child in go.transform.children.ToArray()) Collect(child.gameObject, type, includeInactive, found);
+            foreach (var child in go.transform.children.ToArray()) Collect(child.gameObject, type, found);
         }
     }
 }

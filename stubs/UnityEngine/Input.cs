@@ -7,13 +7,12 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     /// <summary>
     /// The host calls TouchDown/TouchMove/TouchUp between frames. The next frame sees the finger with
-    /// phase Began, then Moved (with deltaPosition) after a move, Stationary while held, Ended for one
+    /// phase Began, then Moved after a move, Stationary while held, Ended for one
     /// frame after TouchUp, then no touch. What the host did is taken in before Update; an ended touch
     /// is dropped at the end of the frame.
     /// </summary>
@@ -35,8 +34,6 @@ namespace UnityEngine
         public static Touch[] touches { get { return finger.HasValue ? new[] { finger.Value } : new Touch[0]; } }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && Phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && Phase == TouchPhase.Ended; }
-        public static bool GetMouseButton(int button) { return button == 0 && Phase != null && Phase != TouchPhase.Ended; }
 
         public static void TouchDown(Vector2 at) { pendingDown = true; position = at; }
         public static void TouchMove(Vector2 at) { position = at; }
@@ -56,7 +53,7 @@ namespace UnityEngine
             Vector2 last = finger.Value.position;
             TouchPhase phase = pendingUp ? TouchPhase.Ended : position != last ? TouchPhase.Moved : TouchPhase.Stationary;
             pendingUp = false;
-            finger = new Touch { position = position, deltaPosition = position - last, phase = phase };
+            finger = new Touch { position = position, phase = phase };
         }
 
         static void EndFrame()

@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
         public byte[] data
         {
             get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? "")))); }
@@ -40,7 +39,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] bytes;
-        public byte[] data { get { return bytes; } }
         public string text { get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); } }
         internal virtual void Receive(byte[] body) { bytes = body; }
     }
@@ -82,7 +80,7 @@ namespace UnityEngine.Networking
     /// With the FOOTPATH_SERVER setting (a base address like http://127.0.0.1:5123) every request goes
     /// to that scheme, host and port, keeping its path and query.
     /// </summary>
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient();
 
@@ -178,7 +176,5 @@ namespace UnityEngine.Networking
             if (string.IsNullOrEmpty(server)) return url;
             return server.TrimEnd('/') + new Uri(url).PathAndQuery;
         }
-
-        public void Dispose() { }
     }
 }

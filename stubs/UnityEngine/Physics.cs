@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -174,27 +173,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls the named message with the other collider on each MonoBehaviour of an existing, active object.</summary>
+        /// <summary>Calls the named message with the other collider on each MonoBehaviour of an existing, active object; exceptions are logged.</summary>
         static void Send(Collider to, Collider other, string message)
         {
             if (to == null || !to.gameObject.activeInHierarchy) return;
             foreach (MonoBehaviour mb in to.gameObject.GetComponents<MonoBehaviour>())
-            {
-                if (mb == null) continue;
-                MethodInfo m = FindMessage(mb.GetType(), message);
-                if (m != null) m.Invoke(mb, new object[] { other });
-            }
-        }
-
-        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-
-        static MethodInfo FindMessage(Type type, string name)
-        {
-            if (messages.TryGetValue((type, name), out MethodInfo found)) return found;
-            for (Type t = type; t != null && found == null; t = t.BaseType)
-                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                                    null, new[] { typeof(Collider) }, null);
-            return messages[(type, name)] = found;
+                if (mb != null) PlayerLoop.Call(mb, message, other);
         }
     }
 }

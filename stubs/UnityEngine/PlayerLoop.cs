@@ -23,7 +23,7 @@ namespace UnityEngine
         static MainThreadContext context = new MainThreadContext();
         static float fixedClock;
 
-        class Timer { public MonoBehaviour owner; public string method; public Action action; public float due, repeat; }
+        class Timer { public MonoBehaviour owner; public string method; public float due, repeat; }
 
         /// <summary>Runs one frame of the game, deltaTime seconds after the last one.</summary>
         public static void RunFrame(float deltaTime)
@@ -65,13 +65,6 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             Application.Reset();
-        }
-
-        /// <summary>Sends OnApplicationPause(paused) to every live component, as when the app goes to the background.</summary>
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (var c in live.ToArray())
-                if (c.enabledCalled && !c.destroyed && Find(c.GetType(), "OnApplicationPause", 1) != null) Call(c, "OnApplicationPause", paused);
         }
 
         static void InstallContext()
@@ -273,13 +266,11 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) =>
             timers.Add(new Timer { owner = owner, method = method, due = Time.time + time, repeat = repeat });
 
-        internal static void After(float seconds, Action action) => timers.Add(new Timer { action = action, due = Time.time + seconds, repeat = -1 });
-
         internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            timers.RemoveAll(t => t.owner == owner && (method == null || t.method == method));
+            timers.RemoveAll(t => t.owner == owner && t.method == method);
 
         internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            timers.Any(t => t.owner == owner && (method == null || t.method == method));
+            timers.Any(t => t.owner == owner && t.method == method);
 
         static void RunTimers()
         {
@@ -287,8 +278,7 @@ namespace UnityEngine
             {
                 if (t.due > Time.time || !timers.Contains(t)) continue;
                 if (t.repeat > 0) t.due += t.repeat; else timers.Remove(t);
-                if (t.action != null) t.action();
-                else if (t.owner) Call(t.owner, t.method);
+                if (t.owner) Call(t.owner, t.method);
             }
         }
 

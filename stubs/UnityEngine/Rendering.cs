@@ -47,7 +47,7 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    /// <summary>Keeps the bytes it is given; LoadImage reads the size from a PNG or JPEG header.</summary>
+    /// <summary>Keeps the bytes it is given; LoadImage reads the size from a PNG header.</summary>
     public class Texture2D : Texture
     {
         byte[] data = new byte[0];
@@ -63,16 +63,6 @@ namespace UnityEngine
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
                 height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-            }
-            else if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                for (int i = 2; i + 8 < data.Length && data[i] == 0xFF; i += 2 + ((data[i + 2] << 8) | data[i + 3]))
-                    if (data[i + 1] >= 0xC0 && data[i + 1] <= 0xC3)
-                    {
-                        height = (data[i + 5] << 8) | data[i + 6];
-                        width = (data[i + 7] << 8) | data[i + 8];
-                        break;
-                    }
             }
             else return false;
             this.data = (byte[])data.Clone();
@@ -93,25 +83,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays for its duration (or forever when looping); nothing is drawn.</summary>
+    /// <summary>Nothing is drawn: playing leaves no trace.</summary>
     public class ParticleSystem : Component
     {
-        public float duration = 1f;
-        public bool loop;
-        float startedAt = float.NaN;
-
-        public bool isPlaying { get { return !float.IsNaN(startedAt) && (loop || Time.time - startedAt < duration); } }
-        public void Play() { startedAt = Time.time; }
-        public void Play(bool withChildren)
-        {
-            Play();
-            if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Play();
-        }
-        public void Stop() { startedAt = float.NaN; }
-        public void Stop(bool withChildren)
-        {
-            Stop();
-            if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Stop();
-        }
+        public void Play() { }
+        public void Play(bool withChildren) { }
     }
 }

@@ -8,31 +8,21 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly List<string> order = new List<string>();
         static readonly List<(string scene, AsyncOperation op)> loads = new List<(string, AsyncOperation)>();
         static string active, pending;
 
         /// <summary>Host: the code that creates the named scene's objects, as the scene file would.</summary>
-        public static void Register(string sceneName, Action build)
-        {
-            builders[sceneName] = build;
-            if (!order.Contains(sceneName)) order.Add(sceneName);
-        }
+        public static void Register(string sceneName, Action build) => builders[sceneName] = build;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-        public static Scene GetActiveScene() => new Scene { name = active, buildIndex = order.IndexOf(active) };
+        public static Scene GetActiveScene() => new Scene { name = active };
 
         /// <summary>Loads at the end of the frame (or at the next frame when called between frames).</summary>
         public static void LoadScene(string sceneName) { Check(sceneName); pending = sceneName; }
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(order[sceneBuildIndex]);
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
@@ -41,7 +31,6 @@ namespace UnityEngine.SceneManagement
             loads.Add((sceneName, op));
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(order[sceneBuildIndex]);
 
         static void Check(string sceneName)
         {
@@ -69,11 +58,8 @@ namespace UnityEngine.SceneManagement
                 PlayerLoop.DestroyNow(go);
             active = sceneName;
             builders[sceneName]();
-            sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
 
         internal static void Reset() { active = pending = null; loads.Clear(); }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 }

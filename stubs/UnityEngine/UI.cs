@@ -34,8 +34,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        [SerializeField] float m_FillAmount = 1f;
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp(value, 0f, 1f); } }
     }
 
     public class Selectable : MonoBehaviour
@@ -50,37 +48,13 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    /// <summary>Setting a new value (clamped to min..max) raises onValueChanged.</summary>
+    /// <summary>A value set is clamped to min..max.</summary>
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0f;
         public float maxValue = 1f;
         [SerializeField] float m_Value;
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-    }
-
-    public class Toggle : Selectable
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] bool m_IsOn;
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set { if (value == m_IsOn) return; m_IsOn = value; onValueChanged.Invoke(value); }
-        }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
     }
 
     public class InputField : Selectable
@@ -97,8 +71,6 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
-        public bool horizontal = true;
-        public bool vertical = true;
         public Vector2 velocity;
         [SerializeField] Vector2 m_Normalized = new Vector2(0, 1);
 

@@ -15,6 +15,10 @@ public static class JobKit
         GameHost.Reset();
         GameManager.playAgain = false;
         MainUIManager.bypassToCharacter = false;
+        // The quality steps down over a whole app session; each test starts a new one.
+        QualitySettings.SetQualityLevel(5);
+        ObstacleListManager.lowPolyMode = false;
+        typeof(Optimizer).GetField("_decreaseQuality", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 

@@ -288,7 +288,7 @@ public class MenuJobTests
         int quality = QualitySettings.GetQualityLevel();
         Do("call Optimizer.CheckQuaility");
         GameHost.Step(10.5f, 0.05f); // 210 frames in 10 s, under 55 fps
-        Assert.Equal(Math.Max(quality - 1, 0), QualitySettings.GetQualityLevel());
+        Assert.Equal(quality - 1, QualitySettings.GetQualityLevel());
 
         var cam = Camera.main.transform;
         var rig = cam.parent;
