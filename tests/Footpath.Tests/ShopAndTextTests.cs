@@ -32,6 +32,8 @@ public class ShopAndTextTests
         IAPButton.PayNextPurchaseForTest();
         buttons["gold_small"].Purchase();
         Assert.Equal(money + pack, profile.money);
+        // Each purchase saves the profile; the next one waits for this save to land.
+        Assert.True(GameHost.Until(() => (double?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/money") == money + pack, 10));
         IAPButton.PayNextPurchaseForTest();
         buttons["remove_ads"].Purchase();
         Assert.True(Local.GetProfile<PlayerProfile>().removeAd);
