@@ -45,6 +45,17 @@ public static class JobKit
         return task.Result;
     }
 
+    /// <summary>What the game logged while the action ran.</summary>
+    public static System.Collections.Generic.List<string> Logged(Action run)
+    {
+        var logs = new System.Collections.Generic.List<string>();
+        Action<string, string, LogType> log = (message, trace, type) => logs.Add(message);
+        Application.logMessageReceived += log;
+        try { run(); }
+        finally { Application.logMessageReceived -= log; }
+        return logs;
+    }
+
     /// <summary>The guest's cloud id, before it has logged in.</summary>
     public static string Guest => "Device_" + NorriLix.Information.System.GetDeviceHash();
 

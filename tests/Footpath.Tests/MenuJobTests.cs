@@ -202,11 +202,7 @@ public class MenuJobTests
     public void J24_RateUsAndFeedback()
     {
         GameHost.BootToMenu();
-        var logs = new List<string>();
-        Action<string, string, LogType> log = (message, trace, type) => logs.Add(message);
-        Application.logMessageReceived += log;
-        try { Do("call OptionPanelUI.RateUs"); }
-        finally { Application.logMessageReceived -= log; }
+        var logs = Logged(() => Do("call OptionPanelUI.RateUs"));
         string title = I2.Loc.LocalizationManager.GetTranslation("rateusTitle");
         Assert.NotEqual("rateusTitle", title);
         Assert.Contains(logs, l => l.StartsWith("[RateBox] " + title + ": " + I2.Loc.LocalizationManager.GetTranslation("rateusMessage")));

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using NorriLix;
 using UnityEngine;
 using Xunit;
+using static JobKit;
 
 /// <summary>The logins through NorriLix.Social, the profile kept locally and in the cloud, and the ad agent picked.</summary>
 public class ProfileAndLoginTests
@@ -37,12 +38,6 @@ public class ProfileAndLoginTests
         Assert.Equal(new[] { "1002" }, Social.Info.friends.Select(f => f.socialId));
         Assert.Equal("Facebook", (string)GameHost.Server.Read($"UserInfo/{Cloud.UserId}/network"));
         Assert.Equal(Cloud.UserId, (string)GameHost.Server.Read("Facebook/1001"));
-    }
-
-    static T Wait<T>(Task<T> task)
-    {
-        Assert.True(GameHost.Until(() => task.IsCompleted, 15), "the task did not end");
-        return task.Result;
     }
 
     // Saved locally, a profile comes back from PlayerPrefs; saved to the cloud, it is loaded back

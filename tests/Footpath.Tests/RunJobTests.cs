@@ -282,10 +282,4 @@ public class RunJobTests
     }
 
     static int Score(string board) => Convert.ToInt32(GameHost.Server.Read($"Score/{board}/{Cloud.UserId}"));
-
-    static T Wait<T>(System.Threading.Tasks.Task<T> task)
-    {
-        Assert.True(GameHost.Until(() => task.IsCompleted, 15), "the task did not end");
-        return task.Result;
-    }
 }

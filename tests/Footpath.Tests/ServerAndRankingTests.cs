@@ -49,7 +49,7 @@ public class ServerAndRankingTests
         GameHost.BootToMenu();
         string me = Cloud.UserId;
         var game = GameManager.Instance;
-        int month = Run(RankingService.GetDayOneTimestamp());
+        int month = JobKit.Wait(RankingService.GetDayOneTimestamp());
         string best = $"Score/Monthly/Best/{month}", total = $"Score/Monthly/Total/{month}";
         for (int i = 0; i < 102; i++)
         {
@@ -67,20 +67,14 @@ public class ServerAndRankingTests
         Assert.True(GameHost.Until(() => done == 4 && (int?)GameHost.Server.Read($"{total}/{me}") == 55, 10));
         Assert.Equal(50, (int)GameHost.Server.Read($"{best}/{me}"));
 
-        var mine = Run(RankingService.GetMyRank(best));
+        var mine = JobKit.Wait(RankingService.GetMyRank(best));
         Assert.Equal((50, 52), (mine.score, mine.rank));
-        var board = Run(RankingService.GetPlayersRank(best, mine));
+        var board = JobKit.Wait(RankingService.GetPlayersRank(best, mine));
         Assert.Equal(100, board.Count);
         Assert.Equal(("P101", 101, 1), (board[0].userName, board[0].score, board[0].rank));
         Assert.Equal(new[] { 52, 52 }, board.Where(u => u.score == 50).Select(u => u.rank));
         Assert.Contains(board, u => u.cloudId == me);
         Assert.Equal((3, 99), (board.Last().score, board.Last().rank));
-    }
-
-    static T Run<T>(System.Threading.Tasks.Task<T> task)
-    {
-        Assert.True(GameHost.Until(() => task.IsCompleted, 15), "the task did not end");
-        return task.Result;
     }
 
     // A short name and a taken one (child equal to the name) are refused with their messages; a

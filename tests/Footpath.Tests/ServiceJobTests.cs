@@ -13,16 +13,6 @@ public class ServiceJobTests
 {
     public ServiceJobTests() => JobKit.Reset();
 
-    static List<string> Logged(Action run)
-    {
-        var logs = new List<string>();
-        Action<string, string, LogType> log = (message, trace, type) => logs.Add(message);
-        Application.logMessageReceived += log;
-        try { run(); }
-        finally { Application.logMessageReceived -= log; }
-        return logs;
-    }
-
     // J32: each editor menu item runs as the editor would call it; the SKU window opens.
     [Fact]
     public void J32_EditorMenus()
