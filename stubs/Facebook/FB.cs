@@ -75,8 +75,7 @@ namespace Facebook.Unity
             {
                 var id = path.Substring(0, path.Length - "/picture".Length);
                 id = id == "me" ? user.Id : id;
-                var server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-                var url = (string.IsNullOrEmpty(server) ? "https://graph.facebook.com" : server).TrimEnd('/') + "/picture/" + id;
+                var url = UnityEngine.Networking.UnityWebRequest.Target("https://graph.facebook.com/picture/" + id);
                 var data = new JObject { ["data"] = new JObject { ["url"] = url, ["is_silhouette"] = false } };
                 Answer(callback, Result.Success(data.ToString(Formatting.None)));
             }

@@ -19,7 +19,6 @@ namespace Firebase.Database
 
     public class Query
     {
-        static readonly HttpClient http = new HttpClient();
         protected readonly string path;
         readonly string orderBy, equalTo;
         readonly int? limitToLast;
@@ -50,13 +49,12 @@ namespace Firebase.Database
         /// <summary>One REST call on &lt;FOOTPATH_SERVER&gt;/&lt;path&gt;.json; an error answer faults the task.</summary>
         protected async Task<JToken> Send(HttpMethod method, string query, object body)
         {
-            string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER") ?? "https://database.example";
-            string url = server.TrimEnd('/') + "/" + string.Join("/", path.Split('/').Select(Uri.EscapeDataString)) + ".json"
-                + (string.IsNullOrEmpty(query) ? "" : "?" + query);
+            string url = UnityEngine.Networking.UnityWebRequest.Target("https://database.example/" + string.Join("/", path.Split('/').Select(Uri.EscapeDataString)) + ".json"
+                + (string.IsNullOrEmpty(query) ? "" : "?" + query));
             var request = new HttpRequestMessage(method, url);
             if (body != null || method == HttpMethod.Put)
                 request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            var response = await http.SendAsync(request).ConfigureAwait(false);
+            var response = await UnityEngine.Networking.UnityWebRequest.client.SendAsync(request).ConfigureAwait(false);
             string text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             if (!response.IsSuccessStatusCode)
                 throw new HttpRequestException($"{method} {path}: {(int)response.StatusCode} {text}");

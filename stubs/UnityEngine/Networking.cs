@@ -82,7 +82,7 @@ namespace UnityEngine.Networking
     /// </summary>
     public class UnityWebRequest
     {
-        static readonly HttpClient client = new HttpClient();
+        internal static readonly HttpClient client = new HttpClient();
 
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         volatile bool done;
@@ -170,7 +170,7 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>The URL as written, or pointed at FOOTPATH_SERVER when that setting is present.</summary>
-        static string Target(string url)
+        internal static string Target(string url)
         {
             string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
             if (string.IsNullOrEmpty(server)) return url;
