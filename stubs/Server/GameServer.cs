@@ -79,7 +79,8 @@ namespace Stubs.Server
                 HttpListenerContext context;
                 try { context = await listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                _ = Task.Run(() => Serve(context));
+                // One request at a time, in arrival order, so a client's successive writes land in the order sent.
+                Serve(context);
             }
         }
 
