@@ -162,6 +162,7 @@ public class GameManager : MonoBehaviour
 
     private int _countSaveData;
     private int _currentCountSaveData;
+    private float _countedDistance;
     private bool gameOverByDead;
 
     private int timeStampFirstTimeOfDay;
@@ -240,6 +241,9 @@ public class GameManager : MonoBehaviour
         SoundManager.Instance.StopBGM();
         inputCtrl.Disable();
        
+        // A continued game ends again: only the distance not counted yet goes to the total.
+        float counted = _countedDistance;
+        _countedDistance = player.distance;
 
         if(gameMode == Mode.QUICKPLAY)
         {
@@ -248,7 +252,7 @@ public class GameManager : MonoBehaviour
                 UserData.Instance.PlayerProfile.bestDistance = player.distance;
             }
 
-            UserData.Instance.PlayerProfile.totalDistance += player.distance;
+            UserData.Instance.PlayerProfile.totalDistance += player.distance - counted;
         }
         
         _currentCountSaveData = 0;
@@ -258,7 +262,7 @@ public class GameManager : MonoBehaviour
         switch (gameMode)
         {
             case Mode.QUICKPLAY:
-                SubmitScoreTotalMonthly((int)player.distance);
+                SubmitScoreTotalMonthly((int)player.distance - (int)counted);
                 SubmitBestScoreMonthly((int)player.distance);
                 break;
             case Mode.DAILY:

@@ -163,18 +163,17 @@ public class UserData : MonoBehaviour
 
     public void GetRewardDailyMission(double price, UnityAction callback)
     {
-        // A zero or negative price pays nothing and leaves the mission state untouched, but the
-        // callback still runs.
+        // A zero or negative price pays nothing; the round is closed either way.
         if (price > 0)
         {
             AddMoney(price);
             Debug.Log("Received money from daily mission : " + price);
-            // Stamp 0 makes CheckRewardDailyMission report no reward. This save also stores the
-            // money added above without a save.
-            UpdateRoundDailyMission(0);
-            HaveRewardDailyMission = false;
-            OnClaimReward?.Invoke();
         }
+        // Stamp 0 makes CheckRewardDailyMission report no reward. This save also stores the
+        // money added above without a save.
+        UpdateRoundDailyMission(0);
+        HaveRewardDailyMission = false;
+        OnClaimReward?.Invoke();
         callback?.Invoke();
     }
 
