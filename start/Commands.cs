@@ -88,7 +88,7 @@ public class Commands
                     Quit = true;
                     break;
                 default:
-                    _out.WriteLine("usage: call <Type>.<Method> [args] | touch down|move|up <x> <y> | wait <seconds> | show [Type] | quit");
+                    _out.WriteLine("usage: call <Type>[<n>|<name>].<Method> [args] | touch down|move|up <x> <y> | wait <seconds> | show [Type[<n>|<name>] | object] | quit");
                     break;
             }
         }
@@ -116,15 +116,17 @@ public class Commands
         }
     }
 
-    /// <summary>Calls a public method on the active component of a type, converting the arguments.</summary>
+    /// <summary>
+    /// Calls a public method on the active component of a type (or the one named by index or object
+    /// name in brackets), converting the arguments.
+    /// </summary>
     void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         if (dot <= 0)
             throw new ArgumentException("call takes <Type>.<Method>");
-        var type = FindType(target.Substring(0, dot));
-        if (!typeof(Component).IsAssignableFrom(type))
-            throw new ArgumentException(type.Name + " is not a component");
+        var comp = Target(target.Substring(0, dot));
+        var type = comp.GetType();
         string name = target.Substring(dot + 1);
         var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == name && Fits(m, args.Length)).ToList();
@@ -136,7 +138,7 @@ public class Commands
             object[] values;
             try { values = Convert(m.GetParameters(), args); }
             catch (Exception e) { last = e; continue; }
-            var result = m.Invoke(Active(type), values);
+            var result = m.Invoke(comp, values);
             if (result is Task task)
                 task.ContinueWith(t => _out.WriteLine($"error: {type.Name}.{name}: {t.Exception.GetBaseException().Message}"),
                     TaskContinuationOptions.OnlyOnFaulted);
@@ -175,13 +177,31 @@ public class Commands
         return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>A game type by full name, else by simple name (the one outside a namespace first).</summary>
+    /// <summary>A game type by full name, else by simple name (the one outside a namespace first); null if none.</summary>
     static Type FindType(string name)
     {
         var types = new[] { typeof(GameManager).Assembly, typeof(GameObject).Assembly }.SelectMany(a => a.GetTypes());
         return types.FirstOrDefault(t => t.FullName == name)
-            ?? types.Where(t => t.Name == name).OrderBy(t => t.Namespace != null).FirstOrDefault()
-            ?? throw new ArgumentException("no type " + name);
+            ?? types.Where(t => t.Name == name).OrderBy(t => t.Namespace != null).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// "Type" is the active component of that type; "Type[n]" the n-th (from 0) in the scene, and
+    /// "Type[name]" the one on the object of that name or path, hidden ones included.
+    /// </summary>
+    static Component Target(string target)
+    {
+        int open = target.IndexOf('[');
+        string typeName = open > 0 && target.EndsWith("]") ? target.Substring(0, open) : target;
+        var type = FindType(typeName) ?? throw new ArgumentException("no type " + typeName);
+        if (!typeof(Component).IsAssignableFrom(type))
+            throw new ArgumentException(type.Name + " is not a component");
+        if (typeName == target)
+            return Active(type);
+        string which = target.Substring(open + 1, target.Length - open - 2);
+        var all = InScene(type).ToList();
+        return (int.TryParse(which, out int n) ? all.ElementAtOrDefault(n) : all.FirstOrDefault(c => Named(c, which)))
+            ?? throw new ArgumentException($"no {target} in the scene ({all.Count} of {type.Name})");
     }
 
     /// <summary>
@@ -193,8 +213,14 @@ public class Commands
         var all = Live(type).ToList();
         return all.FirstOrDefault(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled))
             ?? all.FirstOrDefault()
-            ?? UnityEngine.Object.FindObjectsOfType(type, true).OfType<Component>().FirstOrDefault(c => !Path(c.transform).StartsWith("Prefabs/"))
+            ?? InScene(type).FirstOrDefault()
             ?? throw new ArgumentException("no " + type.Name + " in the scene");
+    }
+
+    /// <summary>The components of that type in the scene, hidden ones too, prefabs aside, in the order they were made.</summary>
+    static IEnumerable<Component> InScene(Type type)
+    {
+        return UnityEngine.Object.FindObjectsOfType(type, true).OfType<Component>().Where(c => !Path(c.transform).StartsWith("Prefabs/"));
     }
 
     static IEnumerable<Component> Live(Type type)
@@ -202,12 +228,24 @@ public class Commands
         return UnityEngine.Object.FindObjectsOfType(type).OfType<Component>();
     }
 
-    /// <summary>Prints the texts on screen and the open panels, or the fields of one component.</summary>
-    void Show(string typeName)
+    /// <summary>
+    /// Prints the texts on screen and the open panels, the fields of one component, or whether the
+    /// objects of that name (or ending in that path) are active.
+    /// </summary>
+    void Show(string what)
     {
-        if (typeName != null)
+        if (what != null && FindType(what.Split('[')[0]) == null)
         {
-            var comp = Active(FindType(typeName));
+            var objects = InScene(typeof(Transform)).Where(t => Named(t, what)).ToList();
+            if (objects.Count == 0)
+                throw new ArgumentException("no type or object " + what);
+            foreach (var t in objects)
+                _out.WriteLine($"  {Path(t.transform)}: {State(t.gameObject)}");
+            return;
+        }
+        if (what != null)
+        {
+            var comp = Target(what);
             for (var t = comp.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!typeof(Delegate).IsAssignableFrom(f.FieldType))
@@ -232,6 +270,17 @@ public class Commands
         return true;
     }
 
+    /// <summary>Whether the object has that name, or its path ends in that path (e.g. OptionPanelUI/sliderBGM).</summary>
+    static bool Named(Component c, string name)
+    {
+        return ("/" + Path(c.transform)).EndsWith("/" + name);
+    }
+
+    static string State(GameObject go)
+    {
+        return !go.activeInHierarchy ? "inactive" : OnScreen(go.transform) ? "active" : "active, off screen";
+    }
+
     static string Path(Transform t)
     {
         var names = new List<string>();
@@ -245,6 +294,8 @@ public class Commands
         switch (value)
         {
             case null: return "null";
+            case GameObject go: return go ? $"GameObject \"{go.name}\" ({State(go)})" : "null (destroyed)";
+            case Component c: return c ? $"{c.GetType().Name} \"{c.name}\" ({State(c.gameObject)})" : "null (destroyed)";
             case UnityEngine.Object o: return o ? $"{o.GetType().Name} \"{o.name}\"" : "null (destroyed)";
             case string s: return "\"" + s + "\"";
             case System.Collections.IEnumerable list:

@@ -28,8 +28,7 @@ public static class RunScene
         {
             SceneKit.Set(tutorial, "playerObj", group);
             // The pages are held hidden; the view shows one at a time.
-            foreach (var page in new[] { "tutorial1", "tutorial2", "tutorial3" })
-                ((GameObject)SceneKit.Get(tutorial, page)).SetActive(false);
+            SceneKit.Hide(tutorial, "tutorial1", "tutorial2", "tutorial3");
         }
 
         var rig = kit.Go("CameraRig", null, typeof(CameraFollow));
@@ -215,7 +214,6 @@ public static class RunScene
 
         var cross = BaseMovingObstacle.DirectionMoving.CROSS;
         var same = BaseMovingObstacle.DirectionMoving.SAMEPLAYER;
-        var human = new Vector3(0.8f, 2, 0.8f);
         var bike = new Vector3(0.8f, 1.6f, 2);
         var prefabs = new ObstacleGeneratorView.PrefabsData
         {

@@ -71,9 +71,7 @@ public static class Scenes
         var canvas = kit.Canvas;
 
         // The views come before their logic class where the logic calls its events in Awake.
-        // Saved hidden (moved up), as the panel hides itself.
-        var clock = kit.Go("LoadingClockPanel", canvas, typeof(LoadingClockPanelView), typeof(LoadingClockPanel));
-        ((RectTransform)clock.transform).anchoredPosition = Vector2.up * 10000;
+        kit.Go("LoadingClockPanel", canvas, typeof(LoadingClockPanelView), typeof(LoadingClockPanel));
         var alert = kit.Go("AlertPanel", canvas, typeof(AlertPanelUIView), typeof(AlertPanelUI)).GetComponent<AlertPanelUIView>();
         kit.Fill(alert);
 
@@ -93,20 +91,21 @@ public static class Scenes
             SceneKit.Set(view, "_colorStaminaActive", new Color(1, 0.8f, 0, 1));
             SceneKit.Set(view, "_colorStaminaInactive", new Color(0.5f, 0.5f, 0.5f, 1));
         }
-        // A shop row's image is its button, as its IAPButton presses it.
+        // A shop row's image holds its button, which ShopInfoView turns off once the ads are removed.
         var shopRow = (ShopInfoView)SceneKit.Get(Panel<ShopUI, ShopUIView>(kit, canvas).GetComponent<ShopUIView>(), "shopPF");
         ((Image)SceneKit.Get(shopRow, "_img")).gameObject.AddComponent<Button>();
-        Panel<RankingUI, RankingUIView>(kit, canvas, panel =>
+        var ranking = Panel<RankingUI, RankingUIView>(kit, canvas, panel =>
         {
             foreach (var name in new[] { "_tableRankingBestScoreTopWorld", "_tableRankingBestScoreTopFriends", "_tableRankingTotalScoreTopWorld", "_tableRankingTotalScoreTopFriends" })
                 SceneKit.Set(panel.GetComponent<RankingUIView>(), name, kit.Table(name, panel, typeof(RankingInfoView)));
         });
+        // Each board opens on its world table; the view shows the others when switched to.
+        SceneKit.Hide(ranking.GetComponent<RankingUIView>(), "_tableRankingBestScoreTopFriends", "_tableRankingTotalScoreTopWorld", "_tableRankingTotalScoreTopFriends", "_objBtnLinkFacebook");
         Panel<PausePanelUI, PausePanelUIView>(kit, canvas);
         Panel<NotEnoughGoldPopup, NotEnoughGoldPopupView>(kit, canvas);
         var info = Panel<InformationPopup, InformationPopupView>(kit, canvas).GetComponent<InformationPopupView>();
         // The popup's pages start hidden; SetInfo shows the one asked for.
-        foreach (var page in new[] { "rTrfInfoBattery", "rTrfInfoRanking", "rTrfInfoDailyMission" })
-            ((RectTransform)SceneKit.Get(info, page)).gameObject.SetActive(false);
+        SceneKit.Hide(info, "rTrfInfoBattery", "rTrfInfoRanking", "rTrfInfoDailyMission");
         var compare = Panel<CompareRankingInGame, CompareRankingInGameView>(kit, canvas);
         SceneKit.Controller(compare.GetComponent<Animator>(), "active", "HighScoreIn", "HighScoreOut");
         Panel<OptionPanelUI, OptionPanelUIView>(kit, canvas);
@@ -118,11 +117,12 @@ public static class Scenes
         Panel<DailyMissionResultUIPanel, DailyMissionResultUIPanelView>(kit, canvas);
         var adPlay = Panel<DailyMissionAdUIPanel, DailyMissionAdUIPanelView>(kit, canvas);
         SceneKit.Set(adPlay.GetComponent<DailyMissionAdUIPanel>(), "_pricePayForPlay", 100d);
-        Panel<DailyMissionTopScore, DailyMissionTopScoreView>(kit, canvas, panel =>
+        var daily = Panel<DailyMissionTopScore, DailyMissionTopScoreView>(kit, canvas, panel =>
         {
             foreach (var name in new[] { "_tableRankingBestScoreTopWorld", "_tableRankingBestScoreTopFriends" })
                 SceneKit.Set(panel.GetComponent<DailyMissionTopScoreView>(), name, kit.Table(name, panel, typeof(DailyMissionRankInfoView)));
         });
+        SceneKit.Hide(daily.GetComponent<DailyMissionTopScoreView>(), "_tableRankingBestScoreTopFriends", "_objBtnLinkFacebook");
         Panel<Tutorial, TutorialView>(kit, canvas);
         Panel<ConnectFacebook, ConnectFacebookView>(kit, canvas);
         Panel<Footpath.Gameplay.ConnectionFail, Footpath.Gameplay.ConnectionFailView>(kit, canvas);

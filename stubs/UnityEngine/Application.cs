@@ -13,8 +13,26 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>Host: set to NotReachable to play without a connection.</summary>
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>
+        /// The device's network: NotReachable while the server that FOOTPATH_SERVER names takes no
+        /// connection. A value the host sets holds instead, until Reset.
+        /// </summary>
+        public static NetworkReachability internetReachability
+        {
+            get => reachability ?? (ServerTakesConnections() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
+            set => reachability = value;
+        }
+        static NetworkReachability? reachability;
+
+        static bool ServerTakesConnections()
+        {
+            string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+            if (string.IsNullOrEmpty(server)) return true;
+            var uri = new Uri(server);
+            using var client = new System.Net.Sockets.TcpClient();
+            try { return client.ConnectAsync(uri.Host, uri.Port).Wait(1000); }
+            catch (AggregateException) { return false; }
+        }
 
         /// <summary>The data folder: setting FOOTPATH_DATA, else "data" under the current directory.</summary>
         public static string persistentDataPath
@@ -36,7 +54,7 @@ namespace UnityEngine
         public static string lastOpenedURL { get; private set; }
         public static void OpenURL(string url) { lastOpenedURL = url; Console.WriteLine("[Application] OpenURL " + url); }
 
-        internal static void Reset() { internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; targetFrameRate = -1; lastOpenedURL = null; }
+        internal static void Reset() { reachability = null; targetFrameRate = -1; lastOpenedURL = null; }
     }
 
     public static class Screen

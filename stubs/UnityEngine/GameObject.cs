@@ -49,13 +49,28 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(transform is RectTransform)) UseTransform(new RectTransform());
                 return transform;
             }
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null) AddComponent(needed);
+            foreach (var needed in Required(type))
+                if (GetComponent(needed) == null) AddComponent(needed);
             var c = Attach(type);
             if (activeInHierarchy) PlayerLoop.Awaken(c);
             return c;
         }
+
+        /// <summary>
+        /// For the host, as a scene file holds an inactive object: the component comes in the order given,
+        /// and only then what it requires that is not there yet.
+        /// </summary>
+        public Component AddComponentAsSaved(Type type)
+        {
+            var c = GetComponent(type) ?? Attach(type);
+            foreach (var needed in Required(type))
+                if (GetComponent(needed) == null) AddComponentAsSaved(needed);
+            return c;
+        }
+
+        static IEnumerable<Type> Required(Type type) =>
+            type.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>()
+                .SelectMany(req => new[] { req.m_Type0, req.m_Type1, req.m_Type2 }).Where(t => t != null && !t.IsAbstract);
 
         internal Component Attach(Type type)
         {

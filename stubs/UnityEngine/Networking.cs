@@ -39,7 +39,7 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] bytes;
-        public string text { get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); } }
+        public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
         internal virtual void Receive(byte[] body) { bytes = body; }
     }
 
