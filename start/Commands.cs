@@ -260,7 +260,7 @@ public class Commands
     }
 
     /// <summary>Active, and not parked off screen (the panels move up by 10000 to hide).</summary>
-    static bool OnScreen(Transform t)
+    public static bool OnScreen(Transform t)
     {
         if (!t.gameObject.activeInHierarchy)
             return false;

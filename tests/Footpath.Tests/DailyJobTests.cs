@@ -64,14 +64,17 @@ public class DailyJobTests
         Assert.Equal(50, UserData.Instance.PlayerProfile.money);
     }
 
-    // J16: yesterday's rank 4 shows its tier's prize with the badge on; the claim adds it once,
-    // turns the badge off, and the daily panel opens instead of the reward next time.
-    [Fact]
-    public void J16_DailyRewardClaim()
+    // J16: yesterday's rank 4 (or 102, no prize) shows its tier's prize with the badge on; the
+    // claim adds it once, turns the badge off and closes the round, so the daily panel opens
+    // instead of the reward next time, also after a new launch.
+    [Theory]
+    [InlineData(3, 500)]
+    [InlineData(101, 0)]
+    public void J16_DailyRewardClaim(int above, int prize)
     {
         long yesterday = Today() - 86400;
         SaveInCloud(() => Local.GetProfile<DailyMissionProfile>().timeStamp = yesterday);
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < above; i++)
             GameHost.Server.Write($"Score/Daily/Best/{yesterday}/p{i}", 500 + i);
         GameHost.Server.Write($"Score/Daily/Best/{yesterday}/{Guest}", 300);
         GameHost.BootToMenu();
@@ -79,16 +82,19 @@ public class DailyJobTests
         Assert.True(badge.activeSelf);
 
         var result = Live<DailyMissionResultUIPanelView>();
-        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(result) && Text(result, "_rank") == "4");
-        Assert.Equal(("300m", $"{500:N0}"), (Text(result, "_score"), Text(result, "_price")));
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(result) && Text(result, "_rank") == $"{above + 1}");
+        Assert.Equal("300m", Text(result, "_score"));
         Do("call DailyMissionResultUIPanel.ClickClaimReward", () => !Shown(result));
-        Assert.Equal((500d, 0d, false), (UserData.Instance.PlayerProfile.money, UserData.Instance.DailyMissionProfile.timeStamp, badge.activeSelf));
-        Assert.True(GameHost.Until(() => (double?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/money") == 500, 5));
+        Assert.Equal(((double)prize, 0d, false), (UserData.Instance.PlayerProfile.money, UserData.Instance.DailyMissionProfile.timeStamp, badge.activeSelf));
+        Assert.True(GameHost.Until(() => (double?)GameHost.Server.Read($"Save/{Cloud.UserId}/DailyMissionProfile/timeStamp") == 0, 5));
+        Assert.Equal((double)prize, (double)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/money"));
 
         var daily = Live<DailyMissionUIPanelView>();
         Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily) && Text(daily, "_limitPlayText") == "3");
         Assert.False(Shown(result));
-        Assert.Equal(500, UserData.Instance.PlayerProfile.money);
+        GameHost.BootToMenu();
+        Assert.False(Field<Image>(Live<MainMenuView>(), "_iconNotiRewardDailyMission").gameObject.activeSelf);
+        Assert.Equal((double)prize, UserData.Instance.PlayerProfile.money);
     }
 
     // The prize tier by rank: 1st, 2nd, 3rd, 4-10, 11-100 from DailyMissionConfig, none past 100.
@@ -132,8 +138,9 @@ public class DailyJobTests
         Do("call DailyMissionRewardInfo.ClickCloseRewardInfo", () => !Shown(info));
     }
 
-    // J18: today's board lists the players ranked (a tie shares its rank) with my row; the
-    // friends board holds me; connect offers the Facebook popup; the board closes.
+    // J18: a guest's board of today lists the players ranked (a tie shares its rank; a Facebook
+    // player with a picture) with my own row; the friends board offers a guest the Facebook link;
+    // connect offers the Facebook popup; the board closes.
     [Fact]
     public void J18_DailyTopScore()
     {
@@ -142,7 +149,7 @@ public class DailyJobTests
         GameHost.Server.Write($"Score/Daily/Best/{today}/{Cloud.UserId}", 40);
         GameHost.Server.Write($"Score/Daily/Best/{today}/p1", 90);
         GameHost.Server.Write($"Score/Daily/Best/{today}/p2", 40);
-        GameHost.Server.Write("UserInfo/p1", new { uid = "u1", network = "Device", userName = "Zed" });
+        GameHost.Server.Write("UserInfo/p1", new { uid = "1002", network = "Facebook", userName = "Zed" });
         GameHost.Server.Write("UserInfo/p2", new { uid = "u2", network = "Device", userName = "Ty" });
         var top = Live<DailyMissionTopScoreView>();
         var world = Field<TableRankingView>(top, "_tableRankingBestScoreTopWorld");
@@ -150,11 +157,15 @@ public class DailyJobTests
         Do("call DailyMissionTopScore.ClickOpenRankingPanel", () => Shown(top) && world.dataList.Count == 3, 15);
         Assert.Equal(new[] { 1, 2, 2 }, world.dataList.Select(u => u.rank));
         Assert.Equal("Zed", Text(world.rankingInfoViewList[0], "_nameText"));
-        Assert.Equal($"{40:N0}m", Text(Field<RankingInfoView>(top, "_myRankingInfo"), "_scoreText"));
-        Assert.Equal(2, Live<DailyMissionTopScore>().MyUserInfo.rank);
+        string shown = GameHost.Run("show");
+        Assert.Contains($"DailyMissionTopScore/myRankingInfo/scoreText: {40:N0}m", shown);
+        Assert.Contains("DailyMissionTopScore/myRankingInfo/rankText: 2", shown);
+        Assert.DoesNotContain("RankingUI/", shown);
 
-        Do("call DailyMissionTopScore.ClickChangeTypeUser 0", () => friends.gameObject.activeSelf && !world.gameObject.activeSelf);
-        Assert.Equal(Cloud.UserId, friends.dataList.Single().cloudId);
+        var link = Field<GameObject>(top, "_objBtnLinkFacebook");
+        Assert.False(friends.gameObject.activeSelf || link.activeSelf);
+        Do("call DailyMissionTopScore.ClickChangeTypeUser 0", () => link.activeSelf && !world.gameObject.activeSelf);
+        Assert.False(friends.gameObject.activeSelf);
 
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
         var popup = Field<RectTransform>(Live<ConnectFacebookView>(), "_rTrfPopupFirstTimeLogin");

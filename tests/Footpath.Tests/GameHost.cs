@@ -84,20 +84,19 @@ public static class GameHost
     /// <summary>Game code that the test starts resumes in the frames, as it does in the start.</summary>
     static void Attach() => SynchronizationContext.SetSynchronizationContext(engine);
 
-    /// <summary>Loads "Title" and runs its first frame; offline, the title stops at the connection panel.</summary>
-    public static void LoadTitle(bool online = true)
+    /// <summary>Loads "Title" and runs its first frame.</summary>
+    public static void LoadTitle()
     {
         Attach();
-        if (!online)
-            Application.internetReachability = NetworkReachability.NotReachable;
         SceneManager.LoadScene("Title");
         Step(Frame);
     }
 
-    /// <summary>Title offline (services set up, singletons awake), then the guest login as TitleManager makes it.</summary>
+    /// <summary>Title offline (services set up, singletons awake, no login), then the guest login as TitleManager makes it.</summary>
     public static void LoginAsGuest()
     {
-        LoadTitle(online: false);
+        Application.internetReachability = NetworkReachability.NotReachable;
+        LoadTitle();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         NorriLix.Social.Init(new NorriLix.PrivateSocial());
         var login = NorriLix.Social.Login();
@@ -109,13 +108,7 @@ public static class GameHost
     public static void BootToMenu()
     {
         LoadTitle();
-        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Gameplay" && MainMenuReady()), "the main menu did not come up");
-    }
-
-    static bool MainMenuReady()
-    {
-        var menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
-        return menu != null && menu.Initialized;
+        Assert.True(Until(JobKit.InMenu), "the main menu did not come up");
     }
 
     /// <summary>Runs one typed command through the start's own Commands; returns what it printed.</summary>

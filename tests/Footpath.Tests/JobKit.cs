@@ -19,7 +19,6 @@ public static class JobKit
         QualitySettings.SetQualityLevel(5);
         ObstacleListManager.lowPolyMode = false;
         typeof(Optimizer).GetField("_decreaseQuality", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
     public static T Live<T>() where T : Object => Object.FindObjectOfType<T>();
@@ -28,16 +27,8 @@ public static class JobKit
 
     public static string Text(object view, string field) => Field<Text>(view, field).text;
 
-    /// <summary>Active and not parked 10000 up (how the panels hide).</summary>
-    public static bool Shown(Component c)
-    {
-        if (c == null || !c.gameObject.activeInHierarchy)
-            return false;
-        for (var t = c.transform; t != null; t = t.parent)
-            if (t is RectTransform r && r.anchoredPosition.y >= 5000)
-                return false;
-        return true;
-    }
+    /// <summary>Active and not parked 10000 up (how the panels hide), as the start's `show` sees it.</summary>
+    public static bool Shown(Component c) => c != null && Commands.OnScreen(c.transform);
 
     public static T Wait<T>(System.Threading.Tasks.Task<T> task)
     {

@@ -25,18 +25,31 @@ public class LoginJobTests
         Assert.Equal("Device", (string)GameHost.Server.Read($"UserInfo/{Cloud.UserId}/network"));
     }
 
-    // J2: offline the panel offers the guest choices; a failed Facebook login offers the Facebook
-    // ones; retry reloads the title, logout goes on as a guest.
+    // J2: with the server out of reach the device has no network: the panel offers the guest
+    // choices, and retry offers them again; a failed Facebook login offers the Facebook ones;
+    // retry reloads the title, logout goes on as a guest.
     [Fact]
     public void J02_ConnectionFailRetryAndLogout()
     {
-        GameHost.LoadTitle(online: false);
-        GameHost.Step(1);
-        var view = Live<ConnectionFailView>();
-        Assert.True(Shown(view));
-        Assert.Equal((true, false), (Field<GameObject>(view, "choiceForGuest").activeSelf, Field<GameObject>(view, "choiceForFB").activeSelf));
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+        ConnectionFailView view;
+        try
+        {
+            GameHost.LoadTitle();
+            GameHost.Step(1);
+            Assert.Contains("choiceForGuest: active", GameHost.Run("show ConnectionFail/choiceForGuest"));
+            Assert.Contains("choiceForFB: inactive", GameHost.Run("show ConnectionFail/choiceForFB"));
+            view = Live<ConnectionFailView>();
+            Do("call ConnectionFail.ClickRetry", () => Live<ConnectionFailView>() != view && Shown(Live<ConnectionFailView>()));
+            view = Live<ConnectionFailView>();
+            Assert.True(Field<GameObject>(view, "choiceForGuest").activeSelf);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
 
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         PlayerPrefs.SetString(UserData.KeyTypeLogin, "FB"); // no Facebook user: the login fails
         Do("call ConnectionFail.ClickRetry", () => Live<ConnectionFailView>() != view && !Field<GameObject>(Live<ConnectionFailView>(), "choiceForGuest").activeSelf);
         Assert.True(Shown(Live<ConnectionFailView>()));

@@ -38,13 +38,17 @@ public class MenuJobTests
         Do("call GameManager.BackToMenu", () => Live<MainMenuView>() != view && InMenu() && Text(Live<MainMenuView>(), "_bestDistanceText") == "88", 20);
     }
 
-    // J4: with no name yet the menu opens the choose-name panel; a free name is written and shown.
+    // J4: with no name yet the menu opens the choose-name panel; confirming with nothing typed is
+    // refused as too short (the clock closes); a free name is written and shown.
     [Fact]
     public void J04_ChooseNameOnFirstRun()
     {
         GameHost.BootToMenu();
         var choose = Live<ChooseName>();
         Assert.True(GameHost.Until(() => Shown(choose)), "the choose-name panel did not open");
+        Do("call ChooseName.ClickConfirmChooseName");
+        Assert.Contains("ChooseName/dialogText: " + I2.Loc.LocalizationManager.GetTranslation("nameIsShort"), GameHost.Run("show"));
+        Assert.False(Shown(LoadingClockPanel.Instance));
         Do("call ChooseName.OnEndEditName Rover");
         Do("call ChooseName.ClickConfirmChooseName", () => !Shown(choose));
         Assert.Equal("Rover", (string)GameHost.Server.Read($"UserInfo/{Me}/userName"));
@@ -64,7 +68,7 @@ public class MenuJobTests
         Assert.Equal("Sprinter", Text(menu, "_nameText"));
 
         Do("call MainMenu.ClickEditUserInfo", () => Shown(edit));
-        Object.FindObjectsOfType<AvatarSelectInfoView>().Single(a => a.AvatarID == "P4").OnClickSelect();
+        Do("call AvatarSelectInfoView[3].OnClickSelect");
         Assert.True(GameHost.Until(() => (string)GameHost.Server.Read($"UserInfo/{Me}/profileImg") == "P4", 5));
         Assert.Equal("Avatar_4", Field<Image>(menu, "_profileImg").sprite.name);
         Do("call EditUserInfoPanelUI.ClickClosePanel", () => !Shown(edit));
@@ -92,7 +96,8 @@ public class MenuJobTests
     static CharacterSelectInfoView Card(string id) => Object.FindObjectsOfType<CharacterSelectInfoView>().Single(c => c.IDCharacter == id);
 
     // J7: a card not owned and too dear opens the not-enough-gold popup; with the gold it is
-    // bought (price taken), then selected, saved and shown as the menu's character.
+    // bought (price taken), then selected, saved and shown as the menu's character; each card is
+    // pressed as the start names it (the second card).
     [Fact]
     public void J07_CharacterSelectAndBuy()
     {
@@ -103,16 +108,15 @@ public class MenuJobTests
         var tida = Card("2");
         Assert.Equal(500, tida.Price);
 
-        tida.ClickButton();
-        Assert.True(GameHost.Until(() => Shown(popup), 5));
+        Do("call CharacterSelectInfoView[1].ClickButton", () => Shown(popup), 5);
         Assert.False(tida.IsOwned);
         Assert.Equal(0, profile.money);
         Do("call NotEnoughGoldPopup.ClickClosePanel", () => !Shown(popup));
 
         UserData.Instance.AddMoney(600);
-        tida.ClickButton();
+        Do("call CharacterSelectInfoView[1].ClickButton");
         Assert.Equal((true, false, 100d), (tida.IsOwned, Field<GameObject>(tida, "_buyObjUsed").activeSelf, profile.money));
-        tida.ClickButton();
+        Do("call CharacterSelectInfoView[1].ClickButton");
         Assert.Equal(("2", true, false), (profile.characterIDCurrent, tida.IsUsing, Card("1").IsUsing));
         Assert.True(GameHost.Until(() => (string)GameHost.Server.Read($"Save/{Me}/PlayerProfile/characterIDCurrent") == "2", 5));
         Assert.Equal(2, GameHost.Server.Read($"Save/{Me}/CharacterProfile/characters").Count());
@@ -162,7 +166,7 @@ public class MenuJobTests
     }
 
     // J21: the volumes set in the options and in the pause panel apply, are kept in PlayerPrefs
-    // and come back on the sliders.
+    // and come back on the sliders, also on the options' after a new launch.
     [Fact]
     public void J21_MusicAndSoundVolume()
     {
@@ -176,6 +180,11 @@ public class MenuJobTests
         var pause = (PausePanelUIView)Object.FindObjectsOfType(typeof(PausePanelUIView), true).Single();
         Do("call MainUIManager.ClickPauseGame", () => Shown(pause));
         Assert.Equal((0.55f, 0.1f), (Field<Slider>(pause, "_bgmSlider").value, Field<Slider>(pause, "_sfxSlider").value), new FloatPair());
+        Do("call PausePanelUI.ClickClosePanel", () => Time.timeScale == 1);
+
+        GameHost.BootToMenu();
+        var options = Live<OptionPanelUIView>();
+        Assert.Equal((0.55f, 0.1f), (Field<Slider>(options, "_sliderBGM").value, Field<Slider>(options, "_sliderSFX").value), new FloatPair());
     }
 
     class FloatPair : IEqualityComparer<(float, float)>
@@ -262,13 +271,15 @@ public class MenuJobTests
         Assert.True(!box.enabled && !before.activeSelf || Field<GameObject>(tile, "_currentTileActive") != before && !before.activeSelf);
     }
 
-    // J31: the loading clock counts its opens, the music follows the screen, the optimizer lowers
-    // the quality on slow frames, the camera follows the runner and a shake comes back.
+    // J31: the scenes load without an exception and the loading clock hides itself, then counts
+    // its opens; the music follows the screen, the optimizer lowers the quality on slow frames,
+    // the camera follows the runner (the shake on a hit: J11).
     [Fact]
     public void J31_BackgroundServices()
     {
-        GameHost.BootToMenu();
+        Assert.DoesNotContain(Logged(GameHost.BootToMenu), l => l.Contains("Exception"));
         var clock = LoadingClockPanel.Instance;
+        Assert.False(Shown(clock));
         clock.Open();
         clock.Open();
         clock.Close();
@@ -292,12 +303,5 @@ public class MenuJobTests
         float gap = Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70));
         GameHost.Step(1);
         Assert.True(Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70)) < gap / 2);
-
-        var origin = cam.localPosition;
-        GameHost.Run("call CameraShaker.Shake");
-        GameHost.Step(GameHost.Frame);
-        Assert.NotEqual(origin, cam.localPosition);
-        GameHost.Step(0.5f);
-        Assert.Equal(origin, cam.localPosition);
     }
 }

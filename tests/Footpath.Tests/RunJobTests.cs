@@ -18,8 +18,9 @@ public class RunJobTests
     public RunJobTests() => JobKit.Reset();
 
     // J11, death path: a tap changes lane, a held touch walks, a coin adds money, a bicycle that
-    // dodged a pole into the runner's lane moves on and kills it; the offer is refused for want of
-    // gold; the result and the server hold the distance; play again starts a quick game.
+    // dodged a pole into the runner's lane moves on and kills it, shaking the camera (J31); the
+    // offer is refused for want of gold; the result and the server hold the distance; play again
+    // starts a quick game.
     [Fact]
     public void J11_QuickGameDeathResultAndPlayAgain()
     {
@@ -37,7 +38,10 @@ public class RunJobTests
 
         Place(ObstacleType.ELECTRICPOLE, 0, 30);
         Game.obstacleGenerator.WillGenObstacleCross(Cross.BICYCLE, 0, false);
+        var cam = Camera.main.transform;
+        var origin = cam.localPosition;
         Assert.True(StepUntil(() => !Game.isPlaying, 15), "the bicycle did not come back on its way");
+        Assert.NotEqual(origin, cam.localPosition);
         Assert.Equal(1, Live<Bicycle>().currentLane);
         var offer = Live<ContinuePanelUI>();
         Assert.True(GameHost.Until(() => Shown(offer), 10), "no continue offer");
@@ -47,6 +51,7 @@ public class RunJobTests
 
         int distance = (int)Game.player.distance;
         GameHost.Step(1.5f);
+        Assert.Equal(origin, cam.localPosition);
         Assert.Equal(($"{Game.player.distance:N0} m", "1", $"{money + 10:N0}"),
             (Text(Game.resultView, "currentDistance"), Text(Game.resultView, "rankCurrentDistance"), Text(Game.resultView, "money")));
         int month = Wait(RankingService.GetDayOneTimestamp());
@@ -58,7 +63,8 @@ public class RunJobTests
 
     // J11, time-out path: pause holds the clock, a time item gives seconds back, the clock runs
     // out with its alert, an ad buys a continue with a full clock; a motorcycle then ends the run
-    // straight to the result (the offer is used); the result leads to the character menu.
+    // straight to the result (the offer is used), the game's distance counted once in the total;
+    // the result leads to the character menu.
     [Fact]
     public void J11_QuickGameTimeOutContinueAndCharacterMenu()
     {
@@ -78,6 +84,7 @@ public class RunJobTests
         Assert.True(clock.value > before + 3f / 30, "the time item gave no time"); // 5 s, less the 1.6 s walk
 
         Assert.True(StepUntil(() => !Game.isPlaying, 30), "the clock did not run out");
+        Assert.True(Game.player.distance >= 1);
         Assert.True(GameHost.Until(() => Live<AlertPanelUIInfoView>() is var alert && alert && Text(alert, "_descriptionText") == "Time out!", 5), "no time-out alert");
         var offer = Live<ContinuePanelUI>();
         Assert.True(GameHost.Until(() => Shown(offer), 10), "no continue offer");
@@ -90,6 +97,7 @@ public class RunJobTests
         Assert.True(clock.value > 0);
         Assert.True(GameHost.Until(() => Shown(Game.resultView), 10), "no result");
         Assert.False(Shown(offer));
+        Assert.Equal((int)Game.player.distance, Score($"Monthly/Total/{Wait(RankingService.GetDayOneTimestamp())}"));
 
         Do("call GameManager.GoToCharacter", () => InMenu() && Shown(Live<CharacterSelect>()), 20);
     }

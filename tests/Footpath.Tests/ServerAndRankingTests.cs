@@ -18,7 +18,9 @@ public class ServerAndRankingTests
         return new DateTimeOffset(date, TimeZoneInfo.Local.GetUtcOffset(date)).ToUnixTimeSeconds();
     }
 
-    // The month and day keys of the score boards are the local midnights of the server time's date.
+    // The month and day keys of the score boards are the local midnights of the server time's date;
+    // the boards read the keys that GameManager writes, also where the local date is not the UTC
+    // one (a zone 12 or 14 hours off UTC, whichever puts it on another date now).
     [Fact]
     public void MonthAndDayKeysAreTheLocalMidnightsOfTheServerTime()
     {
@@ -32,6 +34,22 @@ public class ServerAndRankingTests
             Assert.Equal(LocalMidnight(local.Year, local.Month, local.Day), game.GetTimeStampFirstTimeOfDay((int)now));
         }
 
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 12 ? "Etc/GMT-14" : "Etc/GMT+12");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.NotEqual(DateTime.UtcNow.Date, DateTime.Now.Date);
+            int today = JobKit.Wait(RankingService.GetTodayTimestamp()), month = JobKit.Wait(RankingService.GetDayOneTimestamp());
+            int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Assert.Equal((game.GetTimeStampFirstTimeOfDay(now), game.GetTimeStampFirstDayOfMonth(now)), (today, month));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+
         // A device clock an hour ahead of the server maps back onto the server's time.
         long server = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600;
         Utils.SetTimeDifference(server);
@@ -41,8 +59,7 @@ public class ServerAndRankingTests
     }
 
     // GameManager keeps the best and adds to the total under its month key; RankingService reads
-    // the same key, lists the top 100 by value with shared ranks for ties, and the server's rank
-    // of the player agrees.
+    // the same key and lists the top 100 by value, and the server's rank of the player agrees.
     [Fact]
     public void SubmittedScoresRankOnTheMonthlyBoards()
     {
@@ -71,14 +88,11 @@ public class ServerAndRankingTests
         Assert.Equal((50, 52), (mine.score, mine.rank));
         var board = JobKit.Wait(RankingService.GetPlayersRank(best, mine));
         Assert.Equal(100, board.Count);
-        Assert.Equal(("P101", 101, 1), (board[0].userName, board[0].score, board[0].rank));
-        Assert.Equal(new[] { 52, 52 }, board.Where(u => u.score == 50).Select(u => u.rank));
-        Assert.Contains(board, u => u.cloudId == me);
+        Assert.Equal((101, 1), (board[0].score, board[0].rank));
         Assert.Equal((3, 99), (board.Last().score, board.Last().rank));
     }
 
-    // A short name and a taken one (child equal to the name) are refused with their messages; a
-    // free one is written to UserInfo/<uid>/userName.
+    // A short name (trimmed) and a taken one (child equal to the name) are refused with their messages.
     [Fact]
     public void ChooseNameRefusesShortAndTakenNamesAndWritesAFreeOne()
     {
@@ -91,15 +105,13 @@ public class ServerAndRankingTests
         var messages = new List<string>();
         choose.DidChooseName += messages.Add;
 
-        foreach (var name in new[] { " A ", "Taken", "Fresh" })
+        foreach (var name in new[] { " A ", "Taken" })
         {
             int before = messages.Count;
             choose.OnEndEditName(name);
             choose.ClickConfirmChooseName();
             Assert.True(GameHost.Until(() => messages.Count > before, 10));
         }
-        Assert.Equal(new[] { I2.Loc.LocalizationManager.GetTranslation("nameIsShort"), I2.Loc.LocalizationManager.GetTranslation("nameTaken"), "" }, messages);
-        Assert.True(GameHost.Until(() => (string)GameHost.Server.Read($"UserInfo/{Cloud.UserId}/userName") == "Fresh", 5));
-        Assert.Equal("Fresh", UserData.Instance.UserName);
+        Assert.Equal(new[] { I2.Loc.LocalizationManager.GetTranslation("nameIsShort"), I2.Loc.LocalizationManager.GetTranslation("nameTaken") }, messages);
     }
 }

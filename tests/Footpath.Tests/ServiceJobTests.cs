@@ -23,12 +23,12 @@ public class ServiceJobTests
         var logs = Logged(() => items.ForEach(m => m.Invoke(null, null)));
         Assert.Contains("Material created", logs);
         Assert.Contains("Prefab created", logs);
-        Assert.True(EditorGUICustomControls.ToggleGroup(true, "Stores", new GUIStyle()));
+        Assert.Contains("[Stores] SKU list window opened", logs);
     }
 
-    // J33: a gift sent through Social reaches the server, is fetched and accepted; posts and
-    // invites answer (cancelled by the sign-in stand-in); notifications, platform, analytics and the
-    // Facebook example menus return.
+    // J33: a gift sent through Social reaches the server, is fetched and accepted; a score post
+    // and an invite carry their texts from SocialConfig (the score post falls back to the default
+    // link); notifications, analytics and the Facebook example menus return.
     [Fact]
     public void J33_ServicesNotReachedByAScreen()
     {
@@ -45,8 +45,6 @@ public class ServiceJobTests
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
         Social.Init(new FacebookSocial());
         Assert.True(Wait(Social.Login()));
-        Assert.False(Wait(Social.Invite()));
-        Assert.False(Wait(Social.PostScore(120)));
 
         var menus = new List<Facebook.Unity.Example.MenuBase>();
         var logs = Logged(() =>
@@ -58,6 +56,8 @@ public class ServiceJobTests
                 menus.Last().Press(button);
             }
             GameHost.Step(0.1f);
+            Wait(Social.Invite());
+            Wait(Social.PostScore(120));
             Notification.SetNotification("Come back", 3600);
             Notification.DeleteNotifications();
             new FacebookAnalytic().LogEvent("run_end", new Dictionary<string, string> { ["distance"] = "120" });
@@ -67,6 +67,7 @@ public class ServiceJobTests
         Assert.Contains(logs, l => l.StartsWith("[Facebook] app event run_end"));
         Assert.Contains(logs, l => l.StartsWith("[Facebook] app event " + Facebook.Unity.AppEventName.UnlockedAchievement));
         Assert.All(menus.Skip(1), m => Assert.NotNull(m.LastResponse));
-        Assert.True(Platform.isMobile() && !Platform.isDesktop());
+        Assert.Contains("[Facebook] app request cancelled: " + Local.GetConfig<SocialConfig>().inviteMessage, logs);
+        Assert.Contains("[Facebook] feed share cancelled: I ran 120 m on the footpath. Can you beat it? https://example.com/footpath", logs);
     }
 }

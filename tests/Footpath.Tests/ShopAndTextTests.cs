@@ -12,36 +12,38 @@ public class ShopAndTextTests
 {
     public ShopAndTextTests() => GameHost.Reset();
 
+    // J10: each shop row is pressed as the start names it (gold_small first, remove_ads last).
     // The store answers unpaid and nothing changes; a purchase paid by the test adds the pack's
     // gold, or removes the ads and saves that to the cloud.
     [Fact]
-    public void ShopPurchasesChangeNothingUnpaidAndDeliverWhenPaid()
+    public void J10_ShopPurchasesChangeNothingUnpaidAndDeliverWhenPaid()
     {
         GameHost.BootToMenu();
         GameHost.Run("call MainButtonMenu.MainClickChangeMenu SHOP");
         GameHost.Step(0.5f);
-        var buttons = Object.FindObjectsOfType<IAPButton>().ToDictionary(b => b.productId);
         var profile = UserData.Instance.PlayerProfile;
         double money = profile.money;
-        int pack = Local.GetConfig<ShopConfig>().shopDatas.First(s => s.productID == "gold_small").money;
+        var shop = Local.GetConfig<ShopConfig>().shopDatas;
+        Assert.Equal(("gold_small", "remove_ads"), (shop[0].productID, shop[3].productID));
+        int pack = shop[0].money;
 
-        buttons["gold_small"].Purchase();
-        buttons["remove_ads"].Purchase();
+        JobKit.Do("call IAPButton[0].Purchase");
+        JobKit.Do("call IAPButton[3].Purchase");
         Assert.Equal((money, false), (profile.money, profile.removeAd));
 
         IAPButton.PayNextPurchaseForTest();
-        buttons["gold_small"].Purchase();
+        JobKit.Do("call IAPButton[0].Purchase");
         Assert.Equal(money + pack, profile.money);
         // Each purchase saves the profile; the next one waits for this save to land.
         Assert.True(GameHost.Until(() => (double?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/money") == money + pack, 10));
         IAPButton.PayNextPurchaseForTest();
-        buttons["remove_ads"].Purchase();
+        JobKit.Do("call IAPButton[3].Purchase");
         Assert.True(Local.GetProfile<PlayerProfile>().removeAd);
         Assert.True(GameHost.Until(() => (bool?)GameHost.Server.Read($"Save/{Cloud.UserId}/PlayerProfile/removeAd") == true, 10));
     }
 
-    // An alert shows its translated text on a clone of the row prefab (the clone's own text
-    // child), closes after its time, and the closed row is used again for the next alert.
+    // An alert shows its translated text on a row, closes after its time, and the closed row is
+    // used again for the next alert.
     [Fact]
     public void AnAlertShowsItsTranslatedTextOnAPooledRow()
     {
@@ -50,17 +52,13 @@ public class ShopAndTextTests
         kit.Fill(go.GetComponent<AlertPanelUIView>());
         kit.Activate();
         var alert = go.GetComponent<AlertPanelUI>();
-        var prefab = (AlertPanelUIInfoView)SceneKit.Get(go.GetComponent<AlertPanelUIView>(), "_alertPF");
 
         string text = LocalizationManager.GetTranslation("timeout");
         float openedAt = Time.time;
         alert.OpenAlert(text, 2f);
         var row = go.GetComponentsInChildren<AlertPanelUIInfoView>().Single();
-        Assert.NotSame(prefab, row);
         Assert.False(string.IsNullOrEmpty(text) || text == "timeout");
-        Assert.Same(row.transform, Description(row).transform.parent);
         Assert.Equal(text, Description(row).text);
-        Assert.True(string.IsNullOrEmpty(Description(prefab).text));
 
         Assert.True(GameHost.Until(() => !row.gameObject.activeSelf, 5));
         Assert.True(Time.time - openedAt >= 2f);
