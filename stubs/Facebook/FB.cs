@@ -53,20 +53,19 @@ namespace Facebook.Unity
             user = null;
         }
 
-        /// <summary>Answers "/me?fields=..." and "&lt;id&gt;/picture?...redirect=false" for the logged-in user.</summary>
+        /// <summary>Answers "/me?fields=..." for the logged-in user and "&lt;id&gt;/picture?...redirect=false" (the server's picture at the asked size) for anyone.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            if (!IsLoggedIn)
-            {
-                Answer(callback, Result.Failure("not logged in"));
-                return;
-            }
             var parts = query.TrimStart('/').Split('?', 2);
             var path = parts[0];
             var parameters = (parts.Length > 1 ? parts[1] : string.Empty).Split('&')
                 .Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? Uri.UnescapeDataString(p[1]) : string.Empty);
 
-            if (path == "me")
+            if ((path == "me" || path == "me/picture") && !IsLoggedIn)
+            {
+                Answer(callback, Result.Failure("not logged in"));
+            }
+            else if (path == "me")
             {
                 var fields = parameters.TryGetValue("fields", out var f) ? f : "id,name";
                 Answer(callback, Result.Success(Me(fields).ToString(Formatting.None)));
@@ -75,7 +74,8 @@ namespace Facebook.Unity
             {
                 var id = path.Substring(0, path.Length - "/picture".Length);
                 id = id == "me" ? user.Id : id;
-                var url = UnityEngine.Networking.UnityWebRequest.Target("https://graph.facebook.com/picture/" + id);
+                var size = "?width=" + parameters.GetValueOrDefault("width", "50") + "&height=" + parameters.GetValueOrDefault("height", "50");
+                var url = UnityEngine.Networking.UnityWebRequest.Target("https://graph.facebook.com/picture/" + id + size);
                 var data = new JObject { ["data"] = new JObject { ["url"] = url, ["is_silhouette"] = false } };
                 Answer(callback, Result.Success(data.ToString(Formatting.None)));
             }

@@ -1,4 +1,4 @@
-// Stands in for the game's servers on 127.0.0.1: the Realtime Database REST API, the time and rank functions and the profile picture host.
+// Stands in for the game's servers on 127.0.0.1: the Realtime Database REST API, the time and rank functions and the profile picture host (blank pictures of the asked width and height).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -111,7 +111,7 @@ namespace Stubs.Server
                 {
                     type = "image/png";
                     text = null;
-                    body = BlankPng(320, 320);
+                    body = BlankPng(int.Parse(request.QueryString["width"]), int.Parse(request.QueryString["height"]));
                 }
                 else
                 {
