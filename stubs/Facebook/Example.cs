@@ -52,25 +52,10 @@ namespace Facebook.Unity.Example
             return label == pressed;
         }
 
+        /// <summary>Keeps the last result (its error, else its raw text) and prints it.</summary>
         protected void HandleResult(IResult result)
         {
-            if (result == null)
-            {
-                LastResponse = "Null Response";
-            }
-            else if (!string.IsNullOrEmpty(result.Error))
-            {
-                LastResponse = "Error Response:\n" + result.Error;
-            }
-            else if (result.Cancelled)
-            {
-                LastResponse = "Cancelled Response:\n" + result.RawResult;
-            }
-            else
-            {
-                LastResponse = "Success Response:\n" + result.RawResult;
-            }
-            Status = LastResponse;
+            LastResponse = result?.Error ?? result?.RawResult ?? "no result";
             LogView.AddLog(LastResponse);
         }
     }

@@ -16,11 +16,9 @@ namespace Stubs.Server
 {
     public class GameServer
     {
-        const string PushChars = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ_abcdefghijklmnopqrstuvwxyz";
         readonly object gate = new object();
-        readonly Random random = new Random();
-        readonly int[] pushTail = new int[12];
-        long lastPushMs = -1;
+        long lastKeyMs;
+        int keysInMs;
         DataTree tree;
         HttpListener listener;
 
@@ -198,19 +196,13 @@ namespace Stubs.Server
                 .Distinct(JToken.EqualityComparer).Count();
         }
 
-        /// <summary>20 characters: the time in ms, then 12 random ones that count up within one ms, so ids sort by time.</summary>
+        /// <summary>A new key for a POST: the time in ms (never going back) and a count within that ms, both zero-padded, so keys are unique and sort by time.</summary>
         string PushId()
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            if (now != lastPushMs)
-                for (int i = 0; i < pushTail.Length; i++) pushTail[i] = random.Next(64);
-            else
-                for (int i = pushTail.Length - 1; i >= 0 && (pushTail[i] = (pushTail[i] + 1) % 64) == 0; i--) { }
-            lastPushMs = now;
-            var id = new StringBuilder();
-            for (int i = 7; i >= 0; i--) id.Append(PushChars[(int)(now >> (6 * i)) & 63]);
-            foreach (int c in pushTail) id.Append(PushChars[c]);
-            return id.ToString();
+            long now = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), lastKeyMs);
+            keysInMs = now == lastKeyMs ? keysInMs + 1 : 0;
+            lastKeyMs = now;
+            return $"{now:D13}-{keysInMs:D4}";
         }
 
         /// <summary>A white RGB image of the given size.</summary>

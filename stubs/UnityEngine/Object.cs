@@ -32,7 +32,7 @@ namespace UnityEngine
 
         static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
         {
-            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!original) throw new ArgumentException("nothing to copy: the original is null or destroyed");
             GameObject go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {
@@ -50,7 +50,7 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (!obj) return;
-            if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); return; }
+            if (obj is Transform) { Debug.LogError(obj.name + ": a transform goes only with its game object"); return; }
             PlayerLoop.QueueDestroy(obj);
         }
 

@@ -206,7 +206,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
+                Debug.LogError($"{owner.name} is not active: its coroutine does not start");
                 return null;
             }
             var co = new Coroutine { owner = owner, routine = routine };
