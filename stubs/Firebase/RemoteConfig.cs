@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Firebase.RemoteConfig
 {
-    public enum LastFetchStatus { Success, Failure, Pending }
+    public enum LastFetchStatus { Success, Pending }
 
     public class ConfigInfo
     {

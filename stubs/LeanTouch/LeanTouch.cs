@@ -55,15 +55,15 @@ namespace Lean.Touch
             for (int i = 0; i < Input.touchCount; i++)
             {
                 var touch = Input.GetTouch(i);
-                var finger = fingers.Find(f => f.Index == touch.fingerId);
+                var finger = fingers.Find(f => f.Index == i);
                 if (finger == null)
                 {
-                    finger = new LeanFinger { Index = touch.fingerId, StartScreenPosition = touch.position, LastScreenPosition = touch.position };
+                    finger = new LeanFinger { Index = i, StartScreenPosition = touch.position, LastScreenPosition = touch.position };
                     fingers.Add(finger);
                     down.Add(finger);
                 }
                 finger.ScreenPosition = touch.position;
-                finger.Set = touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
+                finger.Set = touch.phase != TouchPhase.Ended;
                 seen.Add(finger);
             }
             // A touch that vanished without ending is lifted where it was last seen.

@@ -29,16 +29,6 @@ namespace UnityEngine.Purchasing
             payNextPurchase = true;
         }
 
-        private void Start()
-        {
-            // A press of the button beside it buys, as the button wired by the package would.
-            var button = GetComponent<UI.Button>();
-            if (button != null)
-            {
-                button.onClick.AddListener(Purchase);
-            }
-        }
-
         public void Purchase()
         {
             var product = new Product(productId);

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -31,16 +30,13 @@ namespace Stubs.Server
             tree = new DataTree(saveFile != null && File.Exists(saveFile) ? JObject.Parse(File.ReadAllText(saveFile)) : null);
         }
 
-        /// <summary>Listens on 127.0.0.1 at port (0: a free one) and returns the base address.</summary>
-        public string Start(int port = 0)
+        /// <summary>Listens on 127.0.0.1 at a free port and returns the base address.</summary>
+        public string Start()
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
             string baseAddress = $"http://127.0.0.1:{port}";
             listener = new HttpListener();
             listener.Prefixes.Add(baseAddress + "/");
@@ -50,13 +46,6 @@ namespace Stubs.Server
         }
 
         public void Stop() => listener?.Close();
-
-        /// <summary>Serves at port until the process ends, printing the base address.</summary>
-        public static void Run(int port, string saveFile = null)
-        {
-            Console.WriteLine("server listening at " + new GameServer(saveFile).Start(port));
-            Thread.Sleep(Timeout.Infinite);
-        }
 
         /// <summary>The value at a database path as the REST API answers it (null when missing).</summary>
         public JToken Read(string path)

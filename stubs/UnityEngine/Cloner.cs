@@ -34,7 +34,7 @@ namespace UnityEngine
             Transform t = go.transform;
             t.localPosition = o.localPosition; t.localRotation = o.localRotation; t.localScale = o.localScale;
             if (o is RectTransform ro && t is RectTransform rt)
-            { rt.sizeDelta = ro.sizeDelta; rt.anchorMin = ro.anchorMin; rt.anchorMax = ro.anchorMax; rt.pivot = ro.pivot; }
+                rt.sizeDelta = ro.sizeDelta;
             map[original] = go;
             map[o] = t;
             foreach (var c in original.components.Where(c => !(c is Transform) && !c.destroyed))

@@ -17,11 +17,6 @@ namespace UnityEngine.Events
         protected List<TAction> Snapshot() { return new List<TAction>(listeners); }
     }
 
-    public class UnityEvent : UnityEventBase<UnityAction>
-    {
-        public void Invoke() { foreach (var l in Snapshot()) l(); }
-    }
-
     public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
     {
         public void Invoke(T0 arg0) { foreach (var l in Snapshot()) l(arg0); }

@@ -91,7 +91,6 @@ namespace UnityEngine.Networking
         public string method { get; set; } = "GET";
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
@@ -154,12 +153,12 @@ namespace UnityEngine.Networking
                 }
                 using HttpResponseMessage response = await client.SendAsync(request);
                 byte[] body = await response.Content.ReadAsByteArrayAsync();
-                responseCode = (long)response.StatusCode;
+                int status = (int)response.StatusCode;
                 downloadHandler?.Receive(body);
-                if (responseCode >= 400)
+                if (status >= 400)
                 {
                     isHttpError = true;
-                    error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    error = "HTTP/1.1 " + status + " " + response.ReasonPhrase;
                 }
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is UriFormatException || e is InvalidOperationException)

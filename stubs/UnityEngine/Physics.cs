@@ -11,13 +11,11 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
@@ -102,7 +100,7 @@ namespace UnityEngine
             {
                 float? d = Enter(ray, c.bounds);
                 if (d.HasValue && d.Value <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = d.Value, point = ray.GetPoint(d.Value) });
+                    hits.Add(new RaycastHit { collider = c, distance = d.Value });
             }
             return hits.ToArray();
         }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI) and EventSystems: components as plain data, nothing is drawn.
-using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -42,19 +41,13 @@ namespace UnityEngine.UI
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
-    /// <summary>A value set is clamped to min..max.</summary>
+    /// <summary>A value set is clamped to 0..1.</summary>
     public class Slider : Selectable
     {
-        public float minValue = 0f;
-        public float maxValue = 1f;
         [SerializeField] float m_Value;
-        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class InputField : Selectable
