@@ -25,9 +25,10 @@ namespace Facebook.MiniJSON
             }
         }
 
-        private static object Plain(JToken token)
+        /// <summary>The same shapes for a parsed token (also the database snapshots' values); null stays null.</summary>
+        internal static object Plain(JToken token)
         {
-            switch (token.Type)
+            switch (token?.Type ?? JTokenType.Null)
             {
                 case JTokenType.Object:
                     return ((JObject)token).Properties().ToDictionary(p => p.Name, p => Plain(p.Value));

@@ -90,7 +90,7 @@ namespace Firebase.Database
         public bool Exists => data != null;
 
         /// <summary>Objects as Dictionary&lt;string, object&gt;, lists as List&lt;object&gt;, whole numbers as long, others as double, bool or string; null when missing.</summary>
-        public object Value => Plain(data);
+        public object Value => Facebook.MiniJSON.Json.Plain(data);
 
         public DataSnapshot Child(string pathString)
         {
@@ -101,14 +101,5 @@ namespace Firebase.Database
                     : node is JArray list && int.TryParse(key, out int i) && i >= 0 && i < list.Count ? list[i] : null;
             return new DataSnapshot(node);
         }
-
-        static object Plain(JToken token) => token switch
-        {
-            null => null,
-            JObject obj => obj.Properties().ToDictionary(p => p.Name, p => Plain(p.Value)),
-            JArray list => list.Select(Plain).ToList(),
-            JValue value => value.Value,
-            _ => null
-        };
     }
 }

@@ -50,16 +50,8 @@ namespace UnityEngine
 
         // The game's fields follow Unity's rule (public or [SerializeField]); the engine stand-ins' own state is copied whole
         // (values, references, lists and serializable values; other objects are left as their constructor made them).
-        static IEnumerable<FieldInfo> Fields(Type type)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
-            {
-                bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (engine || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized))
-                        yield return f;
-            }
-        }
+        static IEnumerable<FieldInfo> Fields(Type type) =>
+            SerializedFields.All(type).Where(f => f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true || SerializedFields.IsSerialized(f));
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {

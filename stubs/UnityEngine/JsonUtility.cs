@@ -11,14 +11,8 @@ namespace UnityEngine
     {
         sealed class UnityFieldsResolver : DefaultContractResolver
         {
-            protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
-            {
-                var fields = new System.Collections.Generic.List<MemberInfo>();
-                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
-                    fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly));
-                return fields;
-            }
+            protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType) =>
+                SerializedFields.Of(objectType).ToList<MemberInfo>();
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);
