@@ -13,7 +13,7 @@ namespace NorriLix
             /// </summary>
             public static string GetDeviceHash()
             {
-                var bytes = SHA256.HashData(Encoding.UTF8.GetBytes(global::System.Environment.MachineName + "/" + global::System.Environment.UserName));
+                var bytes = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(global::System.Environment.MachineName + "/" + global::System.Environment.UserName));
                 return string.Concat(bytes.Take(16).Select(b => b.ToString("x2")));
             }
         }
