@@ -1,4 +1,4 @@
-// Stands in for the game's servers on 127.0.0.1: the Realtime Database REST API, the time and rank functions and the profile picture host.
+// Stands in for the game's servers on 127.0.0.1: the Realtime Database REST API, the time and rank functions and the profile picture host (blank pictures of the asked width and height).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -16,11 +15,9 @@ namespace Stubs.Server
 {
     public class GameServer
     {
-        const string PushChars = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ_abcdefghijklmnopqrstuvwxyz";
         readonly object gate = new object();
-        readonly Random random = new Random();
-        readonly int[] pushTail = new int[12];
-        long lastPushMs = -1;
+        long lastKeyMs;
+        int keysInMs;
         DataTree tree;
         HttpListener listener;
 
@@ -33,16 +30,13 @@ namespace Stubs.Server
             tree = new DataTree(saveFile != null && File.Exists(saveFile) ? JObject.Parse(File.ReadAllText(saveFile)) : null);
         }
 
-        /// <summary>Listens on 127.0.0.1 at port (0: a free one) and returns the base address.</summary>
-        public string Start(int port = 0)
+        /// <summary>Listens on 127.0.0.1 at a free port and returns the base address.</summary>
+        public string Start()
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
             string baseAddress = $"http://127.0.0.1:{port}";
             listener = new HttpListener();
             listener.Prefixes.Add(baseAddress + "/");
@@ -52,13 +46,6 @@ namespace Stubs.Server
         }
 
         public void Stop() => listener?.Close();
-
-        /// <summary>Serves at port until the process ends, printing the base address.</summary>
-        public static void Run(int port, string saveFile = null)
-        {
-            Console.WriteLine("server listening at " + new GameServer(saveFile).Start(port));
-            Thread.Sleep(Timeout.Infinite);
-        }
 
         /// <summary>The value at a database path as the REST API answers it (null when missing).</summary>
         public JToken Read(string path)
@@ -111,7 +98,7 @@ namespace Stubs.Server
                 {
                     type = "image/png";
                     text = null;
-                    body = BlankPng(320, 320);
+                    body = BlankPng(int.Parse(request.QueryString["width"]), int.Parse(request.QueryString["height"]));
                 }
                 else
                 {
@@ -198,19 +185,13 @@ namespace Stubs.Server
                 .Distinct(JToken.EqualityComparer).Count();
         }
 
-        /// <summary>20 characters: the time in ms, then 12 random ones that count up within one ms, so ids sort by time.</summary>
+        /// <summary>A new key for a POST: the time in ms (never going back) and a count within that ms, both zero-padded, so keys are unique and sort by time.</summary>
         string PushId()
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            if (now != lastPushMs)
-                for (int i = 0; i < pushTail.Length; i++) pushTail[i] = random.Next(64);
-            else
-                for (int i = pushTail.Length - 1; i >= 0 && (pushTail[i] = (pushTail[i] + 1) % 64) == 0; i--) { }
-            lastPushMs = now;
-            var id = new StringBuilder();
-            for (int i = 7; i >= 0; i--) id.Append(PushChars[(int)(now >> (6 * i)) & 63]);
-            foreach (int c in pushTail) id.Append(PushChars[c]);
-            return id.ToString();
+            long now = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), lastKeyMs);
+            keysInMs = now == lastKeyMs ? keysInMs + 1 : 0;
+            lastKeyMs = now;
+            return $"{now:D13}-{keysInMs:D4}";
         }
 
         /// <summary>A white RGB image of the given size.</summary>
