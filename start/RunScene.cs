@@ -392,8 +392,7 @@ public static class RunScene
         marker.SetActive(false);
         SceneKit.Set(stamina, "_staminaCloneTemp", marker.GetComponent<Image>());
         SceneKit.Set(stamina, "_gridStamina", kit.Go("Grid", stamina.transform, typeof(HorizontalLayoutGroup)).transform);
-        SceneKit.Set(stamina, "_colorStaminaActive", new Color(1, 0.8f, 0, 1));
-        SceneKit.Set(stamina, "_colorStaminaInactive", new Color(0.5f, 0.5f, 0.5f, 1));
+        SceneKit.StaminaColors(stamina);
         kit.Fill(result);
         Parked(result.gameObject);
         return result;

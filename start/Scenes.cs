@@ -85,12 +85,8 @@ public static class Scenes
             kit.Fill(snap);
             SceneKit.Set(panel.GetComponent<CharacterSelectView>(), "_snapItemView", snap);
         });
-        // The stamina pips: full ones yellow, spent ones grey, as on the run's canvas.
         foreach (Component view in new Component[] { menuView, kit.Find<CharacterSelectView>() })
-        {
-            SceneKit.Set(view, "_colorStaminaActive", new Color(1, 0.8f, 0, 1));
-            SceneKit.Set(view, "_colorStaminaInactive", new Color(0.5f, 0.5f, 0.5f, 1));
-        }
+            SceneKit.StaminaColors(view);
         // A shop row's image holds its button, which ShopInfoView turns off once the ads are removed.
         var shopRow = (ShopInfoView)SceneKit.Get(Panel<ShopUI, ShopUIView>(kit, canvas).GetComponent<ShopUIView>(), "shopPF");
         ((Image)SceneKit.Get(shopRow, "_img")).gameObject.AddComponent<Button>();
