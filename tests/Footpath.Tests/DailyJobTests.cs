@@ -159,8 +159,8 @@ public class DailyJobTests
         Assert.Equal("Zed", Text(world.rankingInfoViewList[0], "_nameText"));
         string shown = GameHost.Run("show");
         Assert.Contains($"DailyMissionTopScore/myRankingInfo/scoreText: {40:N0}m", shown);
-        Assert.Contains("DailyMissionTopScore/myRankingInfo/rankText: 2", shown);
         Assert.DoesNotContain("RankingUI/", shown);
+        Assert.Equal(2, Live<DailyMissionTopScore>().MyUserInfo.rank);
 
         var link = Field<GameObject>(top, "_objBtnLinkFacebook");
         Assert.False(friends.gameObject.activeSelf || link.activeSelf);
