@@ -94,7 +94,7 @@ public class ServerAndRankingTests
 
     // A short name (trimmed) and a taken one (child equal to the name) are refused with their messages.
     [Fact]
-    public void ChooseNameRefusesShortAndTakenNamesAndWritesAFreeOne()
+    public void ChooseNameRefusesShortAndTakenNames()
     {
         GameHost.LoginAsGuest();
         GameHost.Server.Write("UserInfo/someone", new { uid = "x", network = "Device", userName = "Taken" });
