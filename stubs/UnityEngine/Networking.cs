@@ -80,7 +80,7 @@ namespace UnityEngine.Networking
     /// With the FOOTPATH_SERVER setting (a base address like http://127.0.0.1:5123) every request goes
     /// to that scheme, host and port, keeping its path and query.
     /// </summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         internal static readonly HttpClient client = new HttpClient();
 
@@ -114,6 +114,9 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        /// <summary>Lets go of the handlers: what was received is no longer read through this request.</summary>
+        public void Dispose() { downloadHandler = null; uploadHandler = null; }
 
         [Obsolete("Use SendWebRequest")]
         public AsyncOperation Send() { return SendWebRequest(); }
