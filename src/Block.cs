@@ -241,8 +241,9 @@ public class Block : MonoBehaviour
             else
             {
                 // While a bus stop sign is pending, the next row is forced into column 2, where
-                // RandomColumnThree places the sign; otherwise the wait holds at -4.
-                if (GameManager.Instance.obstacleListManager.genCntSpecialColumnOne == 0)
+                // RandomColumnThree places the sign, and forced again after a time row that took
+                // its place; otherwise the wait holds at -4.
+                if (GameManager.Instance.obstacleListManager.genCntSpecialColumnOne <= 0)
                 {
                     GameManager.Instance.obstacleListManager.genCntSpecialColumnOne = -1;
                     GameManager.Instance.obstacleListManager.randomObstacle = 2;

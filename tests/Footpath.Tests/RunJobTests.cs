@@ -218,6 +218,20 @@ public class RunJobTests
         Assert.True(phone.gameObject.activeSelf);
     }
 
+    // A bus stop's sign whose forced row falls on a block's time row comes on the next row, so
+    // the later rows get obstacles and coins again.
+    [Fact]
+    public void BusStopSignAfterTheTimeRow()
+    {
+        StartRun(1);
+        var lists = Game.obstacleListManager;
+        lists.needGenBusStopSign = true;
+        lists.genCntSpecialColumnOne = 20; // as a bus stop on row 15 leaves it: the sign's row is row 20, the time row
+        UnityEngine.Object.Instantiate(Field<Block>(Game.blockGenerator, "_blockPrefab")).Init(true, -1, true);
+        GameHost.Step(2);
+        Assert.False(lists.needGenBusStopSign, "the bus stop sign never came");
+    }
+
     static GameManager Game => GameManager.Instance;
     static PlayerView View => Game.player.GetComponent<PlayerView>();
     static MainUIView Ui => Live<MainUIView>();
