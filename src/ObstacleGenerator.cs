@@ -34,6 +34,10 @@ public class ObstacleGenerator : MonoBehaviour
     /// </summary>
     private bool _needGenHumanSameDirect;
     /// <summary>
+    /// The running loop that generates humans to go same direct
+    /// </summary>
+    private Coroutine _generateHumanSameDirectCoroutine;
+    /// <summary>
     /// The opportunity for generating car to go same direct
     /// </summary>
     private bool _needGenCar;
@@ -345,11 +349,13 @@ public class ObstacleGenerator : MonoBehaviour
     /// </summary>
     public void GenerateHumanSameDirection()
     {
-        // Setting the flag before starting keeps the first loop check true. If
-        // StopGenerateHumanSameDirection and then this are called within one interval, the old
-        // coroutine also sees true again and keeps running.
+        // Setting the flag before starting keeps the first loop check true. A loop that
+        // StopGenerateHumanSameDirection has asked to end is stopped here, so it cannot see the
+        // flag true again and keep running beside the new one.
+        if (!_needGenHumanSameDirect && _generateHumanSameDirectCoroutine != null)
+            StopCoroutine(_generateHumanSameDirectCoroutine);
         _needGenHumanSameDirect = true;
-        StartCoroutine(StartGenerateHumanSameDirection());
+        _generateHumanSameDirectCoroutine = StartCoroutine(StartGenerateHumanSameDirection());
     }
 
     /// <summary>

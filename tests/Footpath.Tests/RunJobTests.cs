@@ -232,6 +232,23 @@ public class RunJobTests
         Assert.False(lists.needGenBusStopSign, "the bus stop sign never came");
     }
 
+    // Same-direction walkers: generation stopped and started again within a wait runs as one loop.
+    [Fact]
+    public void SameDirectionGenerationRestartedRunsOnce()
+    {
+        StartRun(1);
+        var gen = Game.obstacleGenerator;
+        SceneKit.Set(gen, "_maxTimeGenHumanSameDirect", 2f); // a walker every 2 s
+        int spawns = 0;
+        gen.WillGenHumanSameDirection += (type, lane, instantMove) => spawns++;
+        gen.GenerateHumanSameDirection();
+        GameHost.Step(1);
+        gen.StopGenerateHumanSameDirection();
+        gen.GenerateHumanSameDirection();
+        GameHost.Step(2.5f);
+        Assert.Equal(1, spawns);
+    }
+
     static GameManager Game => GameManager.Instance;
     static PlayerView View => Game.player.GetComponent<PlayerView>();
     static MainUIView Ui => Live<MainUIView>();
