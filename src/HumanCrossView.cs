@@ -48,6 +48,7 @@ public class HumanCrossView : BaseMovingObstacle
 
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _loopConfuseCoroutine;
 
     private Material _material;
     private Shader _standardShader, _unlitShader;
@@ -110,13 +111,13 @@ public class HumanCrossView : BaseMovingObstacle
         gameObject.tag = "ObstacleMoving";
         if (_humanCross.instantMove)
         {
-            StartCoroutine(StartLoopConfuse());
+            _loopConfuseCoroutine = StartCoroutine(StartLoopConfuse());
         }
     }
 
     /// <summary>
     /// While instantMove holds, forces a lane change every 2 to 5 seconds by default, as if an
-    /// obstacle had been found, even on a clear road.
+    /// obstacle had been found, even on a clear road. Stop ends it; Move starts it again.
     /// </summary>
     private IEnumerator StartLoopConfuse()
     {
@@ -134,6 +135,10 @@ public class HumanCrossView : BaseMovingObstacle
     {
         _needMove = false;
         _canMove = false;
+        if (_loopConfuseCoroutine != null)
+        {
+            StopCoroutine(_loopConfuseCoroutine);
+        }
     }
 
     /// <summary>

@@ -39,6 +39,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     private Shader _unlitShader;
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _loopConfuseCoroutine;
 
     public HumanMoveSameDirection humanMoveSameDirection {
         get { return _humanMoveSameDirection; }
@@ -93,13 +94,13 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
         _animator.SetTrigger("reset");
 
         if (_humanMoveSameDirection.instantMove)
-            StartCoroutine(StartLoopConfuse());
+            _loopConfuseCoroutine = StartCoroutine(StartLoopConfuse());
     }
 
     /// <summary>
     /// While instantMove stays set, this forces a lane change every 2 to 5 seconds by default, even
     /// with nothing ahead. The flag is only rechecked after each wait, so clearing it can still let
-    /// one more change happen.
+    /// one more change happen. StopMove ends it; Move starts it again.
     /// </summary>
     private IEnumerator StartLoopConfuse() {
         while (_humanMoveSameDirection.instantMove) {
@@ -352,6 +353,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     private void StopMove() {
         _needMove = false;
         _canMove = false;
+        if (_loopConfuseCoroutine != null)
+            StopCoroutine(_loopConfuseCoroutine);
     }
 
     /// <summary>

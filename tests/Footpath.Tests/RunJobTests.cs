@@ -249,6 +249,25 @@ public class RunJobTests
         Assert.Equal(1, spawns);
     }
 
+    // Instant-move walkers, crossing and going the runner's way, stunned and walking again, then
+    // dead: no lane change is forced on the bodies.
+    [Fact]
+    public void DeadInstantMoveWalkersKeepTheirLane()
+    {
+        StartRun(1);
+        Game.obstacleGenerator.WillGenObstacleCross(Cross.HUMANINSTANTMOVE, 1, true);
+        Game.obstacleGenerator.WillGenHumanSameDirection(ObstacleGenerator.ObstacleSameDirection.HUMANINSTANTMOVE, 1, true);
+        var cross = Live<HumanCross>();
+        var same = Live<HumanMoveSameDirection>();
+        cross.Stun();
+        same.Stun();
+        GameHost.Step(3);
+        cross.Dead(DeadFrom.FRONT);
+        same.Dead(DeadFrom.FRONT);
+        int crossLane = cross.currentLane, sameLane = same.currentLane;
+        Assert.False(StepUntil(() => cross.currentLane != crossLane || same.currentLane != sameLane, 11), "a dead walker changed lane");
+    }
+
     static GameManager Game => GameManager.Instance;
     static PlayerView View => Game.player.GetComponent<PlayerView>();
     static MainUIView Ui => Live<MainUIView>();
