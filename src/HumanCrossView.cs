@@ -48,6 +48,7 @@ public class HumanCrossView : BaseMovingObstacle
 
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _deadCoroutine;
     private Coroutine _loopConfuseCoroutine;
 
     private Material _material;
@@ -142,14 +143,13 @@ public class HumanCrossView : BaseMovingObstacle
     }
 
     /// <summary>
-    /// StopCoroutine with a fresh PlayAnimDead call refers to a new enumerator, not the running
-    /// one.
+    /// Stops the running PlayAnimDead countdown, so it does not hand the walker back a second time.
     /// </summary>
     public void CheckCountingDestroyFromDead()
     {
         if (_countingDestroyFromDead)
         {
-            StopCoroutine(PlayAnimDead(_lastDeadFrom));
+            StopCoroutine(_deadCoroutine);
         }
     }
 
@@ -472,7 +472,7 @@ public class HumanCrossView : BaseMovingObstacle
 
     private void Dead(DeadFrom deadFrom)
     {
-        StartCoroutine(PlayAnimDead(deadFrom));
+        _deadCoroutine = StartCoroutine(PlayAnimDead(deadFrom));
     }
 
     /// <summary>

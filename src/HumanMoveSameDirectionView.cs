@@ -39,6 +39,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     private Shader _unlitShader;
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _deadCoroutine;
     private Coroutine _loopConfuseCoroutine;
 
     public HumanMoveSameDirection humanMoveSameDirection {
@@ -363,7 +364,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     /// </summary>
     public void CheckCountingDestroyFromDead() {
         if (_countingDestroyFromDead) {
-            StopCoroutine(PlayAnimDead(_lastDeadFrom));
+            StopCoroutine(_deadCoroutine);
         }
     }
 
@@ -449,7 +450,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     }
 
     private void Dead(DeadFrom deadFrom) {
-        StartCoroutine(PlayAnimDead(deadFrom));
+        _deadCoroutine = StartCoroutine(PlayAnimDead(deadFrom));
     }
 
     /// <summary>
