@@ -316,6 +316,7 @@ public class BicycleView : BaseMovingObstacle
     private IEnumerator PlayAnimDead(DeadFrom deadFrom)
     {
         _bicycle.StopMove();
+        CancelInvoke("MoveAgain");
         ShowDieAnimation(deadFrom);
         yield return new WaitForSeconds(.5f);
         _obstacleGenerator.DestroyObstacle(this);

@@ -261,6 +261,7 @@ public class MotorcycleView : BaseMovingObstacle {
     /// </summary>
     private IEnumerator PlayAnimDead(DeadFrom deadFrom) {
         _motorcycle.StopMove();
+        CancelInvoke("MoveAgain");
         ShowDieAnimation(deadFrom);
         yield return new WaitForSeconds(0.5f);
         _obstacleGenerator.DestroyObstacle(this);
