@@ -48,6 +48,8 @@ public class HumanCrossView : BaseMovingObstacle
 
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _deadCoroutine;
+    private Coroutine _loopConfuseCoroutine;
 
     private Material _material;
     private Shader _standardShader, _unlitShader;
@@ -110,13 +112,13 @@ public class HumanCrossView : BaseMovingObstacle
         gameObject.tag = "ObstacleMoving";
         if (_humanCross.instantMove)
         {
-            StartCoroutine(StartLoopConfuse());
+            _loopConfuseCoroutine = StartCoroutine(StartLoopConfuse());
         }
     }
 
     /// <summary>
     /// While instantMove holds, forces a lane change every 2 to 5 seconds by default, as if an
-    /// obstacle had been found, even on a clear road.
+    /// obstacle had been found, even on a clear road. Stop ends it; Move starts it again.
     /// </summary>
     private IEnumerator StartLoopConfuse()
     {
@@ -134,17 +136,20 @@ public class HumanCrossView : BaseMovingObstacle
     {
         _needMove = false;
         _canMove = false;
+        if (_loopConfuseCoroutine != null)
+        {
+            StopCoroutine(_loopConfuseCoroutine);
+        }
     }
 
     /// <summary>
-    /// StopCoroutine with a fresh PlayAnimDead call refers to a new enumerator, not the running
-    /// one.
+    /// Stops the running PlayAnimDead countdown, so it does not hand the walker back a second time.
     /// </summary>
     public void CheckCountingDestroyFromDead()
     {
         if (_countingDestroyFromDead)
         {
-            StopCoroutine(PlayAnimDead(_lastDeadFrom));
+            StopCoroutine(_deadCoroutine);
         }
     }
 
@@ -467,7 +472,7 @@ public class HumanCrossView : BaseMovingObstacle
 
     private void Dead(DeadFrom deadFrom)
     {
-        StartCoroutine(PlayAnimDead(deadFrom));
+        _deadCoroutine = StartCoroutine(PlayAnimDead(deadFrom));
     }
 
     /// <summary>

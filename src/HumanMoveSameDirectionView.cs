@@ -39,6 +39,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     private Shader _unlitShader;
     private bool _countingDestroyFromDead;
     private DeadFrom _lastDeadFrom;
+    private Coroutine _deadCoroutine;
+    private Coroutine _loopConfuseCoroutine;
 
     public HumanMoveSameDirection humanMoveSameDirection {
         get { return _humanMoveSameDirection; }
@@ -93,13 +95,13 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
         _animator.SetTrigger("reset");
 
         if (_humanMoveSameDirection.instantMove)
-            StartCoroutine(StartLoopConfuse());
+            _loopConfuseCoroutine = StartCoroutine(StartLoopConfuse());
     }
 
     /// <summary>
     /// While instantMove stays set, this forces a lane change every 2 to 5 seconds by default, even
     /// with nothing ahead. The flag is only rechecked after each wait, so clearing it can still let
-    /// one more change happen.
+    /// one more change happen. StopMove ends it; Move starts it again.
     /// </summary>
     private IEnumerator StartLoopConfuse() {
         while (_humanMoveSameDirection.instantMove) {
@@ -352,6 +354,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     private void StopMove() {
         _needMove = false;
         _canMove = false;
+        if (_loopConfuseCoroutine != null)
+            StopCoroutine(_loopConfuseCoroutine);
     }
 
     /// <summary>
@@ -360,7 +364,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     /// </summary>
     public void CheckCountingDestroyFromDead() {
         if (_countingDestroyFromDead) {
-            StopCoroutine(PlayAnimDead(_lastDeadFrom));
+            StopCoroutine(_deadCoroutine);
         }
     }
 
@@ -446,7 +450,7 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
     }
 
     private void Dead(DeadFrom deadFrom) {
-        StartCoroutine(PlayAnimDead(deadFrom));
+        _deadCoroutine = StartCoroutine(PlayAnimDead(deadFrom));
     }
 
     /// <summary>

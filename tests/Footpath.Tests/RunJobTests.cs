@@ -218,6 +218,56 @@ public class RunJobTests
         Assert.True(phone.gameObject.activeSelf);
     }
 
+    // A bus stop's sign whose forced row falls on a block's time row comes on the next row, so
+    // the later rows get obstacles and coins again.
+    [Fact]
+    public void BusStopSignAfterTheTimeRow()
+    {
+        StartRun(1);
+        var lists = Game.obstacleListManager;
+        lists.needGenBusStopSign = true;
+        lists.genCntSpecialColumnOne = 20; // as a bus stop on row 15 leaves it: the sign's row is row 20, the time row
+        UnityEngine.Object.Instantiate(Field<Block>(Game.blockGenerator, "_blockPrefab")).Init(true, -1, true);
+        GameHost.Step(2);
+        Assert.False(lists.needGenBusStopSign, "the bus stop sign never came");
+    }
+
+    // Same-direction walkers: generation stopped and started again within a wait runs as one loop.
+    [Fact]
+    public void SameDirectionGenerationRestartedRunsOnce()
+    {
+        StartRun(1);
+        var gen = Game.obstacleGenerator;
+        SceneKit.Set(gen, "_maxTimeGenHumanSameDirect", 2f); // a walker every 2 s
+        int spawns = 0;
+        gen.WillGenHumanSameDirection += (type, lane, instantMove) => spawns++;
+        gen.GenerateHumanSameDirection();
+        GameHost.Step(1);
+        gen.StopGenerateHumanSameDirection();
+        gen.GenerateHumanSameDirection();
+        GameHost.Step(2.5f);
+        Assert.Equal(1, spawns);
+    }
+
+    // Instant-move walkers, crossing and going the runner's way, stunned and walking again, then
+    // dead: no lane change is forced on the bodies.
+    [Fact]
+    public void DeadInstantMoveWalkersKeepTheirLane()
+    {
+        StartRun(1);
+        Game.obstacleGenerator.WillGenObstacleCross(Cross.HUMANINSTANTMOVE, 1, true);
+        Game.obstacleGenerator.WillGenHumanSameDirection(ObstacleGenerator.ObstacleSameDirection.HUMANINSTANTMOVE, 1, true);
+        var cross = Live<HumanCross>();
+        var same = Live<HumanMoveSameDirection>();
+        cross.Stun();
+        same.Stun();
+        GameHost.Step(3);
+        cross.Dead(DeadFrom.FRONT);
+        same.Dead(DeadFrom.FRONT);
+        int crossLane = cross.currentLane, sameLane = same.currentLane;
+        Assert.False(StepUntil(() => cross.currentLane != crossLane || same.currentLane != sameLane, 11), "a dead walker changed lane");
+    }
+
     static GameManager Game => GameManager.Instance;
     static PlayerView View => Game.player.GetComponent<PlayerView>();
     static MainUIView Ui => Live<MainUIView>();
