@@ -101,6 +101,7 @@ public class SoundManager : MonoBehaviour
 				{
 					AudioSource aud = new GameObject("SFX").AddComponent<AudioSource>();
 					aud.transform.SetParent(this.transform);
+					aud.volume = SFXVolume;
 					sfxSourceList.Add(aud);
 				}
 			}
@@ -189,8 +190,8 @@ public class SoundManager : MonoBehaviour
 			}
 			yield return null;
 		}
-		// The fade leaves the BGM volume at 0 and it is not restored here, so the new track plays
-		// silent until ChangeBGMVolume is called.
+		// The fade leaves the BGM volume at 0; the new track starts back at BGMVolume.
+		bgmSource.volume = BGMVolume;
 		ChangeBGM(type);
 		yield return null;
 	}

@@ -165,12 +165,15 @@ public class MenuJobTests
         Do("call NotEnoughGoldPopup.ClickRefill", () => Shown(Live<ShopUIView>()) && !Shown(popup) && !Shown(extra) && !Shown(daily));
     }
 
-    // J21: the volumes set in the options and in the pause panel apply, are kept in PlayerPrefs
-    // and come back on the sliders, also on the options' after a new launch.
+    // J21: the saved sound volume applies to the effect sources made at launch; the volumes set
+    // in the options and in the pause panel apply, are kept in PlayerPrefs and come back on the
+    // sliders, also on the options' after a new launch.
     [Fact]
     public void J21_MusicAndSoundVolume()
     {
+        PlayerPrefs.SetFloat(SoundManager.SFXVolumeKey, 0.3f);
         GameHost.BootToMenu();
+        Assert.All(SoundManager.Instance.sfxSourceList, sfx => Assert.Equal(0.3f, sfx.volume));
         Do("call OptionPanelUI.BGMOnValueChanged 0.55");
         Do("call MainUIManager.ClickPauseGame", () => Shown(Live<PausePanelUI>()));
         Do("call PausePanelUI.SFXOnValueChanged 0.1");
@@ -272,8 +275,9 @@ public class MenuJobTests
     }
 
     // J31: the scenes load without an exception and the loading clock hides itself, then counts
-    // its opens; the music follows the screen, the optimizer lowers the quality on slow frames,
-    // the camera follows the runner (the shake on a hit: J11).
+    // its opens; the music follows the screen, also through a fade, which ends on the new track at
+    // the set volume; the optimizer lowers the quality on slow frames, the camera follows the
+    // runner (the shake on a hit: J11).
     [Fact]
     public void J31_BackgroundServices()
     {
@@ -291,6 +295,9 @@ public class MenuJobTests
         Assert.Equal("title", music.clip.name);
         Do("call SoundManager.ChangeBGM GAMEPLAY");
         Assert.Equal(("gameplay", true), (music.clip.name, music.isPlaying));
+        Do("call SoundManager.ChangeAndFadeBGM TITLE");
+        GameHost.Step(1.5f);
+        Assert.Equal(("title", true, SoundManager.Instance.BGMVolume), (music.clip.name, music.isPlaying, music.volume));
 
         int quality = QualitySettings.GetQualityLevel();
         Do("call Optimizer.CheckQuaility");
