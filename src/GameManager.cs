@@ -289,7 +289,7 @@ public class GameManager : MonoBehaviour
         _currentCountSaveData++;
         if (_currentCountSaveData >= _countSaveData)
         {
-            Debug.Log("Save data score success");
+            Debug.Log("Save data score done");
             switch (gameMode)
             {
                 case Mode.QUICKPLAY:
@@ -372,10 +372,7 @@ public class GameManager : MonoBehaviour
     {
         StartCoroutine(SubmitScoreTotalMonthlyCoroutine(scoreTotal, (success) => 
         {
-            if(success)
-            {
-                CallbackSaveScore();
-            }
+            CallbackSaveScore();
             return;
         }));
     }
@@ -387,8 +384,14 @@ public class GameManager : MonoBehaviour
 
     private IEnumerator SubmitScoreTotalMonthlyCoroutine(int scoreTotal, UnityAction<bool> callBack)
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
+        using UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
         yield return www.SendWebRequest();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            callBack?.Invoke(false);
+            yield break;
+        }
         int now = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text)["timestamp"].ToObject<int>();
 
         int timeStampFirstDayOfMonth = GetTimeStampFirstDayOfMonth(now);
@@ -427,7 +430,19 @@ public class GameManager : MonoBehaviour
 
         var childUpdate = new Dictionary<string, object>();
         childUpdate[string.Format("Score/Monthly/Total/{0}/{1}", timeStampFirstDayOfMonth, Cloud.UserId)] = scoreTotal;
-        _databaseReference.UpdateChildrenAsync(childUpdate);
+        var updateTask = _databaseReference.UpdateChildrenAsync(childUpdate);
+
+        while (!updateTask.IsCompleted)
+        {
+            yield return null;
+        }
+
+        if (updateTask.IsFaulted)
+        {
+            Debug.LogError("Can't save data total score monthly");
+            callBack?.Invoke(false);
+            yield break;
+        }
 
         callBack?.Invoke(true);
     }
@@ -443,10 +458,7 @@ public class GameManager : MonoBehaviour
     {
         StartCoroutine(SubmitBestScoreCoroutine(scoreBest, Mode.QUICKPLAY, (success) =>
         {
-            if(success)
-            {
-                CallbackSaveScore();
-            }
+            CallbackSaveScore();
             return;
         }));
     }
@@ -455,10 +467,7 @@ public class GameManager : MonoBehaviour
     {
         StartCoroutine(SubmitBestScoreCoroutine(scoreBest, Mode.DAILY, (success) =>
         {
-            if (success)
-            {
-                CallbackSaveScore();
-            }
+            CallbackSaveScore();
             return;
         }));
     }
@@ -472,8 +481,14 @@ public class GameManager : MonoBehaviour
     {
         string pathMode = mode == Mode.QUICKPLAY ? "Monthly" : "Daily";
 
-        UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
+        using UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
         yield return www.Send();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            callBack?.Invoke(false);
+            yield break;
+        }
         int now = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text)["timestamp"].ToObject<int>();
 
         int timeStamp = mode == Mode.QUICKPLAY ? GetTimeStampFirstDayOfMonth(now) : GetTimeStampFirstTimeOfDay(now) ;
@@ -518,7 +533,19 @@ public class GameManager : MonoBehaviour
 
         var childUpdate = new Dictionary<string, object>();
         childUpdate[string.Format("Score/{0}/Best/{1}/{2}", pathMode, timeStamp, Cloud.UserId)] = scoreBest;
-        _databaseReference.UpdateChildrenAsync(childUpdate);
+        var updateTask = _databaseReference.UpdateChildrenAsync(childUpdate);
+
+        while (!updateTask.IsCompleted)
+        {
+            yield return null;
+        }
+
+        if (updateTask.IsFaulted)
+        {
+            Debug.LogError($"Can't save data best score {pathMode}");
+            callBack?.Invoke(false);
+            yield break;
+        }
 
         callBack?.Invoke(true);
     }
@@ -655,6 +682,12 @@ public class GameManager : MonoBehaviour
     private IEnumerator StartGameDailyMissionCoroutine()
     {
         yield return StartCoroutine(GetTimeStampFirstTimeOfDay());
+        // Without the server's day no play is spent and the run does not start.
+        if (timeStampFirstTimeOfDay == 0)
+        {
+            LoadingClockPanel.Instance.Close();
+            yield break;
+        }
         UserData.Instance.DecreaseLimitPlay(timeStampFirstTimeOfDay);
         mode = Mode.DAILY;
         playAgain = true;
@@ -663,8 +696,13 @@ public class GameManager : MonoBehaviour
 
     private IEnumerator GetTimeStampFirstTimeOfDay()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
+        using UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
         yield return www.Send();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            yield break;
+        }
         int now = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text)["timestamp"].ToObject<int>();
 
         timeStampFirstTimeOfDay = GameManager.Instance.GetTimeStampFirstTimeOfDay(now);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using NorriLix;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static JobKit;
@@ -143,6 +144,11 @@ public class RunJobTests
         int today = Wait(RankingService.GetTodayTimestamp());
         Assert.Equal(distance, Score($"Daily/Best/{today}"));
 
+        // Without the server's time the replay does not start: the loading clock closes and the
+        // play is kept.
+        Offline(() => Do("call GameManager.PlayDailyAgain", () => !Shown(LoadingClockPanel.Instance)));
+        Assert.Equal((1, "Gameplay"), (UserData.Instance.DailyMissionProfile.playLimit, SceneManager.GetActiveScene().name));
+
         NewRun("call GameManager.PlayDailyAgain");
         Assert.Equal((GameManager.Mode.DAILY, 0), (Game.gameMode, UserData.Instance.DailyMissionProfile.playLimit));
 
@@ -197,6 +203,21 @@ public class RunJobTests
         GameHost.Step(1);
         Tap("Left");
         Assert.Equal(0, View.CurrentTrackIndex);
+    }
+
+    // J11, offline at game over: the score saves fail and still end, so the result's data is
+    // loaded next.
+    [Fact]
+    public void J11_GameOverOfflineEndsTheSave()
+    {
+        StartRun(1);
+        var logs = Logged(() => Offline(() =>
+        {
+            Game.obstacleGenerator.WillGenObstacleCross(Cross.MOTORCYCLE, View.CurrentTrackIndex, false);
+            Assert.True(StepUntil(() => !Game.isPlaying, 10), "the motorcycle did not hit");
+            GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 3);
+        }));
+        Assert.Contains("Save data score done", logs);
     }
 
     // Moving obstacles that leave through the destroy area go back to their own pool: a
@@ -287,6 +308,15 @@ public class RunJobTests
         Assert.True(GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 10), "no continue offer");
         Do("call ContinuePanelUI.CloseToResult", () => Shown(result));
         return result;
+    }
+
+    /// <summary>Runs the action with the server out of reach, then brings it back.</summary>
+    static void Offline(Action action)
+    {
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+        try { action(); }
+        finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
     }
 
     static int Score(string board) => Convert.ToInt32(GameHost.Server.Read($"Score/{board}/{Cloud.UserId}"));
