@@ -65,6 +65,7 @@ public class InputController : MonoBehaviour
 
     private void FingerDown(LeanFinger finger)
     {
+        _firstSetPos = false;
         if(!finger.IsOverGui)
         {
             _cntTime = 0;
@@ -83,11 +84,10 @@ public class InputController : MonoBehaviour
                 _isPress = false;
             }
         }
-        if (GameManager.Instance.isPlaying)
+        if (GameManager.Instance.isPlaying && !_firstSetPos)
         {
-            // The drag start is sampled _delayCheckSwipe seconds late (0.02 s gives 20 ms). This
-            // runs again on every frame the finger is held, so FingerUp compares against a
-            // position from only a few frames earlier.
+            // The drag start is sampled _delayCheckSwipe seconds late (0.02 s gives 20 ms) when a
+            // touch begins, so FingerUp compares the release against where the drag began.
             await Task.Delay((int)(_delayCheckSwipe * 1000));
             _lastScreenPos = finger.LastScreenPosition;
 

@@ -229,7 +229,7 @@ public class Player : MonoBehaviour
 
         }
         // When the status timer runs out, slow or stun is cleared along with the stored damage
-        // data, so forward movement is allowed again.
+        // data, so forward movement is allowed again; a stop obstacle's data stays until it is left.
         if (_statusCnt > 0f)
         {
             _statusCnt -= Time.deltaTime;
@@ -237,7 +237,8 @@ public class Player : MonoBehaviour
             {
                 _statusCnt = 0f;
                 _dmgStatus = DamageData.Type.NONE;
-                _damageData = null;
+                if (_damageData != null && _damageData.type != DamageData.Type.STOP)
+                    _damageData = null;
 
                 if (OnBackToNormal != null)
                     OnBackToNormal();

@@ -404,12 +404,13 @@ public class PlayerView : MonoBehaviour
 
     private void MoveForward()
     {
-        // A forward step during a lane move snaps straight to the target track and ends the slide;
-        // the collider is not turned back on here.
+        // A forward step during a lane move snaps straight to the target track and ends the slide,
+        // turning the collider back on as the slide's end does.
         if (_playingChangeLaneAnim)
         {
             _playingChangeLaneAnim = false;
             _playerGroupTrf.transform.position = new Vector3(_trackList[_currentTrackIndex].position.x, _trackList[_currentTrackIndex].position.y, _playerGroupTrf.position.z);
+            _boxCollider.enabled = true;
         }
         // Walk animation speed is the square of the speed bonus: a bonus of 1.5 gives 2.25.
         _anim.SetFloat(WALKSPEED, (_player.speedBonus / 1) * (_player.speedBonus / 1));
@@ -582,7 +583,7 @@ public class PlayerView : MonoBehaviour
                 _anim.SetTrigger(FALLPIPE);
                 break;
             default:
-                // The animator stays disabled; ResetPlayer does not enable it again.
+                // The animator stays disabled until ResetPlayer enables it again.
                 _anim.enabled = false;
                 break;
 
@@ -604,6 +605,7 @@ public class PlayerView : MonoBehaviour
             transform.position = transform.position + (Vector3.forward * 1.5f);
         }
         _anim.transform.localPosition = new Vector3(_anim.transform.localPosition.x, _defaultPosY, _anim.transform.localPosition.z);
+        _anim.enabled = true;
         _anim.SetTrigger(RESET);
         _anim.transform.localScale = new Vector3(1,1,1);
         foreach (var material in _materialsList)

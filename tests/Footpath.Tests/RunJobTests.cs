@@ -205,6 +205,31 @@ public class RunJobTests
         Assert.Equal(0, View.CurrentTrackIndex);
     }
 
+    // J11, touches: a slow drag to the right steps one lane right when released; a forward step
+    // that cuts a lane change short leaves the runner picking up items.
+    [Fact]
+    public void J11_SlowDragAndForwardStepDuringLaneChange()
+    {
+        StartRun(1);
+        GameHost.Run("touch down 400 1200");
+        for (int x = 404; x <= 480; x += 4)
+        {
+            GameHost.Run($"touch move {x} 1200");
+            int frames = 0;
+            GameHost.Until(() => frames++ > 0); // one frame in real time, as a finger moves
+        }
+        GameHost.Run("touch up 480 1200");
+        GameHost.Step(0.2f);
+        Assert.Equal(2, View.CurrentTrackIndex);
+
+        double money = UserData.Instance.PlayerProfile.money;
+        Game.player.MoveLeft();
+        Game.player.MoveForward();
+        Place(ObstacleType.COIN, 1, 2.5f);
+        Walk(1.5f);
+        Assert.Equal((1, money + 10), (View.CurrentTrackIndex, UserData.Instance.PlayerProfile.money));
+    }
+
     // J11, offline at game over: the score saves fail and still end, so the result's data is
     // loaded next.
     [Fact]
@@ -218,6 +243,34 @@ public class RunJobTests
             GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 3);
         }));
         Assert.Contains("Save data score done", logs);
+    }
+
+    // J11, continue after a fall: a runner killed by an obstacle with no fall of its own walks
+    // again, its animator running.
+    [Fact]
+    public void J11_ContinueAfterAPlainFall()
+    {
+        StartRun(1);
+        var anim = Field<Animator>(View, "_anim");
+        Game.player.CheckTrigger(new DamageData { type = DamageData.Type.DIE }, ObstacleType.TRASH);
+        Assert.False(anim.enabled);
+        var offer = Live<ContinuePanelUI>();
+        Assert.True(GameHost.Until(() => Shown(offer), 10), "no continue offer");
+        Do("call ContinuePanelUI.ContinueWithAds", () => offer.used);
+        Do("call ContinuePanelUI.Continue", () => Game.isPlaying);
+        Assert.True(anim.enabled);
+    }
+
+    // A slow that runs out in front of a stop obstacle does not let the runner through it.
+    [Fact]
+    public void SlowEndingBeforeAStopObstacle()
+    {
+        StartRun(1);
+        Place(ObstacleType.PUDDLE, 1, 2.5f);
+        var pole = Place(ObstacleType.ELECTRICPOLE, 1, 5);
+        Walk(4);
+        Assert.True(Game.player.transform.position.z < pole.transform.position.z - 1, "the runner passed the pole");
+        Assert.Equal(1f, Game.player.speedBonus);
     }
 
     // Moving obstacles that leave through the destroy area go back to their own pool: a
