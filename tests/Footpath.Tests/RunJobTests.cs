@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using NorriLix;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static JobKit;
@@ -143,6 +144,11 @@ public class RunJobTests
         int today = Wait(RankingService.GetTodayTimestamp());
         Assert.Equal(distance, Score($"Daily/Best/{today}"));
 
+        // Without the server's time the replay does not start: the loading clock closes and the
+        // play is kept.
+        Offline(() => Do("call GameManager.PlayDailyAgain", () => !Shown(LoadingClockPanel.Instance)));
+        Assert.Equal((1, "Gameplay"), (UserData.Instance.DailyMissionProfile.playLimit, SceneManager.GetActiveScene().name));
+
         NewRun("call GameManager.PlayDailyAgain");
         Assert.Equal((GameManager.Mode.DAILY, 0), (Game.gameMode, UserData.Instance.DailyMissionProfile.playLimit));
 
@@ -197,6 +203,74 @@ public class RunJobTests
         GameHost.Step(1);
         Tap("Left");
         Assert.Equal(0, View.CurrentTrackIndex);
+    }
+
+    // J11, touches: a slow drag to the right steps one lane right when released; a forward step
+    // that cuts a lane change short leaves the runner picking up items.
+    [Fact]
+    public void J11_SlowDragAndForwardStepDuringLaneChange()
+    {
+        StartRun(1);
+        GameHost.Run("touch down 400 1200");
+        for (int x = 404; x <= 480; x += 4)
+        {
+            GameHost.Run($"touch move {x} 1200");
+            int frames = 0;
+            GameHost.Until(() => frames++ > 0); // one frame in real time, as a finger moves
+        }
+        GameHost.Run("touch up 480 1200");
+        GameHost.Step(0.2f);
+        Assert.Equal(2, View.CurrentTrackIndex);
+
+        double money = UserData.Instance.PlayerProfile.money;
+        Game.player.MoveLeft();
+        Game.player.MoveForward();
+        Place(ObstacleType.COIN, 1, 2.5f);
+        Walk(1.5f);
+        Assert.Equal((1, money + 10), (View.CurrentTrackIndex, UserData.Instance.PlayerProfile.money));
+    }
+
+    // J11, offline at game over: the score saves fail and still end, so the result's data is
+    // loaded next.
+    [Fact]
+    public void J11_GameOverOfflineEndsTheSave()
+    {
+        StartRun(1);
+        var logs = Logged(() => Offline(() =>
+        {
+            Game.obstacleGenerator.WillGenObstacleCross(Cross.MOTORCYCLE, View.CurrentTrackIndex, false);
+            Assert.True(StepUntil(() => !Game.isPlaying, 10), "the motorcycle did not hit");
+            GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 3);
+        }));
+        Assert.Contains("Save data score done", logs);
+    }
+
+    // J11, continue after a fall: a runner killed by an obstacle with no fall of its own walks
+    // again, its animator running.
+    [Fact]
+    public void J11_ContinueAfterAPlainFall()
+    {
+        StartRun(1);
+        var anim = Field<Animator>(View, "_anim");
+        Game.player.CheckTrigger(new DamageData { type = DamageData.Type.DIE }, ObstacleType.TRASH);
+        Assert.False(anim.enabled);
+        var offer = Live<ContinuePanelUI>();
+        Assert.True(GameHost.Until(() => Shown(offer), 10), "no continue offer");
+        Do("call ContinuePanelUI.ContinueWithAds", () => offer.used);
+        Do("call ContinuePanelUI.Continue", () => Game.isPlaying);
+        Assert.True(anim.enabled);
+    }
+
+    // A slow that runs out in front of a stop obstacle does not let the runner through it.
+    [Fact]
+    public void SlowEndingBeforeAStopObstacle()
+    {
+        StartRun(1);
+        Place(ObstacleType.PUDDLE, 1, 2.5f);
+        var pole = Place(ObstacleType.ELECTRICPOLE, 1, 5);
+        Walk(4);
+        Assert.True(Game.player.transform.position.z < pole.transform.position.z - 1, "the runner passed the pole");
+        Assert.Equal(1f, Game.player.speedBonus);
     }
 
     // Moving obstacles that leave through the destroy area go back to their own pool: a
@@ -337,6 +411,15 @@ public class RunJobTests
         Assert.True(GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 10), "no continue offer");
         Do("call ContinuePanelUI.CloseToResult", () => Shown(result));
         return result;
+    }
+
+    /// <summary>Runs the action with the server out of reach, then brings it back.</summary>
+    static void Offline(Action action)
+    {
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+        try { action(); }
+        finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
     }
 
     static int Score(string board) => Convert.ToInt32(GameHost.Server.Read($"Score/{board}/{Cloud.UserId}"));
