@@ -91,6 +91,12 @@ namespace NorriLix
             while (!request.isDone)
                 await Task.Delay(1000);
 
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
+
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
             Debug.Log("save profile response: " + response);
@@ -110,10 +116,16 @@ namespace NorriLix
             while (!request.isDone)
                 await Task.Delay(1000);
 
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
+
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
             if (response != null)
-                Local.ProfileKatsu.Objects.ForEach(p => p.Init(response[p.GetType().Name].ToString()));
+                Local.ProfileKatsu.Objects.ForEach(p => p.Init(response[p.GetType().Name]?.ToString()));
             else
                 Debug.Log("no profile found in the cloud");
 

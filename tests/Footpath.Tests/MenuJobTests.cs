@@ -17,8 +17,9 @@ public class MenuJobTests
 
     static void Menu(string menu, Func<bool> until) => Do("call MainButtonMenu.MainClickChangeMenu " + menu, until);
 
-    // J3: the title loads the saved profile, name, avatar and monthly scores onto the menu; back
-    // from a run the Loading scene reads the scores again.
+    // J3: the title loads the saved profile (a save without one profile type keeps that one's
+    // defaults), name, avatar and monthly scores onto the menu; back from a run the Loading scene
+    // reads the scores again. Out of reach, the cloud save and load report failure.
     [Fact]
     public void J03_LoadProfileAndUserData()
     {
@@ -26,6 +27,7 @@ public class MenuJobTests
         int month = Wait(RankingService.GetDayOneTimestamp());
         GameHost.Server.Write($"UserInfo/{me}", new { uid = me, network = "Device", userName = "Strider", profileImg = "P3" });
         SaveInCloud(() => Local.GetProfile<PlayerProfile>().money = 987);
+        GameHost.Server.Write($"Save/{me}/DailyMissionProfile", null);
         GameHost.Server.Write($"Score/Monthly/Best/{month}/{me}", 77);
         GameHost.Server.Write($"Score/Monthly/Total/{month}/{me}", 654);
         GameHost.BootToMenu();
@@ -36,6 +38,18 @@ public class MenuJobTests
 
         GameHost.Server.Write($"Score/Monthly/Best/{month}/{me}", 88);
         Do("call GameManager.BackToMenu", () => Live<MainMenuView>() != view && InMenu() && Text(Live<MainMenuView>(), "_bestDistanceText") == "88", 20);
+
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        try
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Assert.False(Wait(Cloud.SaveProfile()));
+            Assert.False(Wait(Cloud.LoadProfile()));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
     }
 
     // J4: with no name yet the menu opens the choose-name panel; confirming with nothing typed is
