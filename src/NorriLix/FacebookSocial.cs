@@ -78,35 +78,35 @@ namespace NorriLix
 
         public Task<bool> PostRecommend()
         {
-            this.Post("recommend", 0, result =>
+            var posted = this.Post("recommend", 0, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
         public Task<bool> PostScore(int score)
         {
-            this.Post("score", score, result =>
+            var posted = this.Post("score", score, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
         public Task<bool> PostAchievement(string id)
         {
-            this.Post(id, 0, result =>
+            var posted = this.Post(id, 0, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
-        private void Post(string id, int score, FacebookDelegate<IShareResult> callback)
+        private bool Post(string id, int score, FacebookDelegate<IShareResult> callback)
         {
             var item = this.GetShareObject(id);
             var defaultItem = this.GetShareObject("default");
@@ -114,7 +114,7 @@ namespace NorriLix
             // With no config entry for this id, nothing is shared.
             if (item == null)
             {
-                return;
+                return false;
             }
 
             // Empty or null fields fall back to the entry with id "default".
@@ -138,6 +138,7 @@ namespace NorriLix
                 string.Empty,
                 callback
             );           
+            return true;
         }
 
         private async Task<bool> CreateAwaitingTask()

@@ -142,11 +142,17 @@ namespace NorriLix
             while (!request.isDone)
                 await Task.Delay(1000);
 
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false, payload = new List<UserInfo>() };
+            }
+
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
             var worlds = response.AsJEnumerable().OrderByDescending(item => item.First["score"]);
             var list = GetUserInfoList(worlds);
 
-            Debug.Log("top world: " + (list[0].firstName + " " + list[0].lastName));
+            Debug.Log("top world: " + (list.FirstOrDefault()?.firstName + " " + list.FirstOrDefault()?.lastName));
 
             return new AgentResponse() { succeeded = true, payload = list };
         }

@@ -26,14 +26,28 @@ public class ServiceJobTests
         Assert.Contains("[Stores] SKU list window opened", logs);
     }
 
-    // J33: a gift sent through Social reaches the server, is fetched and accepted; a score post
+    // J33: a gift sent through Social reaches the server, is fetched and accepted; the top players
+    // of a network with no scores are none, and out of reach the board reports failure; a score post
     // and an invite carry their texts from SocialConfig (the score post falls back to the default
-    // link); notifications, analytics and the Facebook example menus return.
+    // link), an achievement with no entry there is not posted; notifications, analytics and the
+    // Facebook example menus return.
     [Fact]
     public void J33_ServicesNotReachedByAScreen()
     {
         GameHost.LoginAsGuest();
         string me = Social.Info.userId;
+        Assert.True(Wait(Social.GetTopPlayers(10)));
+        Assert.Empty(Social.Info.topPlayers);
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        try
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Assert.False(Wait(Social.GetTopPlayers(10)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
         var sent = Wait(Social.SendGift(me, "a coin"));
         Assert.True(sent.succeeded);
         Assert.True(Wait(Social.GetGift()));
@@ -45,6 +59,7 @@ public class ServiceJobTests
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
         Social.Init(new FacebookSocial());
         Assert.True(Wait(Social.Login()));
+        Assert.False(Wait(Social.PostAchivement("first_run")));
 
         var menus = new List<Facebook.Unity.Example.MenuBase>();
         var logs = Logged(() =>
