@@ -220,6 +220,12 @@ namespace NorriLix
             while (!time.isDone)
                 await Task.Delay(1000);
 
+            if (time.webRequest.isNetworkError || time.webRequest.isHttpError)
+            {
+                Debug.Log(time.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
+
             var timestamp = (int)JsonConvert.DeserializeObject<JObject>(time.webRequest.downloadHandler.text)["timestamp"];
 
             var getLastGift = GetWebRequest(string.Format("/Gift/{0}_{1}", network, receiverId), "GET",
@@ -272,6 +278,12 @@ namespace NorriLix
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 

@@ -26,11 +26,11 @@ public class ServiceJobTests
         Assert.Contains("[Stores] SKU list window opened", logs);
     }
 
-    // J33: a gift sent through Social reaches the server, is fetched and accepted; the top players
-    // of a network with no scores are none, and out of reach the board reports failure; a score post
-    // and an invite carry their texts from SocialConfig (the score post falls back to the default
-    // link), an achievement with no entry there is not posted; notifications, analytics and the
-    // Facebook example menus return.
+    // J33: the top players of a network with no scores are none; out of reach the board, a gift
+    // sent and the gifts fetched report failure; a gift sent through Social reaches the server, is
+    // fetched and accepted; a score post and an invite carry their texts from SocialConfig (the
+    // score post falls back to the default link), an achievement with no entry there is not
+    // posted; notifications, analytics and the Facebook example menus return.
     [Fact]
     public void J33_ServicesNotReachedByAScreen()
     {
@@ -43,6 +43,8 @@ public class ServiceJobTests
         {
             Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
             Assert.False(Wait(Social.GetTopPlayers(10)));
+            Assert.False(Wait(Social.SendGift(me, "a coin")).succeeded);
+            Assert.False(Wait(Social.GetGift()));
         }
         finally
         {
