@@ -43,6 +43,12 @@ namespace NorriLix
             while (!request.isDone)
                 await Task.Delay(1000);
 
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
+
             Debug.Log(string.Format("submit user response: {0}",
                                     JsonConvert.DeserializeObject<dynamic>(request.webRequest.downloadHandler.text)));
 
@@ -73,6 +79,12 @@ namespace NorriLix
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
 
             Debug.Log(string.Format("submit score response: {0}",
                                     JsonConvert.DeserializeObject<dynamic>(request.webRequest.downloadHandler.text)));
@@ -263,6 +275,12 @@ namespace NorriLix
             while (!sendGift.isDone)
                 await Task.Delay(1000);
 
+            if (sendGift.webRequest.isNetworkError || sendGift.webRequest.isHttpError)
+            {
+                Debug.Log(sendGift.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
+
             var giftResponse = JsonConvert.DeserializeObject<JObject>(sendGift.webRequest.downloadHandler.text);
 
             Debug.Log("send gift response: " + giftResponse);
@@ -322,6 +340,12 @@ namespace NorriLix
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
