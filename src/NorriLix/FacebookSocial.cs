@@ -252,7 +252,7 @@ namespace NorriLix
 
                         if (data["url"] != null)
                         {
-                            var www = UnityWebRequestTexture.GetTexture((string)data["url"]);
+                            using var www = UnityWebRequestTexture.GetTexture((string)data["url"]);
                             www.SendWebRequest();
                             while (!www.isDone)
                             {  

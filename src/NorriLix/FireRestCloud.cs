@@ -25,6 +25,7 @@ namespace NorriLix
             userKey = string.Format("{0}_{1}", data["network"], data["uid"]);
 
             var request = GetWebRequest(string.Format("/UserInfo/{0}", userKey), "GET").SendWebRequest();
+            using var get = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -39,6 +40,7 @@ namespace NorriLix
             me.Add("updatedAt", "sv.timestamp");
 
             request = GetWebRequest(string.Format("/UserInfo/{0}", userKey), "PATCH", null, me.ToString()).SendWebRequest();
+            using var patch = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -60,6 +62,7 @@ namespace NorriLix
             var path = string.Format("/Score/{0}/{1}", data["network"], userKey);
 
             var request = GetWebRequest(path, "GET").SendWebRequest();
+            using var get = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -76,6 +79,7 @@ namespace NorriLix
             score["updatedAt"] = "sv.timestamp";
 
             request = GetWebRequest(path, "PATCH", null, score.ToString()).SendWebRequest();
+            using var patch = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -99,6 +103,7 @@ namespace NorriLix
             Local.ProfileKatsu.Objects.ForEach(p => save[p.GetType().Name] = JObject.FromObject(p));
 
             var request = GetWebRequest(string.Format("/Save/{0}", userKey), "PATCH", null, save.ToString()).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -124,6 +129,7 @@ namespace NorriLix
         public async Task<bool> LoadProfile()
         {
             var request = GetWebRequest(string.Format("/Save/{0}", userKey), "GET").SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -150,6 +156,7 @@ namespace NorriLix
         {
             var request = GetWebRequest(string.Format("/Score/{0}", network), "GET",
                                         string.Format("orderBy=\"score\"&limitToLast={0}&", limit)).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -195,6 +202,7 @@ namespace NorriLix
             request.completed += f =>
             {
                 var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
+                request.webRequest.Dispose();
                 if (response != null)
                     friendData.Add(id, response);
                 friendRetrieved++;
@@ -228,6 +236,7 @@ namespace NorriLix
         public async Task<AgentResponse> SendGift(string receiverId, string network, string payload)
         {
             var time = UnityWebRequest.Get("https://functions.example/timestamp").SendWebRequest();
+            using var timeRequest = time.webRequest;
 
             while (!time.isDone)
                 await Task.Delay(1000);
@@ -242,6 +251,7 @@ namespace NorriLix
 
             var getLastGift = GetWebRequest(string.Format("/Gift/{0}_{1}", network, receiverId), "GET",
                                             string.Format("orderBy=\"sender\"&equalTo=\"{0}\"&", Social.Info.userId)).SendWebRequest();
+            using var lastGiftRequest = getLastGift.webRequest;
 
             while (!getLastGift.isDone)
                 await Task.Delay(1000);
@@ -271,6 +281,7 @@ namespace NorriLix
             gift["accept_status"] = "N";
 
             var sendGift = GetWebRequest("/Gift/" + network + "_" + receiverId, "POST", null, gift.ToString()).SendWebRequest();
+            using var giftRequest = sendGift.webRequest;
 
             while (!sendGift.isDone)
                 await Task.Delay(1000);
@@ -293,6 +304,7 @@ namespace NorriLix
             Social.Info.gifts.Clear();
 
             var request = GetWebRequest("/Gift/" + userKey, "GET", "orderBy=\"accept_status\"&equalTo=\"N\"&").SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -337,6 +349,7 @@ namespace NorriLix
             apply["accept_status"] = accept ? "Y" : "I";
 
             var request = GetWebRequest("/Gift/" + userKey + "/" + requestId, "PATCH", null, apply.ToString()).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
