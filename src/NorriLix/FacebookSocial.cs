@@ -273,6 +273,7 @@ namespace NorriLix
                     if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
                     {
                         this.success = false;
+                        return;
                     }
 
                     JObject response = JsonConvert.DeserializeObject<JObject>(result.RawResult);
