@@ -229,9 +229,9 @@ namespace NorriLix
 
             // success becomes true only after the user and an initial score of 0 have been
             // submitted.
-            await Social.SubmitUser();
-            await Social.SubmitScore(0);
-            this.success = true;
+            var user = await Social.SubmitUser();
+            var score = await Social.SubmitScore(0);
+            this.success = user.succeeded && score.succeeded;
         }
 
         public void GetProfilePicture(string userId, Texture2D picture)

@@ -28,9 +28,10 @@ public class ServiceJobTests
 
     // J33: the top players of a network with no scores are none; out of reach the board, a gift
     // sent and the gifts fetched report failure; a gift sent through Social reaches the server, is
-    // fetched and accepted; a score post and an invite carry their texts from SocialConfig (the
-    // score post falls back to the default link), an achievement with no entry there is not
-    // posted; notifications, analytics and the Facebook example menus return.
+    // fetched and accepted; a Facebook login whose user cannot be submitted fails; a score post and
+    // an invite carry their texts from SocialConfig (the score post falls back to the default
+    // link), an achievement with no entry there is not posted; notifications, analytics and the
+    // Facebook example menus return.
     [Fact]
     public void J33_ServicesNotReachedByAScreen()
     {
@@ -60,6 +61,15 @@ public class ServiceJobTests
 
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
         Social.Init(new FacebookSocial());
+        try
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Assert.False(Wait(Social.Login()));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
         Assert.True(Wait(Social.Login()));
         Assert.False(Wait(Social.PostAchivement("first_run")));
 
