@@ -78,35 +78,35 @@ namespace NorriLix
 
         public Task<bool> PostRecommend()
         {
-            this.Post("recommend", 0, result =>
+            var posted = this.Post("recommend", 0, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
         public Task<bool> PostScore(int score)
         {
-            this.Post("score", score, result =>
+            var posted = this.Post("score", score, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
         public Task<bool> PostAchievement(string id)
         {
-            this.Post(id, 0, result =>
+            var posted = this.Post(id, 0, result =>
             {                
                 this.HandleShareResult(result);
             });
 
-            return CreateAwaitingTask();
+            return posted ? CreateAwaitingTask() : Task.FromResult(false);
         }
 
-        private void Post(string id, int score, FacebookDelegate<IShareResult> callback)
+        private bool Post(string id, int score, FacebookDelegate<IShareResult> callback)
         {
             var item = this.GetShareObject(id);
             var defaultItem = this.GetShareObject("default");
@@ -114,7 +114,7 @@ namespace NorriLix
             // With no config entry for this id, nothing is shared.
             if (item == null)
             {
-                return;
+                return false;
             }
 
             // Empty or null fields fall back to the entry with id "default".
@@ -138,6 +138,7 @@ namespace NorriLix
                 string.Empty,
                 callback
             );           
+            return true;
         }
 
         private async Task<bool> CreateAwaitingTask()
@@ -228,9 +229,9 @@ namespace NorriLix
 
             // success becomes true only after the user and an initial score of 0 have been
             // submitted.
-            await Social.SubmitUser();
-            await Social.SubmitScore(0);
-            this.success = true;
+            var user = await Social.SubmitUser();
+            var score = await Social.SubmitScore(0);
+            this.success = user.succeeded && score.succeeded;
         }
 
         public void GetProfilePicture(string userId, Texture2D picture)
@@ -251,7 +252,7 @@ namespace NorriLix
 
                         if (data["url"] != null)
                         {
-                            var www = UnityWebRequestTexture.GetTexture((string)data["url"]);
+                            using var www = UnityWebRequestTexture.GetTexture((string)data["url"]);
                             www.SendWebRequest();
                             while (!www.isDone)
                             {  
@@ -272,6 +273,7 @@ namespace NorriLix
                     if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
                     {
                         this.success = false;
+                        return;
                     }
 
                     JObject response = JsonConvert.DeserializeObject<JObject>(result.RawResult);

@@ -25,6 +25,7 @@ namespace NorriLix
             userKey = string.Format("{0}_{1}", data["network"], data["uid"]);
 
             var request = GetWebRequest(string.Format("/UserInfo/{0}", userKey), "GET").SendWebRequest();
+            using var get = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -39,9 +40,16 @@ namespace NorriLix
             me.Add("updatedAt", "sv.timestamp");
 
             request = GetWebRequest(string.Format("/UserInfo/{0}", userKey), "PATCH", null, me.ToString()).SendWebRequest();
+            using var patch = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
 
             Debug.Log(string.Format("submit user response: {0}",
                                     JsonConvert.DeserializeObject<dynamic>(request.webRequest.downloadHandler.text)));
@@ -54,6 +62,7 @@ namespace NorriLix
             var path = string.Format("/Score/{0}/{1}", data["network"], userKey);
 
             var request = GetWebRequest(path, "GET").SendWebRequest();
+            using var get = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
@@ -70,9 +79,16 @@ namespace NorriLix
             score["updatedAt"] = "sv.timestamp";
 
             request = GetWebRequest(path, "PATCH", null, score.ToString()).SendWebRequest();
+            using var patch = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
 
             Debug.Log(string.Format("submit score response: {0}",
                                     JsonConvert.DeserializeObject<dynamic>(request.webRequest.downloadHandler.text)));
@@ -87,9 +103,16 @@ namespace NorriLix
             Local.ProfileKatsu.Objects.ForEach(p => save[p.GetType().Name] = JObject.FromObject(p));
 
             var request = GetWebRequest(string.Format("/Save/{0}", userKey), "PATCH", null, save.ToString()).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
@@ -106,14 +129,21 @@ namespace NorriLix
         public async Task<bool> LoadProfile()
         {
             var request = GetWebRequest(string.Format("/Save/{0}", userKey), "GET").SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
 
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
+
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
             if (response != null)
-                Local.ProfileKatsu.Objects.ForEach(p => p.Init(response[p.GetType().Name].ToString()));
+                Local.ProfileKatsu.Objects.ForEach(p => p.Init(response[p.GetType().Name]?.ToString()));
             else
                 Debug.Log("no profile found in the cloud");
 
@@ -126,15 +156,22 @@ namespace NorriLix
         {
             var request = GetWebRequest(string.Format("/Score/{0}", network), "GET",
                                         string.Format("orderBy=\"score\"&limitToLast={0}&", limit)).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return new AgentResponse() { succeeded = false, payload = new List<UserInfo>() };
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
             var worlds = response.AsJEnumerable().OrderByDescending(item => item.First["score"]);
             var list = GetUserInfoList(worlds);
 
-            Debug.Log("top world: " + (list[0].firstName + " " + list[0].lastName));
+            Debug.Log("top world: " + (list.FirstOrDefault()?.firstName + " " + list.FirstOrDefault()?.lastName));
 
             return new AgentResponse() { succeeded = true, payload = list };
         }
@@ -165,6 +202,7 @@ namespace NorriLix
             request.completed += f =>
             {
                 var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
+                request.webRequest.Dispose();
                 if (response != null)
                     friendData.Add(id, response);
                 friendRetrieved++;
@@ -198,14 +236,22 @@ namespace NorriLix
         public async Task<AgentResponse> SendGift(string receiverId, string network, string payload)
         {
             var time = UnityWebRequest.Get("https://functions.example/timestamp").SendWebRequest();
+            using var timeRequest = time.webRequest;
 
             while (!time.isDone)
                 await Task.Delay(1000);
+
+            if (time.webRequest.isNetworkError || time.webRequest.isHttpError)
+            {
+                Debug.Log(time.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
 
             var timestamp = (int)JsonConvert.DeserializeObject<JObject>(time.webRequest.downloadHandler.text)["timestamp"];
 
             var getLastGift = GetWebRequest(string.Format("/Gift/{0}_{1}", network, receiverId), "GET",
                                             string.Format("orderBy=\"sender\"&equalTo=\"{0}\"&", Social.Info.userId)).SendWebRequest();
+            using var lastGiftRequest = getLastGift.webRequest;
 
             while (!getLastGift.isDone)
                 await Task.Delay(1000);
@@ -235,9 +281,16 @@ namespace NorriLix
             gift["accept_status"] = "N";
 
             var sendGift = GetWebRequest("/Gift/" + network + "_" + receiverId, "POST", null, gift.ToString()).SendWebRequest();
+            using var giftRequest = sendGift.webRequest;
 
             while (!sendGift.isDone)
                 await Task.Delay(1000);
+
+            if (sendGift.webRequest.isNetworkError || sendGift.webRequest.isHttpError)
+            {
+                Debug.Log(sendGift.webRequest.error);
+                return new AgentResponse() { succeeded = false };
+            }
 
             var giftResponse = JsonConvert.DeserializeObject<JObject>(sendGift.webRequest.downloadHandler.text);
 
@@ -251,9 +304,16 @@ namespace NorriLix
             Social.Info.gifts.Clear();
 
             var request = GetWebRequest("/Gift/" + userKey, "GET", "orderBy=\"accept_status\"&equalTo=\"N\"&").SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
@@ -289,9 +349,16 @@ namespace NorriLix
             apply["accept_status"] = accept ? "Y" : "I";
 
             var request = GetWebRequest("/Gift/" + userKey + "/" + requestId, "PATCH", null, apply.ToString()).SendWebRequest();
+            using var www = request.webRequest;
 
             while (!request.isDone)
                 await Task.Delay(1000);
+
+            if (request.webRequest.isNetworkError || request.webRequest.isHttpError)
+            {
+                Debug.Log(request.webRequest.error);
+                return false;
+            }
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
