@@ -215,6 +215,7 @@ namespace NorriLix
                         socialId = (string)friend["id"],
                         firstName = (string)friend["first_name"],
                         lastName = (string)friend["last_name"],
+                        picture = new Texture2D(0, 0)
                     };
 
                     // The picture request runs in the background and is not awaited.
@@ -225,6 +226,7 @@ namespace NorriLix
             }
 
             // Get my picture
+            Social.Info.picture = new Texture2D(0, 0);
             this.GetProfilePicture(Social.Info.userId, Social.Info.picture);
 
             // success becomes true only after the user and an initial score of 0 have been
@@ -258,8 +260,7 @@ namespace NorriLix
                             {  
                                 await Task.Delay(1000);
                             }
-                            picture = new Texture2D(0, 0);
-                            picture.LoadRawTextureData(((DownloadHandlerTexture)www.downloadHandler).texture.GetRawTextureData());
+                            picture.LoadImage(www.downloadHandler.data);
                         }                        
                     });
         }

@@ -220,7 +220,8 @@ namespace NorriLix
                     socialId = i["uid"].ToString(),
                     score = (int)i["score"],
                     firstName = i["first_name"].ToString(),
-                    lastName = i["last_name"].ToString()
+                    lastName = i["last_name"].ToString(),
+                    picture = new Texture2D(0, 0)
                 };
 
                 Social.GetProfilePicture(user.socialId, user.picture);
@@ -330,7 +331,8 @@ namespace NorriLix
                         senderId = i["sender"].ToString(),
                         payload = i["payload"].ToString(),
                         firstName = i["first_name"].ToString(),
-                        lastName = i["last_name"].ToString()
+                        lastName = i["last_name"].ToString(),
+                        picture = new Texture2D(0, 0)
                     };
 
                     Social.GetProfilePicture(gift.senderId, gift.picture);

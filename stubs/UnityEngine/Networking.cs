@@ -39,6 +39,7 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] bytes;
+        public byte[] data { get { return bytes; } }
         public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
         internal virtual void Receive(byte[] body) { bytes = body; }
     }

@@ -90,7 +90,7 @@ public class LoginJobTests
         Assert.True(GameHost.Until(() => GameHost.Server.Read($"UserInfo/{guest}") == null && GameHost.Server.Read($"Score/Monthly/Best/{month}/{guest}") == null, 5));
     }
 
-    // J1 with Facebook, then J25: logging out sets the guest type and the title reloads as a guest.
+    // J1 with Facebook (my picture loaded), then J25: logging out sets the guest type and the title reloads as a guest.
     [Fact]
     public void J25_LogOutFacebookToGuest()
     {
@@ -98,6 +98,7 @@ public class LoginJobTests
         PlayerPrefs.SetString(UserData.KeyTypeLogin, "FB");
         GameHost.BootToMenu();
         Assert.Equal(("Facebook", "1001"), (Social.Info.network, Social.Info.userId));
+        Assert.True(GameHost.Until(() => Social.Info.picture.width == 100, 5), "my picture did not load");
 
         Do("call OptionPanelUI.ClickLogoutFacebook", () => Scene == "Title");
         Assert.Equal("Device", PlayerPrefs.GetString(UserData.KeyTypeLogin));
