@@ -86,12 +86,11 @@ public class CompareRankingInGameView : BasePanelUIView<CompareRankingInGame>
         {
             animator.SetBool("active", false);
             await WaitAnimationEnded(animator, "HighScoreOut");
-
-            SetImageAndText(userInfo, score);
         }
         else
             firstTime = false;
 
+        SetImageAndText(userInfo, score);
         changingUser = false;
         animator.SetBool("active", true);
         await WaitAnimationEnded(animator, "HighScoreIn");

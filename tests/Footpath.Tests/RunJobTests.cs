@@ -103,13 +103,14 @@ public class RunJobTests
     }
 
     // J12: with Facebook friends on this month's board, the bar shows the nearest higher score
-    // and the gap; once passed, the next friend and the new gap.
+    // and the gap, from its first showing; once passed, the next friend and the new gap.
     [Fact]
     public void J12_NextFriendToBeat()
     {
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;1002:Bob:Ray,1003:Cid:Day");
         PlayerPrefs.SetString(UserData.KeyTypeLogin, "FB");
         int month = 0;
+        string firstShown = null;
         GameHost.Server.Write("Facebook/1002", "bob");
         GameHost.Server.Write("Facebook/1003", "cid");
         StartRun(1, () =>
@@ -117,11 +118,16 @@ public class RunJobTests
             month = Wait(RankingService.GetDayOneTimestamp());
             GameHost.Server.Write($"Score/Monthly/Best/{month}/bob", 4);
             GameHost.Server.Write($"Score/Monthly/Best/{month}/cid", 40);
+            // What the bar holds once it has taken the first friend, as it animates in.
+            var compare = MainUIManager.Instance.compareRanking;
+            var shown = Field<Text>(compare.GetComponent<CompareRankingInGameView>(), "scoreDiff");
+            compare.OnUpdateCompareRanking += (user, score) => firstShown ??= user != null ? shown.text : null;
         });
         var bar = Live<CompareRankingInGameView>();
         var gap = Field<Text>(bar, "scoreDiff");
         Assert.True(Shown(bar));
         Assert.True(GameHost.Until(() => gap.text == "4"), "the gap to the nearest friend is not shown");
+        Assert.Equal("4", firstShown);
 
         Walk(3);
         int distance = (int)Game.player.distance;
