@@ -23,7 +23,7 @@ public class LoadingClockPanel : MonoBehaviour
 
 	public void Open()
 	{
-		OnActive(true);
+		OnActive?.Invoke(true);
 		timeOpen++;
 	}
 
@@ -34,7 +34,7 @@ public class LoadingClockPanel : MonoBehaviour
 		if (timeOpen <= 0)
 		{
 			timeOpen = 0;
-			OnActive(false);
+			OnActive?.Invoke(false);
 		}
 	}
 }

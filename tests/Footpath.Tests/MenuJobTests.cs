@@ -273,7 +273,8 @@ public class MenuJobTests
 
     // J31: the scenes load without an exception and the loading clock hides itself, then counts
     // its opens; the music follows the screen, the optimizer lowers the quality on slow frames,
-    // the camera follows the runner (the shake on a hit: J11).
+    // the camera follows the runner (the shake on a hit: J11); a clock built in code wakes without
+    // an exception.
     [Fact]
     public void J31_BackgroundServices()
     {
@@ -303,5 +304,9 @@ public class MenuJobTests
         float gap = Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70));
         GameHost.Step(1);
         Assert.True(Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70)) < gap / 2);
+
+        // A loading clock whose view is added in code gets its logic first, as the view requires
+        // it: it wakes before its view has subscribed, without an exception.
+        Assert.DoesNotContain(Logged(() => new GameObject("LoadingClockPanel").AddComponent<LoadingClockPanelView>()), l => l.Contains("Exception"));
     }
 }
