@@ -20,11 +20,18 @@ public class DailyMissionAdUIPanel : BasePanelUI
         base.Init();
     }
     /// <summary>
-    /// The ad button state is rechecked every time the panel is enabled.
+    /// The ad button state is rechecked every time the panel is enabled, and on each opening, since
+    /// a hidden panel is only moved off screen and stays enabled.
     /// </summary>
     private void OnEnable()
     {
         CheckActiveButtonAd();
+    }
+
+    public override void SetPanelActive(bool isActive)
+    {
+        if (isActive) CheckActiveButtonAd();
+        base.SetPanelActive(isActive);
     }
 
     private void CheckActiveButtonAd()

@@ -26,12 +26,21 @@ public class GamePlayDailyMissionAdUIPanel : BasePanelUI
     }
 
     /// <summary>
-    /// Re-checks ad readiness each time the panel is enabled, since readiness can change between
-    /// openings.
+    /// Re-checks ad readiness when the panel is enabled and each time it opens, since readiness can
+    /// change between openings and a hidden panel is only moved off screen.
     /// </summary>
     private void OnEnable()
     {
         CheckActiveButtonAd();
+    }
+
+    public override void SetPanelActive(bool isActive)
+    {
+        if(isActive)
+        {
+            CheckActiveButtonAd();
+        }
+        base.SetPanelActive(isActive);
     }
 
     void CheckActiveButtonAd()

@@ -34,8 +34,9 @@ public class DailyJobTests
         Assert.Equal((2, (double)today), (UserData.Instance.DailyMissionProfile.playLimit, UserData.Instance.DailyMissionProfile.timeStamp));
     }
 
-    // J14: with no plays left the extra-play panel opens (cancel closes it); paying takes the gold
-    // and starts a daily run; back in the menu, an ad does the same.
+    // J14: with no plays left the extra-play panel opens (cancel closes it), its ad button on only
+    // while an ad is ready; paying takes the gold and starts a daily run; back in the menu, an ad
+    // does the same.
     [Fact]
     public void J14_DailyExtraPlayForGoldOrAd()
     {
@@ -52,7 +53,16 @@ public class DailyJobTests
         }
         OpenExtra();
         Do("call DailyMissionAdUIPanel.ClickCancel", () => !Shown(Live<DailyMissionAdUIPanelView>()));
+
+        // Each opening shows whether an ad is ready: none without an ad network, then one.
+        var watchAd = Field<Button>(Live<DailyMissionAdUIPanelView>(), "_btnWatchAd");
+        Ad.Init(new IAd[0]);
         Do("call DailyMissionUIPanel.ClickPlayDailyMission", () => Shown(Live<DailyMissionAdUIPanelView>()));
+        Assert.False(watchAd.interactable);
+        Do("call DailyMissionAdUIPanel.ClickCancel", () => !Shown(Live<DailyMissionAdUIPanelView>()));
+        Ad.Init(new IAd[] { new AdMobAd() });
+        Do("call DailyMissionUIPanel.ClickPlayDailyMission", () => Shown(Live<DailyMissionAdUIPanelView>()));
+        Assert.True(watchAd.interactable);
         Do("call DailyMissionAdUIPanel.ClickPayForPlay", DailyRun, 15);
         Assert.Equal(50, UserData.Instance.PlayerProfile.money);
 

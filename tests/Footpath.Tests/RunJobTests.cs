@@ -136,7 +136,8 @@ public class RunJobTests
     }
 
     // J15: a daily run times out; the daily result shows distance and plays left, the daily best
-    // is on the server; a replay spends the last play; with none left the offer's ad buys one.
+    // is on the server; a replay spends the last play; with none left the offer's ad button is on
+    // only while an ad is ready, and its ad buys one.
     [Fact]
     public void J15_DailyResultReplayAndExtraPlay()
     {
@@ -154,7 +155,18 @@ public class RunJobTests
 
         result = TimeOutToResult(Game.resultDailyView);
         Assert.True(Field<GameObject>(result, "adOrBuyGroup").activeSelf);
-        Do("call GameManager.PlayDailyAgain", () => Shown(Live<GamePlayDailyMissionAdUIPanel>()));
+
+        // Each opening of the offer shows whether an ad is ready: none without an ad network,
+        // then one.
+        var offer = Live<GamePlayDailyMissionAdUIPanel>();
+        var watchAd = Field<Button>(offer.GetComponent<GamePlayDailyMissionAdUIPanelView>(), "_btnWatchAd");
+        Ad.Init(new IAd[0]);
+        Do("call GameManager.PlayDailyAgain", () => Shown(offer));
+        Assert.False(watchAd.interactable);
+        Do("call GamePlayDailyMissionAdUIPanel.ClickCancel", () => !Shown(offer));
+        Ad.Init(new IAd[] { new AdMobAd() });
+        Do("call GameManager.PlayDailyAgain", () => Shown(offer));
+        Assert.True(watchAd.interactable);
         NewRun("call GamePlayDailyMissionAdUIPanel.ClickWatchAd");
         Assert.Equal(GameManager.Mode.DAILY, Game.gameMode);
     }
