@@ -95,11 +95,12 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
 
     private void ResetScrollRect(float value)
     {
-        ScRect.horizontalNormalizedPosition = Mathf.Clamp(value, 0f, 1f);
+        // A single page has no step to scroll by, so it stays at the start.
+        ScRect.horizontalNormalizedPosition = MaxValue > 1 ? Mathf.Clamp(value, 0f, 1f) : 0f;
 
-        // Resets the page index to StartPage even when SetPositionScrollRect moved to another
-        // item.
-        _currentValue = StartPage-1;
+        // The page index follows the position set, also when SetPositionScrollRect moved to
+        // another item than the start page.
+        _currentValue = (int)Mathf.Floor(ScRect.horizontalNormalizedPosition / _valuePerStep + 0.5f);
         IndexPageHaveChanged(_currentValue);
         CheckDotActive();
     }
@@ -131,8 +132,8 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
         // Step between pages. 3 pages gives 0.5 (0, 0.5, 1). A single page divides by zero.
         _valuePerStep = 1f / (MaxValue-1);
 
-        // The returned page is not stored here, so _currentValue keeps its old value.
-        CheckCurrentValue();
+        // The page index follows the position, so it stays within the new page count.
+        _currentValue = CheckCurrentValue();
 
         SetDotActive();
     }

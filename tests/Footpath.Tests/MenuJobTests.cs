@@ -97,7 +97,8 @@ public class MenuJobTests
 
     // J7: a card not owned and too dear opens the not-enough-gold popup; with the gold it is
     // bought (price taken), then selected, saved and shown as the menu's character; each card is
-    // pressed as the start names it (the second card).
+    // pressed as the start names it (the second card). Opened again, the list shows the stamina
+    // of the character in use, where it scrolls to.
     [Fact]
     public void J07_CharacterSelectAndBuy()
     {
@@ -121,6 +122,18 @@ public class MenuJobTests
         Assert.True(GameHost.Until(() => (string)GameHost.Server.Read($"Save/{Me}/PlayerProfile/characterIDCurrent") == "2", 5));
         Assert.Equal(2, GameHost.Server.Read($"Save/{Me}/CharacterProfile/characters").Count());
         Assert.Equal("Icon_TIDA", Field<List<Image>>(Live<MainButtonMenuView>(), "characterIconImgs")[0].sprite.name);
+
+        UserData.Instance.CharacterDictByID["2"].currentStamina = 2;
+        var view = Live<CharacterSelectView>();
+        var active = Field<Color>(view, "_colorStaminaActive");
+        Menu("HOME", () => !Shown(view));
+        Menu("CHARACTER", () => Field<List<Image>>(view, "_staminaImgUsingList").Count(i => i.color == active) == 2);
+
+        // A list that fits on one page stays at its start.
+        var snap = Live<SnapItemHorizontalView>();
+        snap.Initialzed(1, Vector2.one);
+        snap.MoveToStartPage();
+        Assert.Equal(0f, snap.ScRect.horizontalNormalizedPosition);
     }
 
     // J8: a run spends one stamina point; at none left the runner is out of stamina (speed cap)
