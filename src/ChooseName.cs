@@ -100,9 +100,18 @@ public class ChooseName : BasePanelUI
         Dictionary<string, System.Object> childUpdate = new Dictionary<string, System.Object>();
         string pathUserName = string.Format("/UserInfo/{0}/userName", Cloud.UserId);
         childUpdate[pathUserName] = userName;
-        // Not awaited. The local name and panel update even when the write later fails, and two
-        // players checking at once can both get the same name.
-        _databaseReference.UpdateChildrenAsync(childUpdate);
+        // The local name and panel update only once the write has landed. Two players checking at
+        // once can both get the same name.
+        var updateTask = _databaseReference.UpdateChildrenAsync(childUpdate);
+        while (!updateTask.IsCompleted)
+            yield return null;
+
+        if (updateTask.IsFaulted)
+        {
+            Debug.LogError("Saving the name failed");
+            DidChooseName?.Invoke(I2.Loc.LocalizationManager.GetTranslation(TermError));
+            yield break;
+        }
 
         UserData.Instance.UpdateName(userName);
         DidChooseName?.Invoke(string.Empty);

@@ -151,9 +151,16 @@ public class EditUserInfoPanelUI : BasePanelUI
         string pathUserName = $"/UserInfo/{NorriLix.Cloud.UserId}/userName"; //path at child userInfo
         childUpdate[pathUserName] = userName;
 
-        // Not awaited: the local name and success message are applied without waiting for the
-        // write.
-        _databaseReference.UpdateChildrenAsync(childUpdate);
+        // The local name and success message are applied only once the write has landed.
+        var updateTask = _databaseReference.UpdateChildrenAsync(childUpdate);
+        while (!updateTask.IsCompleted) yield return null;
+
+        if (updateTask.IsFaulted)
+        {
+            Debug.LogError("Saving the name failed");
+            if (DidChangeName != null) DidChangeName.Invoke(LocalizationManager.GetTranslation(TermError));
+            yield break;
+        }
 
         UserData.Instance.UpdateName(userName);
 
@@ -170,7 +177,15 @@ public class EditUserInfoPanelUI : BasePanelUI
         Dictionary<string, System.Object> childUpdate = new Dictionary<string, System.Object>();
         string path = $"/UserInfo/{NorriLix.Cloud.UserId}/profileImg";
         childUpdate[path] = idAvatar;
-        _databaseReference.UpdateChildrenAsync(childUpdate);
+        var task = _databaseReference.UpdateChildrenAsync(childUpdate);
+        while (!task.IsCompleted) yield return null;
+
+        if (task.IsFaulted)
+        {
+            Debug.LogError("Saving the avatar failed");
+            if (DidChangeName != null) DidChangeName.Invoke(LocalizationManager.GetTranslation(TermError));
+            yield break;
+        }
 
         UserData.Instance.UpdateProfileSprite(idAvatar);
 

@@ -39,7 +39,8 @@ public class MenuJobTests
     }
 
     // J4: with no name yet the menu opens the choose-name panel; confirming with nothing typed is
-    // refused as too short (the clock closes); a free name is written and shown.
+    // refused as too short (the clock closes); a name whose write fails is refused with the error;
+    // a free name is written and shown.
     [Fact]
     public void J04_ChooseNameOnFirstRun()
     {
@@ -50,6 +51,25 @@ public class MenuJobTests
         Assert.Contains("ChooseName/dialogText: " + I2.Loc.LocalizationManager.GetTranslation("nameIsShort"), GameHost.Run("show"));
         Assert.False(Shown(LoadingClockPanel.Instance));
         Do("call ChooseName.OnEndEditName Rover");
+
+        // The name is free, then the network drops before it is written.
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        string error = I2.Loc.LocalizationManager.GetTranslation("error");
+        try
+        {
+            GameHost.Run("call ChooseName.ClickConfirmChooseName");
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Assert.True(GameHost.Until(() => Text(Live<ChooseNameView>(), "_dialogText") == error, 10), "the failed write was not reported");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
+        GameHost.Step(0.5f);
+        Assert.True(Shown(choose));
+        Assert.Null(GameHost.Server.Read($"UserInfo/{Me}/userName"));
+        Assert.Equal("", UserData.Instance.UserName);
+
         Do("call ChooseName.ClickConfirmChooseName", () => !Shown(choose));
         Assert.Equal("Rover", (string)GameHost.Server.Read($"UserInfo/{Me}/userName"));
         Assert.Equal("Rover", Text(Live<MainMenuView>(), "_nameText"));
