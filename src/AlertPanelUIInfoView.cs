@@ -44,14 +44,16 @@ public class AlertPanelUIInfoView : MonoBehaviour
     }
 
     /// <summary>
-    /// The 500 ms delay lets the close animation play before the object is disabled.
+    /// The 500 ms delay lets the close animation play before the object is disabled; a panel
+    /// opened again for a new alert meanwhile stays enabled.
     /// </summary>
     public async void Inactive()
     {
         _needCount = false;
         animator.SetBool("open", false);
         await Task.Delay(500);
-        gameObject.SetActive(false);
+        if (!_needCount)
+            gameObject.SetActive(false);
     }
     private void FixedUpdate()
     {

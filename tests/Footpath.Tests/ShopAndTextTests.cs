@@ -43,7 +43,7 @@ public class ShopAndTextTests
     }
 
     // An alert shows its translated text on a row, closes after its time, and the closed row is
-    // used again for the next alert.
+    // used again for the next alert, also while it is still closing.
     [Fact]
     public void AnAlertShowsItsTranslatedTextOnAPooledRow()
     {
@@ -65,6 +65,13 @@ public class ShopAndTextTests
         alert.OpenAlert("again");
         Assert.Same(row, go.GetComponentsInChildren<AlertPanelUIInfoView>().Single());
         Assert.Equal("again", Description(row).text);
+
+        // An alert opened as the last one times out gets its row while that row closes; the row
+        // stays open for the new alert's time.
+        Assert.True(GameHost.Until(() => !(bool)SceneKit.Get(row, "_needCount"), 5));
+        alert.OpenAlert("third", 2f);
+        Assert.Same(row, go.GetComponentsInChildren<AlertPanelUIInfoView>().Single());
+        Assert.False(GameHost.Until(() => !row.gameObject.activeSelf, 1), "the new alert was closed with the last one");
     }
 
     static Text Description(AlertPanelUIInfoView row) => (Text)SceneKit.Get(row, "_descriptionText");
