@@ -69,7 +69,8 @@ public class MainButtonMenu : MonoBehaviour
 
 			case Menu.CHARACTER:
 				MainUIManager.Instance.characterSelect.SetCharacterSelectActive(isActive);
-				InactiveCharacterNotification();
+				if (isActive)
+					InactiveCharacterNotification();
 				break;
 
 			case Menu.RANKING:

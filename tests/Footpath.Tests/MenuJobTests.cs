@@ -269,7 +269,8 @@ public class MenuJobTests
     }
 
     // J28: the new-character badge comes on when one is affordable and goes off once the
-    // characters were seen; the daily countdown runs to midnight (the reward badge: J16).
+    // characters were seen, and on again for the next price once that is affordable; the daily
+    // countdown runs to midnight (the reward badge: J16).
     [Fact]
     public void J28_MenuBadges()
     {
@@ -281,6 +282,9 @@ public class MenuJobTests
         Assert.True(badge.activeSelf);
         Menu("CHARACTER", () => Shown(Live<CharacterSelectView>()));
         Assert.False(badge.activeSelf);
+        Menu("HOME", () => Shown(menu));
+        UserData.Instance.AddMoney(500);
+        Assert.True(badge.activeSelf);
         var left = DateTime.Today.AddDays(1) - DateTime.Now;
         Assert.True(GameHost.Until(() => Text(menu, "hoursRemainingDailyMission") == left.Hours.ToString(), 5));
     }
