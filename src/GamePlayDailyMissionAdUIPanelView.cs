@@ -17,6 +17,7 @@ public class GamePlayDailyMissionAdUIPanelView : MonoBehaviour
     Button _btnWatchAd;
     [SerializeField]
     Text _pricePayForPlay;
+    bool _isActive;
 
     private void Awake()
     {
@@ -44,6 +45,7 @@ public class GamePlayDailyMissionAdUIPanelView : MonoBehaviour
 
     private async void SetActivePanel(bool isActive)
     {
+        _isActive = isActive;
         // Before Init the object is enabled so OnEnable and later events can run; no animation
         // plays yet.
         if (!_main.Initialized)
@@ -53,6 +55,8 @@ public class GamePlayDailyMissionAdUIPanelView : MonoBehaviour
         {
             animator.SetBool("open", false);
             await WaitAnimationEnded(animator, "PanelAnimatorClose");
+            // Opened again while closing: the panel stays on screen.
+            if (_isActive) return;
         }
         // A hidden panel is pushed 10000 units up instead of being deactivated, so it stays
         // enabled and keeps its handlers.

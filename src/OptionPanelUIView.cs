@@ -21,6 +21,8 @@ public class OptionPanelUIView : MonoBehaviour
     [SerializeField]
     private Animator animator;
 
+    private bool _isActive;
+
     private void Awake()
     {
         _main = GetComponent<OptionPanelUI>();
@@ -59,6 +61,7 @@ public class OptionPanelUIView : MonoBehaviour
     /// </summary>
     private async void SetActivePanel(bool isActive)
     {
+        _isActive = isActive;
         if (_main.Initialized == false)
         {
             gameObject.SetActive(true);
@@ -69,6 +72,8 @@ public class OptionPanelUIView : MonoBehaviour
         {
             animator.SetBool("open", false);
             await WaitAnimationEnded(animator, "PanelAnimatorClose");
+            // Opened again while closing: the panel stays on screen.
+            if (_isActive) return;
         }
         _rTrf.anchoredPosition = isActive ? Vector3.zero : Vector3.up * 10000f;
         if (_main.Initialized && isActive)
