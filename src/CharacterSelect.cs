@@ -14,6 +14,7 @@ public class CharacterSelect : MonoBehaviour
     public UnityAction<string, bool> WillUpdateCharacter;
     public UnityAction<double> OnUpdateMoney;
     public UnityAction<CharacterSelectInfoView> OnUpdateStaminaAfterBuyCharacter;
+    private UnityAction<double> _moneyChangedHandler;
 
     public bool Initialized { get; private set; }
 
@@ -31,14 +32,15 @@ public class CharacterSelect : MonoBehaviour
         UpdateCharacter();
         // The money handler is read at this moment; a view that subscribes later is not wired to
         // money changes.
-        UserData.Instance.OnMoneyChanged += OnUpdateMoney;
+        _moneyChangedHandler = OnUpdateMoney;
+        UserData.Instance.OnMoneyChanged += _moneyChangedHandler;
     }
 
     private void OnDestroy()
     {
         // Removes the same handler added in Init so the shared user data no longer calls this
         // object.
-        UserData.Instance.OnMoneyChanged -= OnUpdateMoney;
+        UserData.Instance.OnMoneyChanged -= _moneyChangedHandler;
     }
 
     /// <summary>
