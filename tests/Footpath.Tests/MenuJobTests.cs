@@ -53,7 +53,8 @@ public class MenuJobTests
     }
 
     // J4: with no name yet the menu opens the choose-name panel; confirming with nothing typed is
-    // refused as too short (the clock closes); a free name is written and shown.
+    // refused as too short (the clock closes); a name whose write fails is refused with the error;
+    // a free name is written and shown.
     [Fact]
     public void J04_ChooseNameOnFirstRun()
     {
@@ -64,6 +65,25 @@ public class MenuJobTests
         Assert.Contains("ChooseName/dialogText: " + I2.Loc.LocalizationManager.GetTranslation("nameIsShort"), GameHost.Run("show"));
         Assert.False(Shown(LoadingClockPanel.Instance));
         Do("call ChooseName.OnEndEditName Rover");
+
+        // The name is free, then the network drops before it is written.
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        string error = I2.Loc.LocalizationManager.GetTranslation("error");
+        try
+        {
+            GameHost.Run("call ChooseName.ClickConfirmChooseName");
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Assert.True(GameHost.Until(() => Text(Live<ChooseNameView>(), "_dialogText") == error, 10), "the failed write was not reported");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
+        GameHost.Step(0.5f);
+        Assert.True(Shown(choose));
+        Assert.Null(GameHost.Server.Read($"UserInfo/{Me}/userName"));
+        Assert.Equal("", UserData.Instance.UserName);
+
         Do("call ChooseName.ClickConfirmChooseName", () => !Shown(choose));
         Assert.Equal("Rover", (string)GameHost.Server.Read($"UserInfo/{Me}/userName"));
         Assert.Equal("Rover", Text(Live<MainMenuView>(), "_nameText"));
@@ -111,7 +131,8 @@ public class MenuJobTests
 
     // J7: a card not owned and too dear opens the not-enough-gold popup; with the gold it is
     // bought (price taken), then selected, saved and shown as the menu's character; each card is
-    // pressed as the start names it (the second card).
+    // pressed as the start names it (the second card). Opened again, the list shows the stamina
+    // of the character in use, where it scrolls to.
     [Fact]
     public void J07_CharacterSelectAndBuy()
     {
@@ -135,6 +156,18 @@ public class MenuJobTests
         Assert.True(GameHost.Until(() => (string)GameHost.Server.Read($"Save/{Me}/PlayerProfile/characterIDCurrent") == "2", 5));
         Assert.Equal(2, GameHost.Server.Read($"Save/{Me}/CharacterProfile/characters").Count());
         Assert.Equal("Icon_TIDA", Field<List<Image>>(Live<MainButtonMenuView>(), "characterIconImgs")[0].sprite.name);
+
+        UserData.Instance.CharacterDictByID["2"].currentStamina = 2;
+        var view = Live<CharacterSelectView>();
+        var active = Field<Color>(view, "_colorStaminaActive");
+        Menu("HOME", () => !Shown(view));
+        Menu("CHARACTER", () => Field<List<Image>>(view, "_staminaImgUsingList").Count(i => i.color == active) == 2);
+
+        // A list that fits on one page stays at its start.
+        var snap = Live<SnapItemHorizontalView>();
+        snap.Initialzed(1, Vector2.one);
+        snap.MoveToStartPage();
+        Assert.Equal(0f, snap.ScRect.horizontalNormalizedPosition);
     }
 
     // J8: a run spends one stamina point; at none left the runner is out of stamina (speed cap)
@@ -253,7 +286,8 @@ public class MenuJobTests
     }
 
     // J28: the new-character badge comes on when one is affordable and goes off once the
-    // characters were seen; the daily countdown runs to midnight (the reward badge: J16).
+    // characters were seen, and on again for the next price once that is affordable; the daily
+    // countdown runs to midnight (the reward badge: J16).
     [Fact]
     public void J28_MenuBadges()
     {
@@ -265,6 +299,9 @@ public class MenuJobTests
         Assert.True(badge.activeSelf);
         Menu("CHARACTER", () => Shown(Live<CharacterSelectView>()));
         Assert.False(badge.activeSelf);
+        Menu("HOME", () => Shown(menu));
+        UserData.Instance.AddMoney(500);
+        Assert.True(badge.activeSelf);
         var left = DateTime.Today.AddDays(1) - DateTime.Now;
         Assert.True(GameHost.Until(() => Text(menu, "hoursRemainingDailyMission") == left.Hours.ToString(), 5));
     }
@@ -291,7 +328,7 @@ public class MenuJobTests
     // J31: the scenes load without an exception and the loading clock hides itself, then counts
     // its opens; the music follows the screen, also through a fade, which ends on the new track at
     // the set volume; the optimizer lowers the quality on slow frames, the camera follows the
-    // runner (the shake on a hit: J11).
+    // runner (the shake on a hit: J11); a clock built in code wakes without an exception.
     [Fact]
     public void J31_BackgroundServices()
     {
@@ -324,5 +361,9 @@ public class MenuJobTests
         float gap = Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70));
         GameHost.Step(1);
         Assert.True(Math.Abs(rig.position.z - (GameManager.Instance.player.transform.position.z - 70)) < gap / 2);
+
+        // A loading clock whose view is added in code gets its logic first, as the view requires
+        // it: it wakes before its view has subscribed, without an exception.
+        Assert.DoesNotContain(Logged(() => new GameObject("LoadingClockPanel").AddComponent<LoadingClockPanelView>()), l => l.Contains("Exception"));
     }
 }
