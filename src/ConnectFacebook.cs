@@ -113,8 +113,8 @@ public class ConnectFacebook : MonoBehaviour
 
     /// <summary>
     /// Runs the device-to-social move in a fixed order: read the device uid, sign in, fetch server
-    /// time, copy data, delete device records, reload. Errors from the sign-in step are only
-    /// logged, so the copy still runs.
+    /// time, copy data, delete device records, reload. A failed sign-in, time request or copy stops
+    /// it before anything is deleted and reloads the title under the login type kept so far.
     /// </summary>
     private async void TransferData()
     {
@@ -123,11 +123,12 @@ public class ConnectFacebook : MonoBehaviour
         // Captured before LoginSocial, because after sign-in Cloud.UserId holds the social
         // account's id; the device uid is needed to read and delete the old records.
         string uid = Cloud.UserId;
-        await LoginSocial();
+        bool signedIn = await LoginSocial();
         
         // Day and month bucket keys come from server time, not the device clock, so they match the
         // buckets the device scores were written under.
-        UnityWebRequestAsyncOperation request = UnityWebRequest.Get("https://functions.example/timestamp").SendWebRequest();
+        using UnityWebRequest www = UnityWebRequest.Get("https://functions.example/timestamp");
+        UnityWebRequestAsyncOperation request = www.SendWebRequest();
 
         // Polls once per second rather than awaiting the operation; the text is only read once
         // isDone is true.
@@ -135,8 +136,14 @@ public class ConnectFacebook : MonoBehaviour
             await Task.Delay(1000);
         }
 
-        // Expects a JSON body with an integer "timestamp" field; a missing field or a non-JSON
-        // body throws here, after sign-in, and nothing is transferred or deleted.
+        if (!signedIn || www.isNetworkError || www.isHttpError) {
+            Debug.Log(www.error);
+            LoadingClockPanel.Instance.Close();
+            SceneManager.LoadScene("Title");
+            return;
+        }
+
+        // Expects a JSON body with an integer "timestamp" field.
         int timeStamp = (int)JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text)["timestamp"];
 
         int dayTime = UserData.Instance.GetTimeStampFirstTimeOfDay(timeStamp);
@@ -144,11 +151,13 @@ public class ConnectFacebook : MonoBehaviour
 
 
         Debug.Log("Transfer Data Profile");
-        await NorriLix.Cloud.SaveProfile();
         // Scores are resubmitted while signed in to the social account, so they land under its id;
         // the reads still use the device uid.
-        await TransferDataScoreMonthly(uid, monthTime);
-        await TransferDataScoreDailyMission(uid, dayTime);
+        if (!await NorriLix.Cloud.SaveProfile() || !await TransferDataScoreMonthly(uid, monthTime) || !await TransferDataScoreDailyMission(uid, dayTime)) {
+            LoadingClockPanel.Instance.Close();
+            SceneManager.LoadScene("Title");
+            return;
+        }
         TransferDataUserInfo();
         // The deletion is started but not awaited, and runs after the copy steps; the scene reload
         // below can begin before it completes.
@@ -157,7 +166,7 @@ public class ConnectFacebook : MonoBehaviour
         ReLogin();
     }
 
-    private async Task LoginSocial() {
+    private async Task<bool> LoginSocial() {
 
         if (OnActiveFBSocial != null)
             OnActiveFBSocial(true);
@@ -174,6 +183,7 @@ public class ConnectFacebook : MonoBehaviour
                 Debug.LogError("LoadProfile failed");
             }
         }
+        return result;
     }
 
     private async Task TransferDataProfile() {
@@ -182,49 +192,51 @@ public class ConnectFacebook : MonoBehaviour
     }
 
 
-    private async Task TransferDataScoreDailyMission(string uid, int time) {
+    private async Task<bool> TransferDataScoreDailyMission(string uid, int time) {
         DataSnapshot snapshotDailyBest = await db.Child($"Score/Daily/Best/{time.ToString()}/{uid}").GetValueAsync();
         // A missing node reads as 0, which skips submission.
         int bestScoreDaily = int.Parse(snapshotDailyBest.Value?.ToString() ?? "0");
-        bool submitScore = false;
+        bool? submitScore = null;
         if (bestScoreDaily > 0)
-            GameManager.Instance.SubmitBestScore(bestScoreDaily, GameManager.Mode.DAILY, (success) => { if (success) submitScore = true; });
+            GameManager.Instance.SubmitBestScore(bestScoreDaily, GameManager.Mode.DAILY, (success) => { submitScore = success; });
         else
             submitScore = true;
 
-        // Completes only when the callback reports success; if submission fails or the callback
-        // never fires, this loop never exits and the transfer stalls.
-        while (!submitScore) {
+        // Completes when the callback reports, with its result; if the callback never fires, this
+        // loop never exits and the transfer stalls.
+        while (submitScore == null) {
             await Task.Delay(1000);
         }
         Debug.Log("Transfer Data Score Daily Mission");
+        return submitScore.Value;
     }
 
-    private async Task TransferDataScoreMonthly(string uid, int time) {
+    private async Task<bool> TransferDataScoreMonthly(string uid, int time) {
         DataSnapshot snapshotMonthlyBest = await db.Child($"Score/Monthly/Best/{time.ToString()}/{uid}").GetValueAsync();
         int bestScoreMonthly = int.Parse(snapshotMonthlyBest.Value?.ToString() ?? "0");
 
         DataSnapshot snapshotMonthlyTotal = await db.Child($"Score/Monthly/Total/{time.ToString()}/{uid}").GetValueAsync();
         int totalScoreMonthly = int.Parse(snapshotMonthlyTotal.Value?.ToString() ?? "0");
 
-        bool submitScoreBest = false;
-        bool submitScoreTotal = false;
+        bool? submitScoreBest = null;
+        bool? submitScoreTotal = null;
         if (bestScoreMonthly > 0)
-            GameManager.Instance.SubmitBestScore(bestScoreMonthly, GameManager.Mode.QUICKPLAY, (success) => { if (success) submitScoreBest = true; });
+            GameManager.Instance.SubmitBestScore(bestScoreMonthly, GameManager.Mode.QUICKPLAY, (success) => { submitScoreBest = success; });
         else
             submitScoreBest = true;
 
         if (totalScoreMonthly > 0)
-            GameManager.Instance.SubmitScoreTotalMonthly(totalScoreMonthly, (success) => { if (success) submitScoreTotal = true; });
+            GameManager.Instance.SubmitScoreTotalMonthly(totalScoreMonthly, (success) => { submitScoreTotal = success; });
         else
             submitScoreTotal = true;
 
-        // Waits until both best and total are done, each set either by a successful callback or by
+        // Waits until both best and total are done, each set by its callback's result or by
         // having nothing to submit.
-        while (!submitScoreTotal || !submitScoreBest) {
+        while (submitScoreTotal == null || submitScoreBest == null) {
             await Task.Delay(1000);
         }
         Debug.Log("Transfer Data Score Monthly");
+        return submitScoreBest.Value && submitScoreTotal.Value;
     }
 
     private void TransferDataUserInfo()

@@ -90,6 +90,28 @@ public class LoginJobTests
         Assert.True(GameHost.Until(() => GameHost.Server.Read($"UserInfo/{guest}") == null && GameHost.Server.Read($"Score/Monthly/Best/{month}/{guest}") == null, 5));
     }
 
+    // J20 when the transfer cannot finish: a Facebook sign-in cancelled during the transfer keeps
+    // the guest's records, and the guest's menu comes back.
+    [Fact]
+    public void J20_FailedTransferKeepsGuestData()
+    {
+        GameHost.BootToMenu();
+        string guest = Cloud.UserId;
+        int month = Wait(RankingService.GetDayOneTimestamp());
+        GameHost.Server.Write($"Score/Monthly/Best/{month}/{guest}", 420);
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", FacebookUser);
+        var popup = Field<RectTransform>(Live<ConnectFacebookView>(), "_rTrfPopupFirstTimeLogin");
+        Do("call OptionPanelUI.ConnectFacebook", () => popup.anchoredPosition.y == 0);
+
+        Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", null);
+        Facebook.Unity.FB.LogOut();
+        var menu = Live<MainMenu>();
+        Do("call ConnectFacebook.ClickTransferData", () => Live<MainMenu>() != menu && InMenu(), 30);
+        Assert.Equal((guest, "Device"), (Cloud.UserId, PlayerPrefs.GetString(UserData.KeyTypeLogin, "Device")));
+        Assert.Equal(420, (int)GameHost.Server.Read($"Score/Monthly/Best/{month}/{guest}"));
+        Assert.NotNull(GameHost.Server.Read($"UserInfo/{guest}"));
+    }
+
     // J1 with Facebook, then J25: logging out sets the guest type and the title reloads as a guest.
     [Fact]
     public void J25_LogOutFacebookToGuest()
