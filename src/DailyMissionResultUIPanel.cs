@@ -47,7 +47,7 @@ public class DailyMissionResultUIPanel : BasePanelUI
 
         form.AddField("className", "Score/Daily/Best/" + timeStamp);
 
-        UnityWebRequest www = UnityWebRequest.Post("https://functions.example/getMyCurrentTopRank", form);
+        using UnityWebRequest www = UnityWebRequest.Post("https://functions.example/getMyCurrentTopRank", form);
 
         yield return www.SendWebRequest();
 
@@ -69,6 +69,14 @@ public class DailyMissionResultUIPanel : BasePanelUI
         {
             yield return null;
 
+        }
+
+        // A failed read shows nothing: the loading clock closes and the panel stays closed.
+        if (taskBest.IsFaulted || taskBest.IsCanceled)
+        {
+            Debug.LogError("Can't load daily best score");
+            LoadingClockPanel.Instance.Close();
+            yield break;
         }
 
         // A player with no stored score gets 0.

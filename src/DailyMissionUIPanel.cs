@@ -79,14 +79,19 @@ public class DailyMissionUIPanel : BasePanelUI {
         while(!taskBest.IsCompleted) {
             yield return null;
         }
-        // No stored entry counts as a score of 0.
-        bestScore = taskBest.Result.Value != null ? int.Parse(taskBest.Result.Value.ToString()) : 0;
+        // If the read fails, the score stays 0 like a missing entry.
+        if(taskBest.IsFaulted || taskBest.IsCanceled) {
+            Debug.LogError("Can't load daily best score");
+        }else {
+            // No stored entry counts as a score of 0.
+            bestScore = taskBest.Result.Value != null ? int.Parse(taskBest.Result.Value.ToString()) : 0;
+        }
 
         WWWForm form = new WWWForm();
         form.AddField("uid", NorriLix.Cloud.UserId);
         form.AddField("className",$"Score/Daily/Best/{_timeStampFirstTimeOfDay}");
 
-        UnityWebRequest wwwRequestBestScore = UnityWebRequest.Post("https://game-functions.example/getMyCurrentTopRank", form);
+        using UnityWebRequest wwwRequestBestScore = UnityWebRequest.Post("https://game-functions.example/getMyCurrentTopRank", form);
         yield return wwwRequestBestScore.SendWebRequest();
 
         // If the rank request fails, rank stays 0 and the view then shows "-".
@@ -106,8 +111,15 @@ public class DailyMissionUIPanel : BasePanelUI {
     }
 
     IEnumerator GetTimeStampFirstTimeOfDay (UnityAction callback = null) {
-        UnityWebRequest www = UnityWebRequest.Get("https://time-functions.example/timestamp");
+        using UnityWebRequest www = UnityWebRequest.Get("https://time-functions.example/timestamp");
         yield return www.Send();
+        // A failed request keeps the day last fetched and still calls back.
+        if(www.isNetworkError || www.isHttpError) {
+            Debug.Log(www.error);
+            if(callback != null)
+                callback();
+            yield break;
+        }
         JObject timeResult = JObject.Parse(JsonConvert.DeserializeObject(www.downloadHandler.text).ToString());
         int now= (int)timeResult["timestamp"];
         // Server time is used rather than the device clock, so changing the phone clock cannot

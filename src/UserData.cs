@@ -234,7 +234,8 @@ public class UserData : MonoBehaviour
     async Task LoadMyScore()
     {
         string url = "https://time-service.example/timestamp";
-        UnityWebRequestAsyncOperation uwr = UnityWebRequest.Get(url).SendWebRequest();
+        using UnityWebRequest www = UnityWebRequest.Get(url);
+        UnityWebRequestAsyncOperation uwr = www.SendWebRequest();
         // The request is polled every 50 ms because the Unity operation is not awaitable here.
         while (!uwr.isDone)
         {
@@ -256,7 +257,8 @@ public class UserData : MonoBehaviour
         form.AddField("uid", Cloud.UserId);
         // The class name is the same database path read above, so the rank matches that score.
         form.AddField("className", "Score/Monthly/Total/" + myFirstTimestamp);
-        UnityWebRequestAsyncOperation uwr3 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form).SendWebRequest();
+        using UnityWebRequest www3 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
+        UnityWebRequestAsyncOperation uwr3 = www3.SendWebRequest();
         while (!uwr3.isDone)
         {
             await Task.Delay(50);
@@ -267,7 +269,8 @@ public class UserData : MonoBehaviour
         form = new WWWForm();
         form.AddField("uid", Cloud.UserId);
         form.AddField("className", "Score/Monthly/Best/" + myFirstTimestamp);
-        UnityWebRequestAsyncOperation uwr2 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form).SendWebRequest();
+        using UnityWebRequest www2 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
+        UnityWebRequestAsyncOperation uwr2 = www2.SendWebRequest();
         while (!uwr2.isDone)
         {
             await Task.Delay(50);
@@ -297,10 +300,17 @@ public class UserData : MonoBehaviour
             return;
         }
         string url = "https://time-service.example/timestamp";
-        UnityWebRequestAsyncOperation uwr = UnityWebRequest.Get(url).SendWebRequest();
+        using UnityWebRequest www = UnityWebRequest.Get(url);
+        UnityWebRequestAsyncOperation uwr = www.SendWebRequest();
         while (!uwr.isDone)
         {
             await Task.Delay(50);
+        }
+        // A failed request leaves HaveRewardDailyMission as it was.
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            return;
         }
         int timestampNow = (int)JsonConvert.DeserializeObject<JObject>(uwr.webRequest.downloadHandler.text)["timestamp"];
         int myFirstTimestamp = GetTimeStampFirstTimeOfDay(timestampNow);

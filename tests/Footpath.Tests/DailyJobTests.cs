@@ -97,6 +97,44 @@ public class DailyJobTests
         Assert.Equal((double)prize, UserData.Instance.PlayerProfile.money);
     }
 
+    // J16 and J13 offline: a pending reward's load closes its clock and shows no prize (online
+    // again it shows); the daily panel's load closes its clock and the panel opens; closing it
+    // goes home; the panel's first load (Init) still ends.
+    [Fact]
+    public void J13_J16_DailyLoadsEndOffline()
+    {
+        long yesterday = Today() - 86400;
+        SaveInCloud(() => Local.GetProfile<DailyMissionProfile>().timeStamp = yesterday);
+        GameHost.Server.Write($"Score/Daily/Best/{yesterday}/{Guest}", 300);
+        GameHost.BootToMenu();
+        Assert.True(GameHost.Until(() => MainUIManager.Instance.dailyMissionUI.MyScoreData != null), "the daily panel did not load");
+        var result = Live<DailyMissionResultUIPanelView>();
+        var daily = Live<DailyMissionUIPanelView>();
+        var clock = LoadingClockPanel.Instance.gameObject;
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        void Offline(Action run)
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            try { run(); }
+            finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
+        }
+        Offline(() => Do("call MainButtonMenu.OpenPanelDailyMission", () => !clock.activeSelf));
+        Assert.False(Shown(result));
+        Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(result) && Text(result, "_rank") == "1");
+        Do("call DailyMissionResultUIPanel.ClickClaimReward", () => !Shown(result));
+
+        UserData.Instance.DailyMissionProfile.timeStamp = Today();
+        Offline(() =>
+        {
+            Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(daily) && !clock.activeSelf);
+            Do("call MainButtonMenu.ClosePanelDailyMission", () => !Shown(daily) && Shown(Live<MainMenuView>()));
+            bool loaded = false;
+            MainUIManager.Instance.dailyMissionUI.DidLoadData += () => loaded = true;
+            MainUIManager.Instance.dailyMissionUI.Init();
+            Assert.True(GameHost.Until(() => loaded, 10), "the first load did not end");
+        });
+    }
+
     // The prize tier by rank: 1st, 2nd, 3rd, 4-10, 11-100 from DailyMissionConfig, none past 100.
     [Fact]
     public void DailyPrizeFollowsTheRankTier()
