@@ -52,7 +52,7 @@ public class ResultDailyView : MonoBehaviour
 
     private RectTransform _rectTrf;
     private double lastMoney;
-    private UserData.ScoreData dailyScoreData;
+    private UserData.ScoreData dailyScoreData = new UserData.ScoreData();
 
     private StaminaView staminaView;
 
@@ -65,8 +65,8 @@ public class ResultDailyView : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs LoadMyDailyRankingCoroutine to have filled dailyScoreData first; otherwise it is null
-    /// here.
+    /// Needs LoadMyDailyRankingCoroutine to have filled dailyScoreData first; otherwise it holds
+    /// zeros here.
     /// </summary>
     public void Open()
     {
@@ -140,14 +140,21 @@ public class ResultDailyView : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads today's best score from the database and the rank from the rank service, then always
-    /// calls back with true, even when the rank request fails and the rank stays 0.
+    /// Reads today's best score from the database and the rank from the rank service, then calls
+    /// back with true, even when the rank request fails and the rank stays 0. A failed time request
+    /// or database read calls back with false and leaves dailyScoreData as it was.
     /// </summary>
     public IEnumerator LoadMyDailyRankingCoroutine(UnityAction<bool> callback)
     {
         var databaseRef = FirebaseDatabase.DefaultInstance.RootReference;
-        var www = UnityWebRequest.Get("https://timeservice.example/timestamp");
+        using var www = UnityWebRequest.Get("https://timeservice.example/timestamp");
         yield return www.SendWebRequest();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            callback?.Invoke(false);
+            yield break;
+        }
 
         var o = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
         // The day key comes from server time rather than device time, so all players share the
@@ -159,6 +166,12 @@ public class ResultDailyView : MonoBehaviour
             .Child(Cloud.UserId)
             .GetValueAsync();
         while (!task.IsCompleted) yield return null;
+        if (task.IsFaulted || task.IsCanceled)
+        {
+            Debug.LogError("Can't load daily best score");
+            callback?.Invoke(false);
+            yield break;
+        }
 
         dailyScoreData = new UserData.ScoreData
         {
@@ -171,7 +184,7 @@ public class ResultDailyView : MonoBehaviour
         // different bucket.
         form.AddField("className", "Score/Daily/Best/" + timeStampFirstTimeOfDay);
 
-        var www2 = UnityWebRequest.Post(
+        using var www2 = UnityWebRequest.Post(
             "https://rankservice.example/getMyCurrentTopRank", form);
         yield return www2.SendWebRequest();
 

@@ -41,8 +41,8 @@ public class ResultView : MonoBehaviour
 
     RectTransform _rectTrf;
     double lastMoney;
-    UserData.ScoreData bestScoreData;
-    UserData.ScoreData totalScoreData;
+    UserData.ScoreData bestScoreData = new UserData.ScoreData();
+    UserData.ScoreData totalScoreData = new UserData.ScoreData();
     UserData.ScoreData dailyScoreData;
     StaminaView staminaView;
 
@@ -61,7 +61,7 @@ public class ResultView : MonoBehaviour
         _rectTrf.anchoredPosition = Vector2.zero;
         StartCoroutine(Animate(money, (float)lastMoney, (float)UserData.Instance.PlayerProfile.money, false));
         // bestScoreData is only filled by LoadMyScoreData, so that coroutine has to finish before
-        // Open is called.
+        // Open is called; until a load succeeds it holds zeros.
         newHighScore.SetActive(bestScoreData.score > UserData.Instance.BestScoreData.score);
 
         //Current
@@ -122,14 +122,20 @@ public class ResultView : MonoBehaviour
 
     /// <summary>
     /// Fetches this month's best and total scores and ranks. Scores missing in the database count
-    /// as 0, and a failed rank request leaves that rank at 0. The callback is always invoked with
-    /// true.
+    /// as 0, and a failed rank request leaves that rank at 0. A failed time request or database
+    /// read calls back with false and leaves the data as it was; otherwise the callback gets true.
     /// </summary>
     public IEnumerator LoadMyScoreData(UnityAction<bool> callback)
     {
         var databaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
-        var www = UnityWebRequest.Get("https://time-service.example/timestamp");
+        using var www = UnityWebRequest.Get("https://time-service.example/timestamp");
         yield return www.SendWebRequest();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            callback?.Invoke(false);
+            yield break;
+        }
 
         JObject jObject = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
         int now = (int)jObject["timestamp"];
@@ -149,6 +155,12 @@ public class ResultView : MonoBehaviour
             yield return null;
         }
 
+        if (taskBest.IsFaulted || taskBest.IsCanceled)
+        {
+            Debug.LogError("Can't load monthly best score");
+            callback?.Invoke(false);
+            yield break;
+        }
         bestScore = taskBest.Result.Value != null ? int.Parse(taskBest.Result.Value.ToString()) : 0;
         var taskTotal = databaseRef.Child("Score").Child("Monthly").Child("Total").Child(timeStampFirstDayOfMonth.ToString()).Child(NorriLix.Cloud.UserId).GetValueAsync();
         while (!taskTotal.IsCompleted)
@@ -156,12 +168,18 @@ public class ResultView : MonoBehaviour
             yield return null;
         }
 
+        if (taskTotal.IsFaulted || taskTotal.IsCanceled)
+        {
+            Debug.LogError("Can't load monthly total score");
+            callback?.Invoke(false);
+            yield break;
+        }
         totalScore = taskTotal.Result.Value != null ? int.Parse(taskTotal.Result.Value.ToString()) : 0;
 
         WWWForm form = new WWWForm();
         form.AddField("uid", NorriLix.Cloud.UserId);
         form.AddField("className", "Score/Monthly/Total/" + timeStampFirstDayOfMonth);
-        var wwwRequestTotalScore = UnityWebRequest.Post("https://rank-service.example/getMyCurrentTopRank", form);
+        using var wwwRequestTotalScore = UnityWebRequest.Post("https://rank-service.example/getMyCurrentTopRank", form);
         yield return wwwRequestTotalScore.SendWebRequest();
         if (wwwRequestTotalScore.isNetworkError || wwwRequestTotalScore.isHttpError)
         {
@@ -175,7 +193,7 @@ public class ResultView : MonoBehaviour
         form = new WWWForm();
         form.AddField("uid", NorriLix.Cloud.UserId);
         form.AddField("className", "Score/Monthly/Best/" + timeStampFirstDayOfMonth);
-        var wwwRequestBestScore = UnityWebRequest.Post("https://rank-service.example/getMyCurrentTopRank", form);
+        using var wwwRequestBestScore = UnityWebRequest.Post("https://rank-service.example/getMyCurrentTopRank", form);
         yield return wwwRequestBestScore.SendWebRequest();
         if (wwwRequestBestScore.isNetworkError || wwwRequestBestScore.isHttpError)
         {

@@ -153,6 +153,31 @@ public class RunJobTests
         Assert.Equal(GameManager.Mode.DAILY, Game.gameMode);
     }
 
+    // J11 and J15 offline: the quick and daily results' score loads still call back (as GameManager
+    // starts them once the scores are saved), and both results then open.
+    [Fact]
+    public void J11_J15_ResultLoadsEndOffline()
+    {
+        GameHost.BootToMenu();
+        Assert.True(GameHost.Until(() => MainUIManager.Instance.dailyMissionUI.MyScoreData != null), "the daily panel did not load");
+        bool? quick = null, daily = null;
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        try
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+            Game.StartCoroutine(Game.resultView.LoadMyScoreData(ok => quick = ok));
+            Game.StartCoroutine(Game.resultDailyView.LoadMyDailyRankingCoroutine(ok => daily = ok));
+            Assert.True(GameHost.Until(() => quick != null && daily != null, 10), "a result load did not call back");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
+        }
+        Game.resultView.Open();
+        Game.resultDailyView.Open();
+        Assert.True(Shown(Game.resultView) && Shown(Game.resultDailyView));
+    }
+
     // J27: the first run opens the tutorial with the runner hidden; Next shows pages 1 to 3, then
     // starts the run and saves the flag.
     [Fact]
