@@ -10,7 +10,8 @@ public static class FacebookService
 
     /// <summary>
     /// Returns a 320x320 sprite for the user and caches the downloaded texture per userId, so only
-    /// the first call for an id touches the network. The callback parameter is never invoked.
+    /// the first call for an id touches the network. A failed picture request gives null. The
+    /// callback parameter is never invoked.
     /// </summary>
     public static async Task<Sprite> GetSpriteProfilePicture(string userId, UnityAction<Sprite> callback = null)
     {
@@ -19,14 +20,14 @@ public static class FacebookService
             return GetProfilePicture(userId);
         }
 
-        UnityWebRequest www;
-        
         string imageUrl = string.Empty;
         Facebook.Unity.FB.API( $"{userId}/picture?height=320&width=320&redirect=false", Facebook.Unity.HttpMethod.GET, delegate(Facebook.Unity.IGraphResult result)
         {
             if (result.Cancelled || !string.IsNullOrEmpty(result.Error)) 
             {
                 Debug.LogError(result.Error);
+                imageUrl = null;
+                return;
             }
 
             imageUrl = GetPictureUrl(result.RawResult);
@@ -38,8 +39,12 @@ public static class FacebookService
         {
             await Task.Delay(50);
         }
+        if (imageUrl == null)
+        {
+            return null;
+        }
         
-        www = UnityWebRequestTexture.GetTexture(imageUrl);
+        using UnityWebRequest www = UnityWebRequestTexture.GetTexture(imageUrl);
         var send = www.SendWebRequest();
 
         while (!send.isDone)
