@@ -90,7 +90,8 @@ public class RankingService
         WWWForm form = new WWWForm();
         form.AddField("uid", Cloud.UserId);
         form.AddField("className", path);
-        var webRequest = UnityWebRequest.Post("https://ranking-functions.example/getMyCurrentTopRank", form).SendWebRequest();
+        using var request = UnityWebRequest.Post("https://ranking-functions.example/getMyCurrentTopRank", form);
+        var webRequest = request.SendWebRequest();
         // Polls every 50 ms instead of blocking the main thread until the request finishes.
         while (!webRequest.isDone)
         {
@@ -243,7 +244,8 @@ public class RankingService
     #region GetTimestamp
     private static async Task<int> GetTimestamp()
     {
-        var webRequest = UnityWebRequest.Get("https://ranking-functions.example/timestamp").SendWebRequest();
+        using var request = UnityWebRequest.Get("https://ranking-functions.example/timestamp");
+        var webRequest = request.SendWebRequest();
         while (!webRequest.isDone)
         {
             await Task.Delay(50);

@@ -25,7 +25,7 @@ public class StaminaCharacter : MonoBehaviour
 
     IEnumerator SetTimeDifferenceFromServer()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://timeservice.example/timestamp");
+        using UnityWebRequest www = UnityWebRequest.Get("https://timeservice.example/timestamp");
         yield return www.Send();
         // Needs the response to have an integer "timestamp" field. A failed request or other body
         // throws here and the refill checks never start.
