@@ -121,13 +121,6 @@ public class DailyJobTests
         var result = Live<DailyMissionResultUIPanelView>();
         var daily = Live<DailyMissionUIPanelView>();
         var clock = LoadingClockPanel.Instance.gameObject;
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        void Offline(Action run)
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
-            try { run(); }
-            finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
-        }
         Offline(() => Do("call MainButtonMenu.OpenPanelDailyMission", () => !clock.activeSelf));
         Assert.False(Shown(result));
         Do("call MainButtonMenu.OpenPanelDailyMission", () => Shown(result) && Text(result, "_rank") == "1");

@@ -21,6 +21,15 @@ public static class JobKit
         typeof(Optimizer).GetField("_decreaseQuality", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
     }
 
+    /// <summary>Runs the action with the server out of reach, then brings it back.</summary>
+    public static void Offline(Action action)
+    {
+        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
+        Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
+        try { action(); }
+        finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
+    }
+
     public static T Live<T>() where T : Object => Object.FindObjectOfType<T>();
 
     public static T Field<T>(object target, string name) => (T)SceneKit.Get(target, name);

@@ -138,18 +138,12 @@ public class LoginJobTests
         var watchdog = Live<Footpath.Gameplay.ConnectionFail>();
         Do("call MainMenu.ClickEditUserInfo");
         Do("call EditUserInfoPanelUI.OnEndEditName Nomad");
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        try
+        Offline(() =>
         {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
             Do("call EditUserInfoPanelUI.ClickConfirmChangeName");
             GameHost.Step(20);
             Assert.False(Shown(watchdog));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        });
         GameHost.Step(11);
         Assert.True(Shown(watchdog));
         Do("call Footpath.Gameplay.ConnectionFail.ClickOkay", () => Scene == "Title");

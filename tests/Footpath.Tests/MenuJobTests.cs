@@ -39,17 +39,11 @@ public class MenuJobTests
         GameHost.Server.Write($"Score/Monthly/Best/{month}/{me}", 88);
         Do("call GameManager.BackToMenu", () => Live<MainMenuView>() != view && InMenu() && Text(Live<MainMenuView>(), "_bestDistanceText") == "88", 20);
 
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        try
+        Offline(() =>
         {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
             Assert.False(Wait(Cloud.SaveProfile()));
             Assert.False(Wait(Cloud.LoadProfile()));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        });
     }
 
     // J4: with no name yet the menu opens the choose-name panel; confirming with nothing typed is
@@ -67,18 +61,9 @@ public class MenuJobTests
         Do("call ChooseName.OnEndEditName Rover");
 
         // The name is free, then the network drops before it is written.
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
         string error = I2.Loc.LocalizationManager.GetTranslation("error");
-        try
-        {
-            GameHost.Run("call ChooseName.ClickConfirmChooseName");
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
-            Assert.True(GameHost.Until(() => Text(Live<ChooseNameView>(), "_dialogText") == error, 10), "the failed write was not reported");
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        GameHost.Run("call ChooseName.ClickConfirmChooseName");
+        Offline(() => Assert.True(GameHost.Until(() => Text(Live<ChooseNameView>(), "_dialogText") == error, 10), "the failed write was not reported"));
         GameHost.Step(0.5f);
         Assert.True(Shown(choose));
         Assert.Null(GameHost.Server.Read($"UserInfo/{Me}/userName"));

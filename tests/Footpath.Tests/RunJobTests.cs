@@ -185,18 +185,12 @@ public class RunJobTests
         GameHost.BootToMenu();
         Assert.True(GameHost.Until(() => MainUIManager.Instance.dailyMissionUI.MyScoreData != null), "the daily panel did not load");
         bool? quick = null, daily = null;
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        try
+        Offline(() =>
         {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
             Game.StartCoroutine(Game.resultView.LoadMyScoreData(ok => quick = ok));
             Game.StartCoroutine(Game.resultDailyView.LoadMyDailyRankingCoroutine(ok => daily = ok));
             Assert.True(GameHost.Until(() => quick != null && daily != null, 10), "a result load did not call back");
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        });
         Game.resultView.Open();
         Game.resultDailyView.Open();
         Assert.True(Shown(Game.resultView) && Shown(Game.resultDailyView));
@@ -454,15 +448,6 @@ public class RunJobTests
         Assert.True(GameHost.Until(() => Shown(Live<ContinuePanelUI>()), 10), "no continue offer");
         Do("call ContinuePanelUI.CloseToResult", () => Shown(result));
         return result;
-    }
-
-    /// <summary>Runs the action with the server out of reach, then brings it back.</summary>
-    static void Offline(Action action)
-    {
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
-        try { action(); }
-        finally { Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server); }
     }
 
     static int Score(string board) => Convert.ToInt32(GameHost.Server.Read($"Score/{board}/{Cloud.UserId}"));

@@ -39,18 +39,12 @@ public class ServiceJobTests
         string me = Social.Info.userId;
         Assert.True(Wait(Social.GetTopPlayers(10)));
         Assert.Empty(Social.Info.topPlayers);
-        string server = Environment.GetEnvironmentVariable("FOOTPATH_SERVER");
-        try
+        Offline(() =>
         {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
             Assert.False(Wait(Social.GetTopPlayers(10)));
             Assert.False(Wait(Social.SendGift(me, "a coin")).succeeded);
             Assert.False(Wait(Social.GetGift()));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        });
         var sent = Wait(Social.SendGift(me, "a coin"));
         Assert.True(sent.succeeded);
         Assert.True(Wait(Social.GetGift()));
@@ -61,15 +55,7 @@ public class ServiceJobTests
 
         Environment.SetEnvironmentVariable("FOOTPATH_FACEBOOK_USER", "1001;Ann;Lee;ann@example.com;");
         Social.Init(new FacebookSocial());
-        try
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", "http://127.0.0.1:9");
-            Assert.False(Wait(Social.Login()));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FOOTPATH_SERVER", server);
-        }
+        Offline(() => Assert.False(Wait(Social.Login())));
         Assert.True(Wait(Social.Login()));
         Assert.False(Wait(Social.PostAchivement("first_run")));
 
