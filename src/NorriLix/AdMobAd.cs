@@ -102,9 +102,8 @@ namespace NorriLix
 
         private void Cache()
         {
-            var adUnit = string.Empty;
             // The ad unit is always read from the android section of the config.
-            adUnit = Local.GetConfig<AdConfig>().android.adMob.adUnit;
+            var adUnit = Local.GetConfig<AdConfig>().android.adMob.adUnit;
             // Create an empty ad request.
             AdRequest request = new AdRequest.Builder().Build();
 

@@ -69,7 +69,7 @@ namespace NorriLix
 
             var response = JsonConvert.DeserializeObject<JObject>(request.webRequest.downloadHandler.text);
 
-            int oldScore = response != null ? (int)response.Value<int>("score") : 0;
+            int oldScore = response != null ? response.Value<int>("score") : 0;
 
             if (oldScore > int.Parse(data["score"]))
                 return new AgentResponse() { succeeded = true, payload = userKey };
@@ -98,7 +98,6 @@ namespace NorriLix
 
         public async Task<bool> SaveProfile()
         {
-            bool result;
             var save = new JObject();
             Local.ProfileKatsu.Objects.ForEach(p => save[p.GetType().Name] = JObject.FromObject(p));
 
@@ -118,12 +117,7 @@ namespace NorriLix
 
             Debug.Log("save profile response: " + response);
 
-            if (response["error"] == null)
-                result = true;
-            else
-                result = false;
-
-            return result;
+            return response["error"] == null;
         }
 
         public async Task<bool> LoadProfile()
