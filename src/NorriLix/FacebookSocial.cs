@@ -180,7 +180,7 @@ namespace NorriLix
             Social.Info.userId = AccessToken.CurrentAccessToken.UserId;
             Social.Info.accessToken = AccessToken.CurrentAccessToken.TokenString;
             var fields = ".fields(first_name,last_name)";
-            FB.API(string.Format("/me?fields=first_name,last_name,email,friends" + fields), HttpMethod.GET, this.SetMyProfile);
+            FB.API("/me?fields=first_name,last_name,email,friends" + fields, HttpMethod.GET, this.SetMyProfile);
         }
 
         private async void SetMyProfile(IResult result)
