@@ -56,9 +56,9 @@ public class MainButtonMenu : MonoBehaviour
 		}
 	}
 
-	private void SetActiveMenu(Menu currentMenuOpen, bool isActive)
+	private void SetActiveMenu(Menu menu, bool isActive)
 	{
-		switch(currentMenuOpen)
+		switch(menu)
 		{
 			case Menu.HOME:
 				if (isActive)
@@ -139,17 +139,17 @@ public class MainButtonMenu : MonoBehaviour
 	/// </summary>
 	public void UpdateCharacterNotification(double money = 0)
 	{
-		var idx = GameManager.Instance.CharacterConfig.characters.OrderBy(c => c.price).ToList()
+		var character = GameManager.Instance.CharacterConfig.characters.OrderBy(c => c.price).ToList()
 				.Find(c => UserData.Instance.CharacterDictByID.ContainsKey(c.id) == false
 				&& (UserData.Instance.CharacterProfile.lastCharacterMoneyStep == 0 || c.price == UserData.Instance.CharacterProfile.lastCharacterMoneyStep)
 				&& c.price <= UserData.Instance.PlayerProfile.money);
 
-		if (idx != null && UserData.Instance.CharacterProfile.lastCharacterMoneyStep == 0)
-			UserData.Instance.CharacterProfile.lastCharacterMoneyStep = idx.price;
+		if (character != null && UserData.Instance.CharacterProfile.lastCharacterMoneyStep == 0)
+			UserData.Instance.CharacterProfile.lastCharacterMoneyStep = character.price;
 
 		if (OnUpdateCharacterNotification == null) { return; }
 
-		OnUpdateCharacterNotification(idx != null);
+		OnUpdateCharacterNotification(character != null);
 	}
 
 	/// <summary>
@@ -159,11 +159,11 @@ public class MainButtonMenu : MonoBehaviour
 	/// </summary>
 	void InactiveCharacterNotification()
 	{
-		var idx = GameManager.Instance.CharacterConfig.characters.OrderBy(c => c.price).ToList()
+		var character = GameManager.Instance.CharacterConfig.characters.OrderBy(c => c.price).ToList()
 				.Find(c => UserData.Instance.CharacterDictByID.ContainsKey(c.id) == false
 				&& c.price > UserData.Instance.CharacterProfile.lastCharacterMoneyStep);
 
-		UserData.Instance.CharacterProfile.lastCharacterMoneyStep = (idx != null) ? idx.price : 999999;
+		UserData.Instance.CharacterProfile.lastCharacterMoneyStep = (character != null) ? character.price : 999999;
 
 		if (OnUpdateCharacterNotification == null) { return; }
 

@@ -176,13 +176,13 @@ public class MainMenuView : MonoBehaviour
 
     private void UpdateStaminaCharacter(int indexCharacter)
     {
-        Character characterCompareIndex = GameManager.Instance.CharacterConfig.characters[indexCharacter];
+        Character character = GameManager.Instance.CharacterConfig.characters[indexCharacter];
         // Characters the player does not own leave the stamina row unchanged.
-        if (UserData.Instance.CharacterDictByID.ContainsKey(characterCompareIndex.id))
+        if (UserData.Instance.CharacterDictByID.ContainsKey(character.id))
         {
-            CharacterData characterData = UserData.Instance.CharacterDictByID[characterCompareIndex.id];
+            CharacterData characterData = UserData.Instance.CharacterDictByID[character.id];
 
-            SetStaminaImages(characterCompareIndex.maxStamina);
+            SetStaminaImages(character.maxStamina);
             SetActiveStaminaImages(characterData.currentStamina);
         }
     }
