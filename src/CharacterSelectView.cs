@@ -141,8 +141,8 @@ public class CharacterSelectView : MonoBehaviour
         // hidden.
         while (_staminaImgsList.Count < maxValue)
         {
-            Image obj = Instantiate(_staminaCloneTemp, _gridStamina, false);
-            _staminaImgsList.Add(obj);
+            Image clone = Instantiate(_staminaCloneTemp, _gridStamina, false);
+            _staminaImgsList.Add(clone);
         }
         _staminaImgUsingList.Clear();
         for (int i = 0; i < _staminaImgsList.Count; i++)
@@ -170,10 +170,10 @@ public class CharacterSelectView : MonoBehaviour
         // Cards are pooled the same way; spares beyond the config count are hidden.
         while (_characterSelectInfoList.Count < numberOfCharacter)
         {
-            var pf = Instantiate(_characterSelectInfoPF, _gridCharacter, false);
-            pf.RegisterMainView(_main);
+            var card = Instantiate(_characterSelectInfoPF, _gridCharacter, false);
+            card.RegisterMainView(_main);
 
-            _characterSelectInfoList.Add(pf);
+            _characterSelectInfoList.Add(card);
         }
 
         for (int i = 0; i < _characterSelectInfoList.Count; i++)

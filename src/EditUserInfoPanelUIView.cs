@@ -63,9 +63,9 @@ public class EditUserInfoPanelUIView : MonoBehaviour
         if (UserData.Instance.typeUser == UserData.TypeUser.FACEBOOK) maxAvatar += 1;
         while(_avatarSelectInfoList.Count < maxAvatar)
         {
-            var obj = Instantiate(_avatarSelectInfoPF, _gridSpawnAvatar) as AvatarSelectInfoView;
-            obj.RegisterMain(_main);
-            _avatarSelectInfoList.Add(obj);
+            var avatarInfo = Instantiate(_avatarSelectInfoPF, _gridSpawnAvatar);
+            avatarInfo.RegisterMain(_main);
+            _avatarSelectInfoList.Add(avatarInfo);
         }
 
         // Sprite ids count from 1, so with a Facebook slot at index 0 the indices 1,2,3 map to
@@ -73,10 +73,10 @@ public class EditUserInfoPanelUIView : MonoBehaviour
         int iFrom1 = 1;
         for (int i = 0; i< _avatarSelectInfoList.Count; i++)
         {
-            var obj = _avatarSelectInfoList[i];
+            var avatarInfo = _avatarSelectInfoList[i];
             if (i < maxAvatar)
             {
-                obj.gameObject.SetActive(true);
+                avatarInfo.gameObject.SetActive(true);
                 string avatarId = string.Empty;
                 if(i == 0 && UserData.Instance.typeUser == UserData.TypeUser.FACEBOOK)
                 {
@@ -88,16 +88,16 @@ public class EditUserInfoPanelUIView : MonoBehaviour
                     iFrom1++;
                 }
                 
-                obj.SetAvatar(Footpath.Utils.GetAvatarSpriteByUserInfoData(avatarId), avatarId);
+                avatarInfo.SetAvatar(Footpath.Utils.GetAvatarSpriteByUserInfoData(avatarId), avatarId);
                 // Cleared above, so each call rebuilds the map; Add throws if an id repeats.
-                _avatarSelectInfoDict.Add(avatarId, obj);
+                _avatarSelectInfoDict.Add(avatarId, avatarInfo);
                 // The avatar in use is shown inactive so it cannot be picked again.
-                if (avatarId == UserData.Instance.IDProfilePicture) obj.Inactive();
-                else obj.Active();
+                if (avatarId == UserData.Instance.IDProfilePicture) avatarInfo.Inactive();
+                else avatarInfo.Active();
             }
             else
             {
-                obj.gameObject.SetActive(false);
+                avatarInfo.gameObject.SetActive(false);
             }            
         }
     }
