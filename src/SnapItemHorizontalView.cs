@@ -113,7 +113,7 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
         _currentCountItems = countItems;
         _currentSizeOfItem = sizeOfItem;
 
-        int maxValue = Mathf.CeilToInt((float)countItems / (float)_maxItemPerPage);
+        int maxValue = Mathf.CeilToInt((float)countItems / _maxItemPerPage);
 
         if (_horizontalLayoutGroupGrid == null)
         {
@@ -278,8 +278,7 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
     /// </summary>
     int CheckCurrentValue()
     {
-        float a = ScRect.horizontalNormalizedPosition / _valuePerStep;
-        return (int)Mathf.Floor(a);
+        return (int)Mathf.Floor(ScRect.horizontalNormalizedPosition / _valuePerStep);
     }
 
     void SetDotActive()
@@ -328,14 +327,14 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
     {
         LEFT, RIGHT
     }
-    float _lastHorizontalNm;
+    float _pressX;
     Swipe currentSwipe;
 
     public void OnInitializePotentialDrag(PointerEventData eventData)
     {
         // Records the press x in screen pixels. OnBeginDrag compares against it to get the swipe
         // direction.
-        _lastHorizontalNm = eventData.position.x;
+        _pressX = eventData.position.x;
     }
 
     public bool needResetOnEnable;
@@ -349,7 +348,7 @@ public class SnapItemHorizontalView : MonoBehaviour, IBeginDragHandler, IEndDrag
     void CheckDirectionSwipe(float currentX)
     {
         // Finger moving right counts as RIGHT, and no movement counts as LEFT.
-        if (currentX > _lastHorizontalNm)
+        if (currentX > _pressX)
         {
             currentSwipe = Swipe.RIGHT;
             return;
