@@ -13,7 +13,7 @@ public class LoadingClockPanel : MonoBehaviour
 	public static LoadingClockPanel Instance => instance;
 
 	public UnityAction<bool> OnActive;
-	private int timeOpen;
+	private int openCount;
 
 	private void Awake()
 	{
@@ -24,16 +24,16 @@ public class LoadingClockPanel : MonoBehaviour
 	public void Open()
 	{
 		OnActive?.Invoke(true);
-		timeOpen++;
+		openCount++;
 	}
 
 	public void Close()
 	{
-		timeOpen--;
+		openCount--;
 		// Extra Close calls clamp the count at zero instead of going negative.
-		if (timeOpen <= 0)
+		if (openCount <= 0)
 		{
-			timeOpen = 0;
+			openCount = 0;
 			OnActive?.Invoke(false);
 		}
 	}
