@@ -57,7 +57,6 @@ public class ContinuePanelUI : BasePanelUI
         // The countdown is held while the video plays, and it resumes only if no reward was
         // granted.
         paused = true;
-        float cntTime = 0;
         bool result = false;
 
         // A null agent means no video could be shown, so result stays false and the countdown
