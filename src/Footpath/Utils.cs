@@ -9,9 +9,9 @@ namespace Footpath
         /// Seconds the device clock is ahead of the server (negative if it is behind).
         /// </summary>
         public static double timeDiffServer = 0;
-        public static System.DateTime GetDateTimeByLocal(double dateTime)
+        public static System.DateTime GetDateTimeByLocal(double timestamp)
         {
-            return GetDateTimeByLocal(UnixTimeStampToDateTime(dateTime));
+            return GetDateTimeByLocal(UnixTimeStampToDateTime(timestamp));
         }
 
         public static System.DateTime GetDateTimeByLocal(System.DateTime dateTime)
@@ -20,11 +20,11 @@ namespace Footpath
             return dateTime.AddSeconds(timeDiffServer);
         }
 
-        public static void SetTimeDifference(double timeDiffServer)
+        public static void SetTimeDifference(double serverTimestamp)
         {
             // The argument is the server's Unix timestamp. The difference is device Now minus
             // server time.
-            Utils.timeDiffServer = System.DateTime.Now.Subtract(UnixTimeStampToDateTime(timeDiffServer)).TotalSeconds;
+            Utils.timeDiffServer = System.DateTime.Now.Subtract(UnixTimeStampToDateTime(serverTimestamp)).TotalSeconds;
             Debug.Log("Time Diff : " + Utils.timeDiffServer + "s");
         }
 
