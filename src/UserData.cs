@@ -200,8 +200,8 @@ public class UserData : MonoBehaviour
     async Task LoadUserInfoData()
     {
         Debug.LogFormat("Load User info data : UserInfo/{0}", Cloud.UserId);
-        var task = await db.Child(string.Format("UserInfo/{0}", Cloud.UserId)).GetValueAsync();
-        var datas = task.Value as Dictionary<string, object>;
+        var snapshot = await db.Child(string.Format("UserInfo/{0}", Cloud.UserId)).GetValueAsync();
+        var datas = snapshot.Value as Dictionary<string, object>;
         // A missing "network" key throws. Only the exact value "Facebook" gives FACEBOOK; any
         // other value gives DEVICE.
         typeUser = datas["network"].ToString() == "Facebook" ? TypeUser.FACEBOOK : TypeUser.DEVICE;
@@ -245,37 +245,37 @@ public class UserData : MonoBehaviour
         int timestampNow = (int)JsonConvert.DeserializeObject<JObject>(uwr.webRequest.downloadHandler.text)["timestamp"];
         // Local midnight on the 1st of the current month. With local time at UTC, 1710460800 gives
         // 1709251200.
-        int myFirstTimestamp = GetTimeStampFirstDayOfMonth(timestampNow);
-        var task1 = await db.Child(string.Format("Score/Monthly/Best/{0}/{1}", myFirstTimestamp, Cloud.UserId)).GetValueAsync();
+        int firstDayOfMonthTimestamp = GetTimeStampFirstDayOfMonth(timestampNow);
+        var bestSnapshot = await db.Child(string.Format("Score/Monthly/Best/{0}/{1}", firstDayOfMonthTimestamp, Cloud.UserId)).GetValueAsync();
         // A missing node counts as score 0.
-        int score = (task1.Value != null) ? int.Parse(task1.Value.ToString()) : 0;
-        var task2 = await db.Child(string.Format("Score/Monthly/Total/{0}/{1}", myFirstTimestamp, Cloud.UserId)).GetValueAsync();
-        int totalScore = (task2.Value != null) ? int.Parse(task2.Value.ToString()) : 0;
+        int score = (bestSnapshot.Value != null) ? int.Parse(bestSnapshot.Value.ToString()) : 0;
+        var totalSnapshot = await db.Child(string.Format("Score/Monthly/Total/{0}/{1}", firstDayOfMonthTimestamp, Cloud.UserId)).GetValueAsync();
+        int totalScore = (totalSnapshot.Value != null) ? int.Parse(totalSnapshot.Value.ToString()) : 0;
 
         string apiGetMyCurrentTopRank = "https://rank-service.example/getMyCurrentTopRank";
         WWWForm form = new WWWForm();
         form.AddField("uid", Cloud.UserId);
         // The class name is the same database path read above, so the rank matches that score.
-        form.AddField("className", "Score/Monthly/Total/" + myFirstTimestamp);
-        using UnityWebRequest www3 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
-        UnityWebRequestAsyncOperation uwr3 = www3.SendWebRequest();
-        while (!uwr3.isDone)
+        form.AddField("className", "Score/Monthly/Total/" + firstDayOfMonthTimestamp);
+        using UnityWebRequest wwwTotalRank = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
+        UnityWebRequestAsyncOperation uwrTotalRank = wwwTotalRank.SendWebRequest();
+        while (!uwrTotalRank.isDone)
         {
             await Task.Delay(50);
         }
         // The body must be a bare integer, or int.Parse throws.
-        int totalRank = int.Parse(uwr3.webRequest.downloadHandler.text);
+        int totalRank = int.Parse(uwrTotalRank.webRequest.downloadHandler.text);
 
         form = new WWWForm();
         form.AddField("uid", Cloud.UserId);
-        form.AddField("className", "Score/Monthly/Best/" + myFirstTimestamp);
-        using UnityWebRequest www2 = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
-        UnityWebRequestAsyncOperation uwr2 = www2.SendWebRequest();
-        while (!uwr2.isDone)
+        form.AddField("className", "Score/Monthly/Best/" + firstDayOfMonthTimestamp);
+        using UnityWebRequest wwwBestRank = UnityWebRequest.Post(apiGetMyCurrentTopRank, form);
+        UnityWebRequestAsyncOperation uwrBestRank = wwwBestRank.SendWebRequest();
+        while (!uwrBestRank.isDone)
         {
             await Task.Delay(50);
         }
-        int rank = int.Parse(uwr2.webRequest.downloadHandler.text);
+        int rank = int.Parse(uwrBestRank.webRequest.downloadHandler.text);
 
         // Assigned only after all four requests succeed; otherwise the previous values (null at
         // first) stay.
@@ -287,8 +287,8 @@ public class UserData : MonoBehaviour
     {
         var currentDateTime = Footpath.Utils.UnixTimeStampToDateTime(now);
         // Kind is Unspecified, which ConvertTimeToUtc treats as local time.
-        DateTime myDateTime = new DateTime(currentDateTime.Year, currentDateTime.Month, 1);
-        return (int)Footpath.Utils.DateTimeToUnixTimestamp(myDateTime);
+        DateTime firstDay = new DateTime(currentDateTime.Year, currentDateTime.Month, 1);
+        return (int)Footpath.Utils.DateTimeToUnixTimestamp(firstDay);
     }
     public async Task CheckRewardDailyMission()
     {
@@ -313,17 +313,17 @@ public class UserData : MonoBehaviour
             return;
         }
         int timestampNow = (int)JsonConvert.DeserializeObject<JObject>(uwr.webRequest.downloadHandler.text)["timestamp"];
-        int myFirstTimestamp = GetTimeStampFirstTimeOfDay(timestampNow);
+        int todayTimestamp = GetTimeStampFirstTimeOfDay(timestampNow);
         // A reward is pending when the stored stamp is from a day other than today's local
         // midnight. The comparison is an exact double-to-int equality.
-        HaveRewardDailyMission = !(DailyMissionProfile.timeStamp == myFirstTimestamp);
+        HaveRewardDailyMission = !(DailyMissionProfile.timeStamp == todayTimestamp);
     }
     public int GetTimeStampFirstTimeOfDay(int now)
     {
         var currentDateTime = Footpath.Utils.UnixTimeStampToDateTime(now);
-        DateTime myDateTime = new DateTime(currentDateTime.Year, currentDateTime.Month, currentDateTime.Day);
-        Debug.Log(string.Format("{0} : {1}", currentDateTime, myDateTime));
-        return (int)Footpath.Utils.DateTimeToUnixTimestamp(myDateTime);
+        DateTime startOfDay = new DateTime(currentDateTime.Year, currentDateTime.Month, currentDateTime.Day);
+        Debug.Log(string.Format("{0} : {1}", currentDateTime, startOfDay));
+        return (int)Footpath.Utils.DateTimeToUnixTimestamp(startOfDay);
     }
 
     public void UpdateRoundDailyMission(double timeStamp)
