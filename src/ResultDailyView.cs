@@ -156,10 +156,10 @@ public class ResultDailyView : MonoBehaviour
             yield break;
         }
 
-        var o = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
+        var json = JsonConvert.DeserializeObject<JObject>(www.downloadHandler.text);
         // The day key comes from server time rather than device time, so all players share the
         // same daily bucket.
-        var now = (int) o["timestamp"];
+        var now = (int) json["timestamp"];
         var timeStampFirstTimeOfDay = GameManager.Instance.GetTimeStampFirstTimeOfDay(now);
 
         var task = databaseRef.Child("Score").Child("Daily").Child("Best").Child(timeStampFirstTimeOfDay.ToString())
@@ -184,18 +184,18 @@ public class ResultDailyView : MonoBehaviour
         // different bucket.
         form.AddField("className", "Score/Daily/Best/" + timeStampFirstTimeOfDay);
 
-        using var www2 = UnityWebRequest.Post(
+        using var wwwRank = UnityWebRequest.Post(
             "https://rankservice.example/getMyCurrentTopRank", form);
-        yield return www2.SendWebRequest();
+        yield return wwwRank.SendWebRequest();
 
-        if (www2.isNetworkError || www2.isHttpError)
+        if (wwwRank.isNetworkError || wwwRank.isHttpError)
         {
-            Debug.Log(www2.error);
+            Debug.Log(wwwRank.error);
         }
         else
         {
-            Debug.Log(int.Parse(www2.downloadHandler.text));
-            dailyScoreData.rank = int.Parse(www2.downloadHandler.text);
+            Debug.Log(int.Parse(wwwRank.downloadHandler.text));
+            dailyScoreData.rank = int.Parse(wwwRank.downloadHandler.text);
         }
 
         callback?.Invoke(true);
@@ -209,9 +209,7 @@ public class ResultDailyView : MonoBehaviour
     {
         var date = Utils.UnixTimeStampToDateTime(now);
         var firstDateTime = new System.DateTime(date.Year, date.Month, 1);
-        var firstTimeStignInsecond = (int) Utils.DateTimeToUnixTimestamp(firstDateTime);
-
-        return firstTimeStignInsecond;
+        return (int) Utils.DateTimeToUnixTimestamp(firstDateTime);
     }
 
     public void Close()

@@ -71,7 +71,7 @@ public class ResultView : MonoBehaviour
         SetUpdateRank(currentUpdateRank , currentUpdateRankImg , UserData.Instance.BestScoreData.rank, bestScoreData.rank);
 
         //Total
-        StartCoroutine(Animate(totalDistance, (float)UserData.Instance.TotalScoreData.score, (float)totalScoreData.score, true));
+        StartCoroutine(Animate(totalDistance, UserData.Instance.TotalScoreData.score, totalScoreData.score, true));
         rankTotalDistance.text = totalScoreData.rank.ToString();
         SetUpdateRank(totalUpdateRank, totalUpdateRankImg, UserData.Instance.TotalScoreData.rank, totalScoreData.rank);
     }
