@@ -16,17 +16,15 @@ public class CompareRankingInGame : BasePanelUI
     private async Task LoadScoreFriends(Mode mode)
     {
         // Monthly boards are keyed by the first day of the month, daily boards by today.
-        var todayTimestamp = mode == Mode.QUICKPLAY ? await RankingService.GetDayOneTimestamp() : await RankingService.GetTodayTimestamp();
+        var timestamp = mode == Mode.QUICKPLAY ? await RankingService.GetDayOneTimestamp() : await RankingService.GetTodayTimestamp();
 
-        var timestamp = todayTimestamp;
-        var fileName = mode == Mode.QUICKPLAY ? "Monthly" : "Daily";
-        var userData = await RankingService.GetMyRank($"Score/{fileName}/Best/{timestamp}");
-        var friendsScore = await RankingService.GetFriendsRank($"Score/{fileName}/Best/{timestamp}", userData);
+        var period = mode == Mode.QUICKPLAY ? "Monthly" : "Daily";
+        var myUserInfo = await RankingService.GetMyRank($"Score/{period}/Best/{timestamp}");
+        BestScoreTopFriendsList = await RankingService.GetFriendsRank($"Score/{period}/Best/{timestamp}", myUserInfo);
 
-        BestScoreTopFriendsList = friendsScore;
         // Keeps only friends with a positive score at or above the player's own best, ascending,
         // so the first match is the nearest one to beat.
-        BestScoreTopFriendsList = BestScoreTopFriendsList.Where(w => w.score > 0 && w.score >= userData.score).OrderBy(w => w.score )
+        BestScoreTopFriendsList = BestScoreTopFriendsList.Where(w => w.score > 0 && w.score >= myUserInfo.score).OrderBy(w => w.score )
             .ToList();
         
         // Closes the loading panel that Setup opened.
@@ -49,8 +47,6 @@ public class CompareRankingInGame : BasePanelUI
     private UserInfo GetUserInfoAboveCurrentScore(int currentDistance)
     {
         // Null when the run already matches or passes every friend kept in the list.
-        UserInfo userInfoAboveCurrentScore =
-            BestScoreTopFriendsList.Where(u => u.score >= currentDistance).FirstOrDefault();
-        return userInfoAboveCurrentScore;
+        return BestScoreTopFriendsList.Where(u => u.score >= currentDistance).FirstOrDefault();
     }
 }
