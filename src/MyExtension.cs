@@ -6,13 +6,13 @@ public static class MyExtension {
  /// list stays empty.
  /// </summary>
  public static void ShuffleList<T>(this List<T> list) {
-   List<T> origParNpcList = new List<T>(list);
+   List<T> remaining = new List<T>(list);
    list.Clear();
    int rndIndex = 0;
-   while (origParNpcList.Count > 0) {
-     rndIndex = UnityEngine.Random.Range(0, origParNpcList.Count);
-     list.Add(origParNpcList[rndIndex]);
-     origParNpcList.RemoveAt(rndIndex);
+   while (remaining.Count > 0) {
+     rndIndex = UnityEngine.Random.Range(0, remaining.Count);
+     list.Add(remaining[rndIndex]);
+     remaining.RemoveAt(rndIndex);
    }
  }
 }
