@@ -62,8 +62,7 @@ public class DailyMissionTopScore : BasePanelUI {
         BestScoreTopFriendsList = await RankingService.GetFriendsRank($"Score/Daily/Best/{todayTimestamp}", MyUserInfo);
         // Find returns null when the player is missing from the friends list, and reading .rank
         // would then throw.
-        int rank = BestScoreTopFriendsList.Find( IsMyUserInfo ).rank;
-        RankOfTopFriends = rank;
+        RankOfTopFriends = BestScoreTopFriendsList.Find( IsMyUserInfo ).rank;
     }
 
     async Task GetPlayersBest() {

@@ -101,9 +101,9 @@ public class DailyMissionTopScoreView : MonoBehaviour {
     }
 
     private void UpdateMyScore(DailyMissionTopScore.TypeUser typeUser) {
-        // Value 0 shows the world rank from MyUserInfo as it is; any other value shows the same
+        // TOPWORLD shows the world rank from MyUserInfo as it is; any other value shows the same
         // user with RankOfTopFriends as rank.
-        if((int)typeUser == 0)
+        if(typeUser == DailyMissionTopScore.TypeUser.TOPWORLD)
             _myRankingInfo.SetData(_main.MyUserInfo);
         else {
             // A new UserInfo is built so MyUserInfo keeps its world rank unchanged.

@@ -91,17 +91,13 @@ public class RankingUI : BasePanelUI
         BestScoreTopFriendsList = await RankingService.GetFriendsRank($"Score/Monthly/Best/{dayOneTimestamp}", MyUserInfoBestScore);
         // Find returns null if the list lacks the player's cloudId, so .rank would then throw;
         // GetFriendsRank is given MyUserInfoBestScore, which this lookup relies on.
-        var rank = BestScoreTopFriendsList.Find(user => user.cloudId == MyUserInfoBestScore.cloudId).rank;
-        
-        RankBestScoreOfTopFriends = rank;
+        RankBestScoreOfTopFriends = BestScoreTopFriendsList.Find(user => user.cloudId == MyUserInfoBestScore.cloudId).rank;
     }
 
     private async Task GetFriendsTotal()
     {
         TotalScoreTopFriendsList = await RankingService.GetFriendsRank($"Score/Monthly/Total/{dayOneTimestamp}", MyUserInfoTotalScore);
-        var rank = TotalScoreTopFriendsList.Find(user => user.cloudId == MyUserInfoTotalScore.cloudId).rank;
-        
-        RankTotalScoreOfTopFriends = rank;
+        RankTotalScoreOfTopFriends = TotalScoreTopFriendsList.Find(user => user.cloudId == MyUserInfoTotalScore.cloudId).rank;
     }
 
     private async Task GetPlayersBest()
