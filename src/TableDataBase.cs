@@ -41,13 +41,13 @@ public class TableDataBase : MonoBehaviour
     void OnEnable()
     {
     }
-    public virtual void Initialize(int _countData)
+    public virtual void Initialize(int countData)
     {
         topIndex = 0;
 
         // Row pitch includes layout spacing, e.g. 80 tall plus 10 spacing gives 90 per row.
         heightOfElement = prefabRect.sizeDelta.y + ScrollRect.content.GetComponent<VerticalLayoutGroup>().spacing;
-        SetHeightAll(_countData);
+        SetHeightAll(countData);
         SetObjectShowed();
 
         SpawnObjectShowed();
@@ -55,10 +55,10 @@ public class TableDataBase : MonoBehaviour
         SetBottomAndTop();
     }
 
-    public void SetHeightAll(int _count)
+    public void SetHeightAll(int count)
     {
-        heightAll = heightOfElement * _count;
-        countAll = _count;
+        heightAll = heightOfElement * count;
+        countAll = count;
     }
 
     public void SetObjectShowed()
@@ -126,10 +126,10 @@ public class TableDataBase : MonoBehaviour
 
     protected virtual int CheckPosContent()
     {
-        float _y = ScrollRect.content.anchoredPosition.y;
+        float contentY = ScrollRect.content.anchoredPosition.y;
         // Index of the first visible row, clamped to 0 .. countAll - objShowed so the reused rows
         // never read past the data.
-        int rangeTop = (int)(_y / heightOfElement);
+        int rangeTop = (int)(contentY / heightOfElement);
 
         if (rangeTop < 0)
         {

@@ -10,7 +10,7 @@ public class TableRankingView : TableDataBase
     public void Initialize()
     {
         // Row count comes from dataList, which must be filled before this call.
-        Initialize((dataList.Count));
+        Initialize(dataList.Count);
     }
 
     public void SetReadyForUse()
@@ -18,9 +18,9 @@ public class TableRankingView : TableDataBase
         canUse = true;
     }
 
-    public override void Initialize(int _countData)
+    public override void Initialize(int countData)
     {
-        base.Initialize(_countData);
+        base.Initialize(countData);
         GetList();
         UpdateData();
         // Spacers are sized again after the base pass, now that the row views are bound.
@@ -32,8 +32,7 @@ public class TableRankingView : TableDataBase
         rankingInfoViewList.Clear();
         foreach (var item in objList)
         {
-            var _rankingInfoView = item.GetComponent<RankingInfoView>();
-            rankingInfoViewList.Add(_rankingInfoView);
+            rankingInfoViewList.Add(item.GetComponent<RankingInfoView>());
         }
     }
     public override void UpdateData()
