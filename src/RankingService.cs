@@ -47,10 +47,10 @@ public class RankingService
         int timestamp = await GetTimestamp();
         // The local calendar date of the server time, as GameManager keys the scores it writes.
         var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
-        var dt1 = new System.DateTime(dateTime.Year, dateTime.Month, 1);
-        // dt1 has Unspecified kind, so this DateTimeOffset constructor applies the device's local
-        // offset; the result is local midnight of that date.
-        return (int)(new System.DateTimeOffset(dt1).ToUnixTimeSeconds());
+        var firstDay = new System.DateTime(dateTime.Year, dateTime.Month, 1);
+        // firstDay has Unspecified kind, so this DateTimeOffset constructor applies the device's
+        // local offset; the result is local midnight of that date.
+        return (int)(new System.DateTimeOffset(firstDay).ToUnixTimeSeconds());
     }
     #endregion
 
@@ -59,10 +59,10 @@ public class RankingService
     {
         int timestamp = await GetTimestamp();
         var dateTime = System.DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
-        var dt1 = new System.DateTime(dateTime.Year, dateTime.Month, dateTime.Day);
+        var today = new System.DateTime(dateTime.Year, dateTime.Month, dateTime.Day);
         // Same local-offset conversion as for the month start, so this is local midnight of the
         // server time's local day.
-        return (int)(new System.DateTimeOffset(dt1).ToUnixTimeSeconds());
+        return (int)(new System.DateTimeOffset(today).ToUnixTimeSeconds());
     }
     #endregion
 
