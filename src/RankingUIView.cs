@@ -121,18 +121,18 @@ public class RankingUIView : MonoBehaviour
     private void ChangeTableRanking(int indexTable)
     {
 
-        GameObject panelBack = null;
+        GameObject panelView = null;
         tableCurrentOpen = null;
 
         switch (indexTable)
         {
             case 1:
-                panelBack = _tableRankingBestScoreTopWorld.gameObject;
+                panelView = _tableRankingBestScoreTopWorld.gameObject;
                 tableCurrentOpen = _tableRankingBestScoreTopWorld;
                 break;
 
             case 2:
-                panelBack = NorriLix.Social.Info.network == "Facebook" ? _tableRankingBestScoreTopFriends.gameObject : _objBtnLinkFacebook;
+                panelView = NorriLix.Social.Info.network == "Facebook" ? _tableRankingBestScoreTopFriends.gameObject : _objBtnLinkFacebook;
                 
                 if (NorriLix.Social.Info.network == "Facebook")
                 {
@@ -142,13 +142,13 @@ public class RankingUIView : MonoBehaviour
                 break;
 
             case 3:
-                panelBack = _tableRankingTotalScoreTopWorld.gameObject;
+                panelView = _tableRankingTotalScoreTopWorld.gameObject;
                 tableCurrentOpen = _tableRankingTotalScoreTopWorld;
                 break;
 
             case 4:
                 
-                panelBack = NorriLix.Social.Info.network == "Facebook" ? _tableRankingTotalScoreTopFriends.gameObject : _objBtnLinkFacebook;
+                panelView = NorriLix.Social.Info.network == "Facebook" ? _tableRankingTotalScoreTopFriends.gameObject : _objBtnLinkFacebook;
 
                 if (NorriLix.Social.Info.network == "Facebook")
                 {
@@ -158,11 +158,11 @@ public class RankingUIView : MonoBehaviour
                 break;
         }
 
-        if (panelBack != _panelCurrentOpen)
+        if (panelView != _panelCurrentOpen)
         {
             _panelCurrentOpen.SetActive(false);
-            panelBack.SetActive(true);
-            _panelCurrentOpen = panelBack;
+            panelView.SetActive(true);
+            _panelCurrentOpen = panelView;
 
         }
     }
