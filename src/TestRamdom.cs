@@ -18,9 +18,9 @@ public class TestRamdom : MonoBehaviour
     /// </summary>
     private void random()
     {
-        int num = 24;
+        int lengthLeft = 24;
         string show = string.Empty;
-        float Vector3Z_Block = -24;
+        float blockZ = -24;
 
         // Destroy runs at frame end, so removing children inside this loop does not break it.
         foreach (Transform item in transform)
@@ -28,44 +28,44 @@ public class TestRamdom : MonoBehaviour
             Destroy(item.gameObject);
         }
 
-        while (num > 0)
+        while (lengthLeft > 0)
         {
             // Gives 1 to 6. Mapping 4 and 5 to 1 makes length 1 come up half the time.
-            int a = Random.Range(1, 7);
-            if (a >= 7)
-                a = 6;
-            if (a == 5)
-                a = 1;
-            if (a == 4)
-                a = 1;
-            show += a + " ";
+            int blockLength = Random.Range(1, 7);
+            if (blockLength >= 7)
+                blockLength = 6;
+            if (blockLength == 5)
+                blockLength = 1;
+            if (blockLength == 4)
+                blockLength = 1;
+            show += blockLength + " ";
             // The last block may overshoot; a 6 with 2 left ends at 28 units.
-            num -= a;
-            int b = 0;
-            if (a == 1)
+            lengthLeft -= blockLength;
+            int blockIndex = 0;
+            if (blockLength == 1)
             {
                 // Each list must be non-empty whenever its length is rolled.
-                b = Random.Range(0, BlockX1.Count);
-                Instantiate(BlockX1[b], new Vector3(0, 0, Vector3Z_Block), Quaternion.identity, this.transform);
-                Vector3Z_Block += 6;
+                blockIndex = Random.Range(0, BlockX1.Count);
+                Instantiate(BlockX1[blockIndex], new Vector3(0, 0, blockZ), Quaternion.identity, this.transform);
+                blockZ += 6;
             }
-            else if (a == 2)
+            else if (blockLength == 2)
             {
-                b = Random.Range(0, BlockX2.Count);
-                Instantiate(BlockX2[b], new Vector3(0, 0, Vector3Z_Block), Quaternion.identity, this.transform);
-                Vector3Z_Block += 12;
+                blockIndex = Random.Range(0, BlockX2.Count);
+                Instantiate(BlockX2[blockIndex], new Vector3(0, 0, blockZ), Quaternion.identity, this.transform);
+                blockZ += 12;
             }
-            else if (a == 3)
+            else if (blockLength == 3)
             {
-                b = Random.Range(0, BlockX3.Count);
-                Instantiate(BlockX3[b], new Vector3(0, 0, Vector3Z_Block), Quaternion.identity, this.transform);
-                Vector3Z_Block += 18;
+                blockIndex = Random.Range(0, BlockX3.Count);
+                Instantiate(BlockX3[blockIndex], new Vector3(0, 0, blockZ), Quaternion.identity, this.transform);
+                blockZ += 18;
             }
-            else if (a == 6)
+            else if (blockLength == 6)
             {
-                b = Random.Range(0, BlockX6.Count);
-                Instantiate(BlockX6[b], new Vector3(0, 0, Vector3Z_Block), Quaternion.identity, this.transform);
-                Vector3Z_Block += 36;
+                blockIndex = Random.Range(0, BlockX6.Count);
+                Instantiate(BlockX6[blockIndex], new Vector3(0, 0, blockZ), Quaternion.identity, this.transform);
+                blockZ += 36;
             }
         }
         print(show);
