@@ -256,8 +256,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
         Vector3 forwardDir = transform.TransformDirection(Vector3.forward);
         // Two rays sit 0.25 units in front of and behind the body at head height. A gap counts as
         // free only if both miss.
-        Vector3 ray1 = transform.position + new Vector3(0, 1.5f, 0.25f);
-        Vector3 ray2 = transform.position + new Vector3(0, 1.5f, -0.25f);
+        Vector3 rayOriginFront = transform.position + new Vector3(0, 1.5f, 0.25f);
+        Vector3 rayOriginBack = transform.position + new Vector3(0, 1.5f, -0.25f);
 
         float dist = 1.5f;
 
@@ -266,8 +266,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
                 // && binds before ||. Either both rays miss, or the hit stored from the ray that
                 // stopped the check has a tag outside _tagCalculateNewLane. So other moving
                 // obstacles never block a lane change.
-                if (!Physics.Raycast(ray1, rightDir, out hit, dist) &&
-                    !Physics.Raycast(ray2, rightDir, out hit, dist)
+                if (!Physics.Raycast(rayOriginFront, rightDir, out hit, dist) &&
+                    !Physics.Raycast(rayOriginBack, rightDir, out hit, dist)
                     || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _humanMoveSameDirection.MoveRight();
                 }
@@ -281,13 +281,13 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
                 // not all drift the same way.
                 if (Random.value >= 0.5f) {
                     //Right Right!!!
-                    if (!Physics.Raycast(ray1, rightDir, out hit, dist) &&
-                        !Physics.Raycast(ray2, rightDir, out hit, dist)
+                    if (!Physics.Raycast(rayOriginFront, rightDir, out hit, dist) &&
+                        !Physics.Raycast(rayOriginBack, rightDir, out hit, dist)
                         || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _humanMoveSameDirection.MoveRight();
                     }
-                    else if (!Physics.Raycast(ray1, leftDir, out hit, dist) &&
-                             !Physics.Raycast(ray2, leftDir, out hit, dist)
+                    else if (!Physics.Raycast(rayOriginFront, leftDir, out hit, dist) &&
+                             !Physics.Raycast(rayOriginBack, leftDir, out hit, dist)
                              || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _humanMoveSameDirection.MoveLeft();
                     }
@@ -297,13 +297,13 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
                 }
                 else {
                     //Left Left!!!
-                    if (!Physics.Raycast(ray1, leftDir, out hit, dist) &&
-                        !Physics.Raycast(ray2, leftDir, out hit, dist)
+                    if (!Physics.Raycast(rayOriginFront, leftDir, out hit, dist) &&
+                        !Physics.Raycast(rayOriginBack, leftDir, out hit, dist)
                         || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _humanMoveSameDirection.MoveLeft();
                     }
-                    else if (!Physics.Raycast(ray1, rightDir, out hit, dist) &&
-                             !Physics.Raycast(ray2, rightDir, out hit, dist)
+                    else if (!Physics.Raycast(rayOriginFront, rightDir, out hit, dist) &&
+                             !Physics.Raycast(rayOriginBack, rightDir, out hit, dist)
                              || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _humanMoveSameDirection.MoveRight();
                     }
@@ -315,13 +315,13 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
                 break;
             // Lane 2 prefers left and tries right only when left is blocked.
             case 2:
-                if (!Physics.Raycast(ray1, leftDir, out hit, dist) &&
-                    !Physics.Raycast(ray2, leftDir, out hit, dist)
+                if (!Physics.Raycast(rayOriginFront, leftDir, out hit, dist) &&
+                    !Physics.Raycast(rayOriginBack, leftDir, out hit, dist)
                     || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _humanMoveSameDirection.MoveLeft();
                 }
-                else if (!Physics.Raycast(ray1, rightDir, out hit, dist) &&
-                         !Physics.Raycast(ray2, rightDir, out hit, dist)
+                else if (!Physics.Raycast(rayOriginFront, rightDir, out hit, dist) &&
+                         !Physics.Raycast(rayOriginBack, rightDir, out hit, dist)
                          || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _humanMoveSameDirection.MoveRight();
                 }
@@ -336,8 +336,8 @@ public class HumanMoveSameDirectionView : BaseMovingObstacle {
                 Vector3 center = new Vector3(GameManager.Instance.trackList[2].position.x,
                     transform.position.y + 1, transform.position.z);
 
-                if (!Physics.Raycast(ray1, leftDir, out hit, dist + 0.5f) &&
-                    !Physics.Raycast(ray2, leftDir, out hit, dist + 0.5f)
+                if (!Physics.Raycast(rayOriginFront, leftDir, out hit, dist + 0.5f) &&
+                    !Physics.Raycast(rayOriginBack, leftDir, out hit, dist + 0.5f)
                     && !Physics.Raycast(center, forwardDir, out hit, dist + 0.5f)
                     || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _humanMoveSameDirection.MoveLeft();

@@ -152,14 +152,14 @@ public class MotorcycleView : BaseMovingObstacle {
         Vector3 rightDir = transform.TransformDirection(Vector3.right);
         Vector3 leftDir = transform.TransformDirection(Vector3.left);
         Vector3 forwardDir = transform.TransformDirection(Vector3.forward);
-        Vector3 ray = transform.position + new Vector3(0, 1.5f, -1.5f);
+        Vector3 rayOrigin = transform.position + new Vector3(0, 1.5f, -1.5f);
 
         float dist = 1.5f;
 
         switch (currentLane) {
             case 0:
                 // Lane 0 has only one option. If it is blocked, the bike waits and retries.
-                if (!Physics.Raycast(ray, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                if (!Physics.Raycast(rayOrigin, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _motorcycle.MoveRight();
                 }
                 else {
@@ -172,10 +172,10 @@ public class MotorcycleView : BaseMovingObstacle {
                 // A coin flip picks the first side to try from the middle lane.
                 if (Random.value >= 0.5f) {
                     //Right Right!!!
-                    if (!Physics.Raycast(ray, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                    if (!Physics.Raycast(rayOrigin, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _motorcycle.MoveRight();
                     }
-                    else if (!Physics.Raycast(ray, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                    else if (!Physics.Raycast(rayOrigin, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _motorcycle.MoveLeft();
                     }
                     else {
@@ -184,10 +184,10 @@ public class MotorcycleView : BaseMovingObstacle {
                 }
                 else {
                     //Left Left!!!
-                    if (!Physics.Raycast(ray, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                    if (!Physics.Raycast(rayOrigin, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _motorcycle.MoveLeft();
                     }
-                    else if (!Physics.Raycast(ray, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                    else if (!Physics.Raycast(rayOrigin, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                         _motorcycle.MoveRight();
                     }
                     else {
@@ -197,10 +197,10 @@ public class MotorcycleView : BaseMovingObstacle {
 
                 break;
             case 2:
-                if (!Physics.Raycast(ray, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                if (!Physics.Raycast(rayOrigin, rightDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _motorcycle.MoveLeft();
                 }
-                else if (!Physics.Raycast(ray, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
+                else if (!Physics.Raycast(rayOrigin, leftDir, out hit, dist) || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _motorcycle.MoveRight();
                 }
                 else {
@@ -214,7 +214,7 @@ public class MotorcycleView : BaseMovingObstacle {
                 Vector3 center = new Vector3(GameManager.Instance.trackList[2].position.x,
                     transform.position.y + 1, transform.position.z);
 
-                if (!Physics.Raycast(ray, rightDir, out hit, dist + 0.5f)
+                if (!Physics.Raycast(rayOrigin, rightDir, out hit, dist + 0.5f)
                     && !Physics.Raycast(center, forwardDir, out hit, dist + 0.5f) 
                     || !_tagCalculateNewLane.Contains(hit.transform.tag)) {
                     _motorcycle.MoveLeft();
