@@ -177,9 +177,9 @@ public class HumanCrossView : BaseMovingObstacle
                 {
                     if (hit.transform.tag == "ObstacleMoving")
                     {
-                        var motor = hit.transform.GetComponent<BaseMovingObstacle>();
+                        var obstacle = hit.transform.GetComponent<BaseMovingObstacle>();
                         // Walkers going the other way are passed through rather than dodged.
-                        if (motor.directionMoving == directionMoving)
+                        if (obstacle.directionMoving == directionMoving)
                         {
                             CallMainFoundObstacle();
                         }
@@ -297,9 +297,9 @@ public class HumanCrossView : BaseMovingObstacle
     private void CalculateNewLane(int currentLane)
     {
         RaycastHit hit;
-        Vector3 right = transform.TransformDirection(Vector3.right) * 1;
-        Vector3 left = transform.TransformDirection(Vector3.left) * 1;
-        Vector3 forward = transform.TransformDirection(Vector3.forward) * 1;
+        Vector3 right = transform.TransformDirection(Vector3.right);
+        Vector3 left = transform.TransformDirection(Vector3.left);
+        Vector3 forward = transform.TransformDirection(Vector3.forward);
 
         Vector3 rayCastTopPosition = transform.position + new Vector3(0f, 1.5f, 0.25f);
         Vector3 rayCastBotPosition = transform.position + new Vector3(0f, 1.5f, -0.25f);
@@ -371,8 +371,8 @@ public class HumanCrossView : BaseMovingObstacle
             case 3:
                 // The outermost lane also casts forward from lane 2's x to check the lane it would
                 // move into. Each ray is 0.5 longer.
-                var framePos = new Vector3(GameManager.Instance.trackList[2].position.x, transform.position.y + 1f, transform.position.z);
-                if ((!Physics.Raycast(rayCastTopPosition, right, out hit, lengthRay + 0.5f) && !Physics.Raycast(rayCastBotPosition, right, out hit, lengthRay + 0.5f) && !Physics.Raycast(framePos, forward, out hit, lengthRay + 0.5f)) || !_tagCalculateNewLane.Contains(hit.transform.tag))
+                var laneTwoPoint = new Vector3(GameManager.Instance.trackList[2].position.x, transform.position.y + 1f, transform.position.z);
+                if ((!Physics.Raycast(rayCastTopPosition, right, out hit, lengthRay + 0.5f) && !Physics.Raycast(rayCastBotPosition, right, out hit, lengthRay + 0.5f) && !Physics.Raycast(laneTwoPoint, forward, out hit, lengthRay + 0.5f)) || !_tagCalculateNewLane.Contains(hit.transform.tag))
                 {
                     _humanCross.MoveLeft();
                 }
