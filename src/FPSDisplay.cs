@@ -26,7 +26,6 @@ public class FPSDisplay : MonoBehaviour
         // Text height is 5% of the screen, so on a 1080 px high screen the font size is 54.
         style.fontSize = h * 5 / 100;
         style.normal.textColor = _colorText;
-        float ms = deltaTime * 1000.0f;
         float fps = 1.0f / deltaTime;
         string text = string.Format("({0:0.} fps)", fps);
         GUI.Label(rect, text, style);

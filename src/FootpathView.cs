@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class FootpathView : MonoBehaviour
 {
@@ -13,7 +12,7 @@ public class FootpathView : MonoBehaviour
 
         Init(_baseObstacle.startRow);
         // Re-applies the material whenever the obstacle is initialised again with a new row.
-        _baseObstacle.OnInit += new UnityAction<int>(Init);
+        _baseObstacle.OnInit += Init;
     }
 
     private void Init(int row)

@@ -413,7 +413,7 @@ public class PlayerView : MonoBehaviour
             _boxCollider.enabled = true;
         }
         // Walk animation speed is the square of the speed bonus: a bonus of 1.5 gives 2.25.
-        _anim.SetFloat(WALKSPEED, (_player.speedBonus / 1) * (_player.speedBonus / 1));
+        _anim.SetFloat(WALKSPEED, _player.speedBonus * _player.speedBonus);
         _anim.SetBool(WALKING, true);
         transform.Translate(Vector3.forward * Time.deltaTime * _speed * _player.speedBonus);
     }

@@ -10,8 +10,7 @@ public class SpawnBuildingView : MonoBehaviour
     private void Start()
     {
         _endBuilding = null;
-        var om = GameManager.Instance.obstacleListManager;
-        om.OnGenerateBuilding += SpawnBuilding;
+        GameManager.Instance.obstacleListManager.OnGenerateBuilding += SpawnBuilding;
     }
 
     /// <summary>
