@@ -502,8 +502,8 @@ public class Block : MonoBehaviour
                 {
                     if (baseObstacle != item)
                     {
-                        Item _item = baseObstacle as Item;
-                        _item.Inactive();
+                        Item timeItem = baseObstacle as Item;
+                        timeItem.Inactive();
                     }
                 }
             }

@@ -258,9 +258,9 @@ public class ObstacleListManager : MonoBehaviour
     {
         if (item.type == ObstacleType.TIME || item.type == ObstacleType.TIMEFOOTPATH)
         {
-            foreach (Block blockitem in GameManager.Instance.blockGenerator.blockList)
+            foreach (Block block in GameManager.Instance.blockGenerator.blockList)
             {
-                blockitem.CheckAndInactiveTime(item);
+                block.CheckAndInactiveTime(item);
             }
         }
     }
@@ -271,11 +271,11 @@ public class ObstacleListManager : MonoBehaviour
         // 0.95 gives lethal. The lethal sum is never tested, so any roll above stick plus slow is
         // lethal even if the weights don't add up to 1.
         float rand = Random.value;
-        float active = _chanceObstacleTypeStickFootpath;
+        float stick = _chanceObstacleTypeStickFootpath;
         float slow = _chanceObstacleTypeStickFootpath + _chanceObstacleTypeSlowFootpath;
         float lethal = _chanceObstacleTypeStickFootpath + _chanceObstacleTypeSlowFootpath + _chanceObstacleTypeLethalFootpath;
 
-        if (rand <= active)
+        if (rand <= stick)
         {
             return GetRandomObstacleStickFootpath(column, canGenSpecial);
         }
