@@ -31,29 +31,29 @@ public class BlockView : MonoBehaviour
 
     private void UpdateTilePos(int x, int y , BaseObstacle obstacle)
     {
-        float _columnIndexPosX = 0.0f;
-        float _yPos = 0;
+        float columnPosX = 0.0f;
+        float posY = 0;
         // Columns 0 to 2 use their own X; any other index falls back to column four, which also
         // takes that marker's height.
         if (x == 0)
         {
-           _columnIndexPosX = _columnOnePos.transform.localPosition.x;
+           columnPosX = _columnOnePos.transform.localPosition.x;
         } else if (x == 1)
         {
-           _columnIndexPosX = _columnTwoPos.transform.localPosition.x;
+           columnPosX = _columnTwoPos.transform.localPosition.x;
         } else if (x == 2)
         {
-           _columnIndexPosX = _columnThreePos.transform.localPosition.x;
+           columnPosX = _columnThreePos.transform.localPosition.x;
         }
         else
         {
-            _columnIndexPosX = _columnFourPos.transform.localPosition.x;
-            _yPos = _columnFourPos.transform.localPosition.y;
+            columnPosX = _columnFourPos.transform.localPosition.x;
+            posY = _columnFourPos.transform.localPosition.y;
         }
 
         obstacle.transform.SetParent(_tileGroup);
         // Rows are spaced along Z by _gapRow, e.g. row 4 sits 6 units forward with a gap of 1.5.
-        obstacle.transform.localPosition = new Vector3(_columnIndexPosX, _yPos,  y * _gapRow);
+        obstacle.transform.localPosition = new Vector3(columnPosX, posY,  y * _gapRow);
     }
     
     void UpdateRoadPos(int y, Transform road)
