@@ -196,9 +196,9 @@ public class CarView : BaseMovingObstacle
         // Side rays start at Z offsets of 0, ±3 and, for a bus, ±6 with the default spacing,
         // covering the vehicle's length.
         Vector3 offsetMid = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * 0f);
-        Vector3 offsetPostive1 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * 1f);
+        Vector3 offsetPositive1 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * 1f);
         Vector3 offsetNegative1 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * -1f);
-        Vector3 offsetPostive2 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * 2f);
+        Vector3 offsetPositive2 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * 2f);
         Vector3 offsetNegative2 = transform.position + new Vector3(0, 1.5f, _posZPerRaycastSide * -2f);
 
         float distanceRaycastSide = 4f;
@@ -213,9 +213,9 @@ public class CarView : BaseMovingObstacle
                 if (_car.typeCar == Car.TypeCar.BUS)
                 {
                     RaycastHit[] hits1 = Physics.RaycastAll(offsetMid, left, distanceRaycastSide);
-                    RaycastHit[] hits2 = Physics.RaycastAll(offsetPostive1, left, distanceRaycastSide);
+                    RaycastHit[] hits2 = Physics.RaycastAll(offsetPositive1, left, distanceRaycastSide);
                     RaycastHit[] hits3 = Physics.RaycastAll(offsetNegative1, left, distanceRaycastSide);
-                    RaycastHit[] hits4 = Physics.RaycastAll(offsetPostive2, left, distanceRaycastSide);
+                    RaycastHit[] hits4 = Physics.RaycastAll(offsetPositive2, left, distanceRaycastSide);
                     RaycastHit[] hits5 = Physics.RaycastAll(offsetNegative2, left, distanceRaycastSide);
                     if (!HaveObstacle(hits1) && !HaveObstacle(hits2) && !HaveObstacle(hits3) && !HaveObstacle(hits4) && !HaveObstacle(hits5))
                     {
@@ -231,7 +231,7 @@ public class CarView : BaseMovingObstacle
                 else
                 {
                     RaycastHit[] hits1 = Physics.RaycastAll(offsetMid, left, distanceRaycastSide);
-                    RaycastHit[] hits2 = Physics.RaycastAll(offsetPostive1, left, distanceRaycastSide);
+                    RaycastHit[] hits2 = Physics.RaycastAll(offsetPositive1, left, distanceRaycastSide);
                     RaycastHit[] hits3 = Physics.RaycastAll(offsetNegative1, left, distanceRaycastSide);
                     if (!HaveObstacle(hits1) && !HaveObstacle(hits2) && !HaveObstacle(hits3))
                     {

@@ -232,10 +232,10 @@ public class ObstacleGenerator : MonoBehaviour
             float maxTimeGen = _maxTimeGenObstacleCross / GameManager.Instance.player.speedBonus;
             _minTimeGenHumanCrossDebug = minTimeGen;
             _maxTimeGenHumanCrossDebug = maxTimeGen;
-            float timeNextGenarate = UnityEngine.Random.Range(minTimeGen, maxTimeGen);
+            float timeNextGenerate = UnityEngine.Random.Range(minTimeGen, maxTimeGen);
             // The type and lane are drawn after the wait, so they use the chances as they stand
             // when the obstacle appears.
-            yield return new WaitForSeconds(timeNextGenarate);
+            yield return new WaitForSeconds(timeNextGenerate);
             var obstacleCross = GetRandomObstacleCross();
             bool instantMove = obstacleCross == ObstacleCross.HUMANINSTANTMOVE;
             // Lanes are drawn from 0 to 2, because the integer Range excludes its upper bound. The
@@ -292,7 +292,7 @@ public class ObstacleGenerator : MonoBehaviour
     {
         var random = UnityEngine.Random.value;
         var sumNormalHuman = _chanceOfGenHumanCross;
-        var sumPlayMoblie = _chanceOfGenHumanCross + _chanceOfGenHumanPlayMobileCross;
+        var sumPlayMobile = _chanceOfGenHumanCross + _chanceOfGenHumanPlayMobileCross;
         var sumInstantMove = _chanceOfGenHumanCross + _chanceOfGenHumanPlayMobileCross + _chanceOfGenHumanInstantMoveCross;
         var sumConsiderate = _chanceOfGenHumanCross + _chanceOfGenHumanPlayMobileCross + _chanceOfGenHumanInstantMoveCross + _chanceOfGenConsiderateHumanCross;
 
@@ -301,7 +301,7 @@ public class ObstacleGenerator : MonoBehaviour
         // Considerate is the fallback, so its own chance does not change the outcome.
         if (random <= sumNormalHuman)
             return ObstacleCross.HUMAN;
-        else if (random <= sumPlayMoblie)
+        else if (random <= sumPlayMobile)
             return ObstacleCross.HUMANPLAYMOBILE;
         else if (random <= sumInstantMove)
             return ObstacleCross.HUMANINSTANTMOVE;
@@ -328,13 +328,13 @@ public class ObstacleGenerator : MonoBehaviour
         while (_needGenCar)
         {
             // Car intervals are not scaled by speedBonus, unlike the two human loops.
-            float timeNextGenarate = UnityEngine.Random.Range(_minTimeGenCar, _maxTimeGenCar);
+            float timeNextGenerate = UnityEngine.Random.Range(_minTimeGenCar, _maxTimeGenCar);
             // The car type and interval are drawn before the wait, so the type is fixed for the
             // whole delay. The integer Range excludes Count, so every entry in _typeCarList can be
             // picked.
             var indexTypeCar = UnityEngine.Random.Range(0, _typeCarList.Count);
             var type = _typeCarList[indexTypeCar];
-            yield return new WaitForSeconds(timeNextGenarate);
+            yield return new WaitForSeconds(timeNextGenerate);
             if (WillGenCar != null)
                 WillGenCar(type);
             yield return null;
@@ -381,11 +381,11 @@ public class ObstacleGenerator : MonoBehaviour
             float maxTimeGen = _maxTimeGenHumanSameDirect * GameManager.Instance.player.speedBonus;
             _minTimeGenHumanSameDirectDebug = minTimeGen;
             _maxTimeGenHumanSameDirectDebug = maxTimeGen;
-            float timeNextGenarate = UnityEngine.Random.Range(minTimeGen, maxTimeGen);
+            float timeNextGenerate = UnityEngine.Random.Range(minTimeGen, maxTimeGen);
             var lane = UnityEngine.Random.Range(0, 3);
             ObstacleSameDirection obstacle = GetRandomObstacleSameDirection();
             bool instantMove = obstacle == ObstacleSameDirection.HUMANINSTANTMOVE;
-            yield return new WaitForSeconds(timeNextGenarate);
+            yield return new WaitForSeconds(timeNextGenerate);
             if (WillGenHumanSameDirection != null)
                 WillGenHumanSameDirection(obstacle, lane, instantMove);
             yield return null;

@@ -98,7 +98,7 @@ public class ObstacleGeneratorView : MonoBehaviour
                 SpawnHumanSameDirection(indexLane, instantMove);
                 break;
             case ObstacleGenerator.ObstacleSameDirection.HUMANPLAYMOBILE:
-                SpawnHumanPlayMoblieSameDirection(indexLane, instantMove);
+                SpawnHumanPlayMobileSameDirection(indexLane, instantMove);
                 break;
         }
     }
@@ -323,7 +323,7 @@ public class ObstacleGeneratorView : MonoBehaviour
     /// Spawn human play mobile move same direction
     /// </summary>
     /// <param name="lane"></param>
-    private void SpawnHumanPlayMoblieSameDirection(int lane, bool instantMove)
+    private void SpawnHumanPlayMobileSameDirection(int lane, bool instantMove)
     {
         HumanMoveSameDirection human;
         if (_humanPlayMobileSameDirectUnuseList.Count > 0)
