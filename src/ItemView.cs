@@ -55,9 +55,9 @@ public class ItemView : MonoBehaviour {
             yield return null;
         }
 
-        foreach(var e in _particlesList)
+        foreach(var particle in _particlesList)
         {
-            e.Play();
+            particle.Play();
         }
 
         _itemObj.SetActive(false);
